@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+
+namespace Common.Classes
+{
+    /// <summary>
+    /// Класс для работы с отчетами и справкой.
+    /// </summary>
+    public class BrowserLauncher
+    {
+        /// <summary>
+        /// Each report overwrites the same report.html file and opens it in the browser only if it
+        /// was written.
+        /// </summary>
+        public static void ShowPrintPreviewForm(string reportContent, AppSession appSession)
+        {
+            string path = GetReportPath("report", appSession);
+
+            if (SaveFile(reportContent, path))
+            {
+                BrowserStart(path);
+            }
+        }
+
+        /// <summary>
+        /// Opens nothing when the help page does not exist.
+        /// </summary>
+        public static void ShowHelp(string helpFileName, AppSession appSession)
+        {
+            string path = GetHelpPath(helpFileName, appSession);
+
+            if (File.Exists(path))
+            {
+                BrowserStart(path);
+            }
+        }
+
+        #region Private methods
+
+        private const string SETT_FOLDER = "Reports";
+
+        /// <summary>
+        /// Returns false only when the write fails; an error while opening the file is not caught
+        /// and goes to the caller.
+        /// </summary>
+        private static bool SaveFile(string output, string path)
+        {
+            using (StreamWriter writer = new StreamWriter(path, false, Encoding.UTF8))
+            {
+                try
+                {
+                    writer.Write(output);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+
+            return true;
+        }
+
+        private static string GetReportPath(string reportFormName, AppSession appSession)
+        {
+            var settPath = Path.Combine(appSession.AppPath, SETT_FOLDER);
+
+            var path = Path.Combine(settPath, string.Format("{0}.html", reportFormName));
+
+            return path;
+        }
+
+        private const string HELP_FOLDER = "HTML";
+
+        private static string GetHelpPath(string helpFileName, AppSession appSession)
+        {
+            var settPath = Path.Combine(appSession.AppPath, HELP_FOLDER);
+
+            string path = Path.Combine(settPath, string.Format("{0}.html", helpFileName));
+            
+            return path;
+        }
+        
+        private static void BrowserStart(string path)
+        {
+            // Shell execute opens the HTML file in the application registered for it.
+            var psi = new ProcessStartInfo { UseShellExecute = true, FileName = path };
+
+            Process.Start(psi);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,3 @@
+namespace Common.Classes
+{    public delegate void NoParamsDelegate();
+}

@@ -1,0 +1,26 @@
+using System;
+
+namespace Common.Classes
+{
+    public class PrinterSettings
+    {
+        public String Name { get; set; }
+        public String Address { get; set; }
+
+        /// <summary>
+        /// A null initStr throws. Without ';', Address is empty, and parts after the second are
+        /// dropped.
+        /// </summary>
+        public PrinterSettings(String initStr)
+        {
+            String[] arr = initStr.Split(';');
+            Name = arr[0];
+            Address = arr.Length>1 ? arr[1] : "";
+        }
+
+        public override string ToString()
+        {
+            return Name + ";" + Address;
+        }
+    }
+}

@@ -1,0 +1,232 @@
+using System;
+using System.Data;
+using System.Data.SqlServerCe;
+using System.IO;
+using System.Web.Services.Protocols;
+
+namespace Common.Synchronization.Common
+{
+    /// <summary>
+    /// Wraps a non-seekable stream to count bytes moved through it; Length, Position, Seek and
+    /// SetLength throw, so callers may only read or write forward.
+    /// </summary>
+    public class ProgressStream : Stream
+    {
+        private readonly Stream _baseStream;
+        public long BytesRead { get; set; }
+        public long BytesWrite { get; set; }
+        public ProgressStream(Stream s)
+        {
+            _baseStream = s;
+        }
+
+        public override bool CanRead
+        {
+            get { return _baseStream.CanRead; }
+        }
+
+        public override bool CanSeek
+        {
+            get { return false; }
+        }
+
+        public override bool CanWrite
+        {
+            get { return _baseStream.CanWrite; }
+        }
+
+        public override void Flush()
+        {
+            _baseStream.Flush();
+        }
+
+        public override long Length
+        {
+            get { throw new NotImplementedException(); }
+        }
+
+        public override long Position
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+        public override int Read(byte[] buffer, int offset, int count)
+        {
+            int res = _baseStream.Read(buffer, offset, count);
+            // Adds the bytes actually returned, which can be less than count and is 0 at end of
+            // stream.
+            BytesRead += res;
+            return res;
+        }
+
+        public override void Write(byte[] buffer, int offset, int count)
+        {
+            _baseStream.Write(buffer, offset, count);
+            // Adds the requested count, since Write has no return value.
+            BytesWrite += count;
+        }
+
+        public override long Seek(long offset, SeekOrigin origin)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void SetLength(long value)
+        {
+            throw new NotImplementedException();
+        }
+
+    }
+
+    public class DbHelper
+    {
+        private readonly string _connStr;
+        public DbHelper(string connStr)
+        {
+            _connStr = connStr;
+        }
+
+        private SqlCeConnection _conn;
+        /// <summary>
+        /// One shared connection is opened lazily; a broken connection is closed and reopened, so
+        /// callers always get an open connection.
+        /// </summary>
+        private SqlCeConnection Connection
+        {
+            get
+            {
+                if (_conn == null)
+                {
+                    _conn = new SqlCeConnection(_connStr);
+                }
+                if (_conn.State == ConnectionState.Broken)
+                {
+                    _conn.Close();
+                }
+                if (_conn.State == ConnectionState.Closed)
+                {
+                    _conn.Open();
+                }
+                return _conn;
+            }
+        }
+
+        public void CloseConnection()
+        {
+            if (_conn != null && _conn.State != ConnectionState.Closed)
+            {
+                _conn.Close();
+            }
+        }
+
+        public int ExecQuery(string sql)
+        {
+            SqlCeCommand cmd = Connection.CreateCommand();
+            cmd.CommandText = sql;
+            return cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// True only when exactly one table matches the upper-cased name; the reader is closed even
+        /// if Read or GetInt32 throws.
+        /// </summary>
+        public bool IsTableExist(string tableName)
+        {
+            SqlCeCommand cmd = new SqlCeCommand("select count(*) from information_schema.tables t where upper(t.table_name) = @tableName", Connection);
+            cmd.Parameters.AddWithValue("@tableName", tableName.ToUpper());
+            SqlCeDataReader r = cmd.ExecuteReader();
+            try
+            {
+                r.Read();
+                return r.GetInt32(0) == 1;
+            } 
+            finally
+            {
+                if (!r.IsClosed)
+                {
+                    r.Close();
+                }
+            }
+        }
+
+        public void DropTable(string tableName)
+        {
+            try
+            {
+                SqlCeCommand cmd = new SqlCeCommand("drop table " + tableName, Connection);
+                cmd.ExecuteNonQuery();
+            } 
+            catch (SqlCeException ex)
+            {
+                // That HResult is treated as "table not found", so dropping a missing table is not
+                // an error; any other failure is rethrown.
+                if (ex.HResult != -2147217865)
+                    throw;
+            }
+        }
+
+
+        /// <summary>
+        /// Any failure, including a missing sync_anchors table, returns an empty string. A table
+        /// with no stored anchor returns null from ExecuteScalar.
+        /// </summary>
+        public string GetTableAnchor(string tableName)
+        {
+            try
+            {
+                SqlCeCommand cmd = new SqlCeCommand("select last_anchor from sync_anchors where table_name = @tableName", Connection);
+                cmd.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
+                return (string)cmd.ExecuteScalar();
+            }
+            catch
+            {
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
+        /// Upsert: update first; if no row changed, insert.
+        /// </summary>
+        public void SetTableAnchor(string tableName, string anchor)
+        {
+            SetTableAnchor(tableName, anchor, true);
+        }
+
+        private void SetTableAnchor(string tableName, string anchor, bool checkError)
+        {
+            SqlCeCommand cmdU = new SqlCeCommand("update sync_anchors set last_anchor = @anchor where table_name = @tableName", Connection);
+            cmdU.Parameters.AddWithValue("@anchor", anchor ?? string.Empty);
+            cmdU.Parameters.AddWithValue("@tableName", tableName ?? string.Empty);
+            try
+            {
+                if (cmdU.ExecuteNonQuery() == 0)
+                {
+                    cmdU.CommandText = "insert into sync_anchors(table_name, last_anchor) values(@tableName, @anchor)";
+                    cmdU.ExecuteNonQuery();
+                }
+            }
+            catch (SqlCeException ex)
+            {
+                // If the table is missing, it is created once and the write is retried with
+                // checkError false, so a second failure is rethrown instead of recursing forever.
+                if (ex.HResult == -2147217865 && checkError)
+                {
+                    // Table names and anchors are limited to nvarchar(20); longer values fail on
+                    // write.
+                    ExecQuery("create table sync_anchors(table_name nvarchar(20) primary key, last_anchor nvarchar(20))");
+                    SetTableAnchor(tableName, anchor, false);
+                }
+                else
+                    throw;
+            }
+        }
+
+    }
+}

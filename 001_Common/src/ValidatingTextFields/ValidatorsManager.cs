@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using ValidatingTextFields;
+using Microsoft.WindowsCE.Forms;
+
+namespace ValidatingTextFields
+{
+    public class ValidatorsManager
+    {
+        /// <summary>
+        /// A list of pairs, not a dictionary, so one control can be registered more than once;
+        /// lookups use the first pair found.
+        /// </summary>
+        private List<KeyValuePair<Control, List<IValidator>>> RegisteredControls { get; set; }
+
+        public ValidatorsManager()
+        {
+            RegisteredControls = new List<KeyValuePair<Control, List<IValidator>>>();
+        }
+
+        public void Register(KeyValuePair<Control, List<IValidator>> controlForValidating)
+        {
+            RegisteredControls.Add(controlForValidating);
+            
+            // Registering adds another handler every time; UnRegister does not remove it.
+            controlForValidating.Key.Validating +=     new System.ComponentModel.CancelEventHandler(Control_Validating);
+        }
+
+        private void Control_Validating(object sender, System.ComponentModel.CancelEventArgs e)
+        {
+            Control ctl = sender as Control;
+            if (ctl == null)
+            {
+                return;
+            }
+
+            // Controls are matched by Name, so two controls with the same name share the first
+            // registration.
+            var result = RegisteredControls.Find(cfv => cfv.Key.Name == ctl.Name);
+
+            // Find returns the default pair (null, null) when nothing matches.
+            if(result.Equals(new KeyValuePair<Control, List<IValidator>>(null, null)))
+            {
+                //Не нашли в Регистрированных контролах контрол по Имени
+                return;
+            }
+
+            Notification notification = null;
+            // Errors are numbered 1, 2, 3… in one notification, which is shown for 5 seconds.
+            int counter = 1; //Текущий id сообщения всегда начинается с 1 если их несколько ()
+            foreach (var validator in result.Value)
+            {
+                if (!validator.Validate(ctl))
+                {
+                    //=> Проверка не прошла
+                    if (notification == null)
+                    {
+                        //Создаём новое уведомление
+                        notification = new Notification
+                        {
+                            Caption = "Validation error",
+                            Critical = true,
+                            InitialDuration = 5,
+                            Text = string.Format("{0}) {1}<br>", counter, validator.ErrorMessage)
+                        };
+                    }
+                    else
+                    {
+                        //Добавляем к текущему уведомлению новое сообщение
+                        counter++;
+                        notification.Text += string.Format("{0}) {1}<br>", counter, validator.ErrorMessage);
+                    }
+                }
+            }
+            if (notification != null)
+            {
+                // The failed checks do not set e.Cancel, so focus is not held on the control.
+                notification.Visible = true;
+            }
+        }
+
+        public void UnRegister(Control ctl)
+        {
+            // Removes only the first pair with this name and leaves the Validating handler
+            // attached.
+            var result = RegisteredControls.Find(cfv => cfv.Key.Name == ctl.Name);
+            if (!result.Equals(new KeyValuePair<Control, List<IValidator>>(null, null)))
+            {
+                RegisteredControls.Remove(result);
+            }
+        }
+    }
+}

@@ -1,0 +1,738 @@
+#region Using directives
+
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Text;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using NorviTor.Classes;
+using Common.Classes;
+using Common.DB;
+using Common.Interfaces;
+
+#endregion
+
+namespace NorviTor.Forms
+{
+	/// <summary>
+	/// Summary description for SearchProdGroupForm.
+	/// </summary>
+	public class SearchProdGroupForm : BaseForm
+	{
+		#region Designer generated code
+		/// <summary>
+		/// Required designer variable.
+		/// </summary>
+		private System.ComponentModel.IContainer components = null;
+
+		/// <summary>
+		/// Clean up any resources being used.
+		/// </summary>
+		protected override void Dispose( bool disposing )
+		{
+			if( disposing )
+			{
+				if (components != null)
+				{
+					components.Dispose();
+				}
+			}
+			base.Dispose( disposing );
+		}
+
+		#region NetCF/Windows Form Designer generated code
+		private void InitializeComponent() {
+			this.panel2 = new System.Windows.Forms.Panel();
+			this._expandAll = new System.Windows.Forms.Button();
+			this._collapseAll = new System.Windows.Forms.Button();
+			this._tvGroups = new System.Windows.Forms.TreeView();
+			this._upDown = new NorviTor.Controls.UpDownScroller();
+			this.panel1.SuspendLayout();
+			this.panel2.SuspendLayout();
+			this.SuspendLayout();
+			// 
+			// _lbCaption
+			// 
+			this._lbCaption.BackColor = System.Drawing.Color.FromArgb(((System.Byte)(55)), ((System.Byte)(145)), ((System.Byte)(211)));
+			this._lbCaption.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold);
+			this._lbCaption.Size = new System.Drawing.Size(240, 17);
+			this._lbCaption.Text = "BaseForm";
+			// 
+			// panel1
+			// 
+			this.panel1.Size = new System.Drawing.Size(240, 17);
+			// 
+			// panel2
+			// 
+			this.panel2.Controls.Add(this._expandAll);
+			this.panel2.Controls.Add(this._collapseAll);
+			this.panel2.Dock = System.Windows.Forms.DockStyle.Top;
+			this.panel2.Location = new System.Drawing.Point(0, 17);
+			this.panel2.Name = "panel2";
+			this.panel2.Size = new System.Drawing.Size(240, 25);
+			// 
+			// _expandAll
+			// 
+			this._expandAll.Location = new System.Drawing.Point(81, 3);
+			this._expandAll.Name = "_expandAll";
+			this._expandAll.Size = new System.Drawing.Size(85, 20);
+			this._expandAll.TabIndex = 1;
+			this._expandAll.Text = "Развернуть";
+			// 
+			// _collapseAll
+			// 
+			this._collapseAll.Location = new System.Drawing.Point(3, 3);
+			this._collapseAll.Name = "_collapseAll";
+			this._collapseAll.Size = new System.Drawing.Size(72, 20);
+			this._collapseAll.TabIndex = 0;
+			this._collapseAll.Text = "Свернуть";
+			// 
+			// _tvGroups
+			// 
+			this._tvGroups.Dock = System.Windows.Forms.DockStyle.Fill;
+			this._tvGroups.Location = new System.Drawing.Point(0, 42);
+			this._tvGroups.Name = "_tvGroups";
+			this._tvGroups.Size = new System.Drawing.Size(240, 226);
+			this._tvGroups.TabIndex = 5;
+			// 
+			// _upDown
+			// 
+			this._upDown.Location = new System.Drawing.Point(0, 82);
+			this._upDown.Name = "_upDown";
+			this._upDown.Size = new System.Drawing.Size(26, 84);
+			// 
+			// SearchProdGroupForm
+			// 
+			this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+			this.ClientSize = new System.Drawing.Size(240, 268);
+			this.ControlBox = false;
+			this.Controls.Add(this._upDown);
+			this.Controls.Add(this._tvGroups);
+			this.Controls.Add(this.panel2);
+			this.KeyPreview = true;
+			this.MinimizeBox = false;
+			this.Name = "SearchProdGroupForm";
+			this.Text = "Выберите группу товаров";
+			this.Controls.SetChildIndex(this.panel1, 0);
+			this.Controls.SetChildIndex(this.panel2, 0);
+			this.Controls.SetChildIndex(this._tvGroups, 0);
+			this.Controls.SetChildIndex(this._upDown, 0);
+			this.panel1.ResumeLayout(false);
+			this.panel2.ResumeLayout(false);
+			this.ResumeLayout(false);
+		}
+		#endregion
+		#endregion
+
+
+		private Panel panel2;
+		private Button _expandAll;
+		private Button _collapseAll;
+		private TreeView _tvGroups;
+		private NorviTor.Controls.UpDownScroller _upDown;
+
+		private OKCancelMainMenu _menuItems;
+		public SearchProdGroupForm()
+		{
+			InitializeComponent();
+			//
+			// Required for Windows Form Designer support
+			//			
+			_menuItems = new OKCancelMainMenu();
+			_mainMenu.MenuItems.Add(_menuItems.OK);
+			_mainMenu.MenuItems.Add(_menuItems.Cancel);
+
+			_menuItems.OK.Click += new System.EventHandler(this.OKButton_Click);
+			_menuItems.Cancel.Click += new System.EventHandler(this.CancelButton_Click);
+
+			_expandAll.Click += new EventHandler(ExpandAll_Click);
+			_collapseAll.Click += new EventHandler(CollapseAll_Click);
+			Activated += new EventHandler(SearchProdGroupForm_Activated);
+			Deactivate += new EventHandler(SearchProdGroupForm_Deactivate);
+
+			_upDown.OnButtonClicked += new EventHandler<NorviTor.Controls.UpDownButtonClickedArgs>(_upDown_OnButtonClicked);
+		}
+
+
+		protected override void Init()
+		{
+			base.Init();
+			LoadData();
+			_upDown.Visible = _appSession.AppSettings.ShowUpDown;
+		}
+
+		public ProductGroupDto Search()
+		{
+			if( ShowDialog() == DialogResult.OK )
+			{
+				// A confirmed dialog can still return null when the selected node carries no
+				// group.
+				if( _tvGroups.SelectedNode != null && _tvGroups.SelectedNode.Tag != null )
+				{
+					return (ProductGroupDto)_tvGroups.SelectedNode.Tag;
+				}
+			}
+
+			return null;
+		}
+
+		private void SearchProdGroupForm_Deactivate(object sender, EventArgs e)
+		{
+			// The double-click hook is active only while the form is active and is removed when
+			// the form deactivates. It is installed again on each activation.
+			WndProcHooker.UnhookWndProc( _tvGroups, WndMessages.WM_LBUTTONDBLCLK );
+		}
+
+		private void SearchProdGroupForm_Activated(object sender, EventArgs e)
+		{
+			WndProcHooker.HookWndProc( _tvGroups, new WndProcHooker.WndProcCallback( Groups_DblClick ), 
+				WndMessages.WM_LBUTTONDBLCLK );
+		}
+
+		private int Groups_DblClick( IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled )
+		{
+			if( _tvGroups.SelectedNode != null )
+			{
+				// A double tap confirms the choice only on a leaf group. On a group that has
+				// subgroups, the tap is left for the tree to handle.
+				if( _tvGroups.SelectedNode.GetNodeCount( false ) == 0 )
+				{
+					// The confirmation is sent through ThreadSafeExecute because it starts from
+					// the window-procedure callback.
+					ThreadSafeExecute( new NoParamsDelegate( OKClicked ) );
+					handled = true;
+				}
+			}
+
+			return 0;
+		}
+
+		private void SelectFirstNode()
+		{			
+			if( _tvGroups.Nodes.Count > 0 )
+			{
+				// The selection is cleared first so that picking the first node sets SelectedNode
+				// again, even if that node was already selected.
+				_tvGroups.SelectedNode = null;
+				_tvGroups.SelectedNode = _tvGroups.Nodes[ 0 ];				
+			}
+		}
+
+		private void CollapseAll_Click(object sender, EventArgs e)
+		{
+			_tvGroups.CollapseAll();
+			SelectFirstNode();
+		}
+
+		private void ExpandAll_Click(object sender, EventArgs e)
+		{
+			_tvGroups.ExpandAll();
+			SelectFirstNode();
+		}
+
+		private void LoadData()
+		{
+			_tvGroups.Nodes.Clear();
+			List<ProductGroupDto> groups = _appSession.DbHelper.GetProdGroups().ToList();
+			for( int i=0; i < groups.Count; i++ )
+			{
+				ProductGroupDto g = groups[i];
+				// A group is treated as a root when it has no parent or when it names itself as
+				// its parent.
+				if( !g.ParentId.HasValue || (g.ParentId.Value == g.Id) )
+				{
+					AddTreeNode( groups, g, _tvGroups.Nodes );
+				}
+			}
+
+			_tvGroups.ExpandAll();
+			SelectFirstNode();
+		}
+
+		private void AddTreeNode( List<ProductGroupDto> groups, ProductGroupDto parent, 
+			TreeNodeCollection parentNodes )
+		{			
+			TreeNode newNode = parentNodes.Add( parent.Name );
+			newNode.Tag = parent;
+			for( int i=0; i < groups.Count; i++ )
+			{
+				ProductGroupDto child = groups[i];
+				if( child.ParentId.HasValue && (child.ParentId.Value == parent.Id) && 
+					(child.ParentId.Value != child.Id) ) 
+				{
+					AddTreeNode( groups, child, newNode.Nodes );
+				}
+			}
+		}
+
+		protected override void OKClicked()
+		{
+			if( _tvGroups.SelectedNode == null )
+			{
+				MessageBox.Show( "Группа товаров не выбрана.", "NorviTor", MessageBoxButtons.OK, 
+					MessageBoxIcon.Asterisk, MessageBoxDefaultButton.Button1 );
+			}
+			else
+				base.OKClicked();			
+		}
+
+		private void _upDown_OnButtonClicked(object sender, NorviTor.Controls.UpDownButtonClickedArgs e)
+		{
+			// The up/down buttons are replayed as key-down messages, so the tree moves its
+			// selection just as it would for hardware arrow keys.
+			IntPtr key = new IntPtr( (int)e.KeyData );
+			WndApiHelper.SendMessage( _tvGroups.Handle, WndMessages.WM_KEYDOWN, key, IntPtr.Zero );
+		}
+
+	}
+}
+
+namespace NorviTor.Controls
+{
+	public class DataGridHelper : IDataGridHelper
+	{		
+		private readonly Dictionary<DataGrid, DataGridInfo> _gridInfos;
+
+		#region fields
+		private int _gridVScrollWidth;		
+		private Point _scrollStartPoint;
+		private bool _scrolling = false;
+		private int _deltaX;
+		private int _deltaY;
+		#endregion
+
+		private const string SETT_FOLDER = "sett";
+		private const string SETT_FILE_NAME_FORMAT = "{0}.txt";
+		private const string SETT_FILE_DATA_FORMAT = "{0};{1}";
+
+		public AppSession AppSession { get; set; }
+
+		public DataGridHelper()
+		{
+            _gridInfos = new Dictionary<DataGrid, DataGridInfo>();
+		}
+
+		public void Register( Control grid, string tableName, GridColumnData[] columns, string settingsFileName, 
+			IGridDecoration decoration )
+		{
+			Register( grid, tableName, columns, settingsFileName, decoration, true, true );
+		}
+
+		public void Register( Control grid, string tableName, GridColumnData[] columns, string settingsFileName,
+			IGridDecoration decoration, bool fixContextMenuActiveRow, bool activateTooltip )
+		{
+			DataGrid g = grid as DataGrid;
+			DataGridInfo info = new DataGridInfo() { Columns = columns, TableName = tableName, 
+				SettingsFileName = settingsFileName, Decorator = new GridDecorator(g, decoration) };
+			_gridInfos.Add( g, info );
+
+			SetupScrollBars( g, info );
+			CreateGridTable( g, info );
+			LoadGridSettings( g, info );
+
+			if( fixContextMenuActiveRow )
+			{
+				ActivateContextMenuActiveRowFix( g );
+			}
+
+			if( activateTooltip )
+			{
+				ActivateCellTooltip( g );
+			}
+		}
+
+		private void SetupScrollBars( DataGrid grid, DataGridInfo info )
+		{
+            grid.MouseDown += new MouseEventHandler( Grid_MouseDown );
+            grid.MouseMove += new MouseEventHandler( Grid_MouseMove );
+			grid.MouseUp += new MouseEventHandler( this.Grid_MouseUp );
+
+			foreach (object c in grid.Controls)
+			{
+				ScrollBar sb = c as ScrollBar;
+				if( sb != null )
+				{
+					if( sb is HScrollBar )
+					{
+						info.HScroll = sb;
+						if( AppSession.AppSettings.AllowAutoScroll )
+						{
+							// When drag scrolling is on, the horizontal bar is collapsed to zero
+							// height, and horizontal movement is done only by dragging.
+							info.HScroll.Height = 0;
+						}
+						else
+						{
+							// Bars are made 1.5 times wider so they are easier to hit with a
+							// finger. For example, 13 pixels becomes 19 after truncation.
+							info.HScroll.Height = (int)(info.HScroll.Height * 1.5);
+						}
+					}
+					else if( sb is VScrollBar )
+					{
+						info.VScroll = sb;
+						info.VScroll.Width = (int)( info.VScroll.Width * 1.5 );
+						info.VScroll.SmallChange = 1;
+						// This width is kept for the helper as a whole and is taken from the last
+						// grid registered. CreateGridColumns subtracts it when it spreads out
+						// spare width.
+						_gridVScrollWidth = info.VScroll.Width;
+					}
+				}
+			}
+		}
+
+		private void Grid_MouseDown( object sender, MouseEventArgs e )
+		{
+			DataGrid grid = sender as DataGrid;
+			if( grid == null || grid.VisibleRowCount == 0 || grid.VisibleColumnCount == 0 )
+				return;
+			DataGrid.HitTestInfo info = grid.HitTest( e.X, e.Y );
+
+			// A tap that resizes a column or hits a header must keep its normal meaning, so drag
+			// scrolling never starts there.
+			if( info.Type ==  DataGrid.HitTestType.ColumnResize || info.Type == DataGrid.HitTestType.ColumnHeader )
+				return;
+
+			if( AppSession.AppSettings.AllowAutoScroll )
+			{
+				_scrollStartPoint = new Point( e.X, e.Y );
+				_scrolling = true;
+				_deltaX = _deltaY = 0;
+			}
+		}
+
+		private void Grid_MouseMove(object sender, MouseEventArgs e)
+		{
+			if (_scrolling)
+			{
+				DataGrid grid = sender as DataGrid;
+				if( grid == null || grid.VisibleRowCount == 0 || grid.VisibleColumnCount == 0 )
+					return;
+				// This is an estimate of the row height, taken as the grid height split evenly
+				// over the visible rows. It includes the header and scroll bar, so 200 pixels over
+				// 10 rows gives 20.
+				int rowHeight = grid.Height / grid.VisibleRowCount;
+
+				DataGridInfo info = _gridInfos[grid];
+
+				_deltaX += (e.X - _scrollStartPoint.X);
+				_deltaY += (e.Y - _scrollStartPoint.Y);
+
+				// Whichever axis has moved further decides the scroll direction, so a single move
+				// never scrolls both ways at once.
+				if( Math.Abs(_deltaX) > Math.Abs(_deltaY) )
+				{
+					info.HScroll.Value -= _deltaX;
+				}
+				else if( info.VScroll.Visible )
+				{
+					// Both operands are ints, so the quotient is already whole before it becomes a
+					// double. For example, a drag of 45 pixels with 20-pixel rows gives a shift of
+					// 2, while anything under one row height gives 0 and the drag keeps building
+					// up.
+					double shift = _deltaY / rowHeight;
+					if( Math.Abs(shift) >= 1 )
+					{
+						info.VScroll.Value -= (int)Math.Round(shift);
+						// Only the vertical total is reset after a scroll step, so a slow drag
+						// keeps adding up until it covers a full row.
+						_deltaY = 0;
+					}
+				}
+
+				// The start point moves with every event, so each delta is measured from the last
+				// mouse position rather than from the original tap.
+				_scrollStartPoint = new Point( e.X, e.Y );
+			}
+
+		}
+
+		private void Grid_MouseUp(object sender, MouseEventArgs e)
+		{
+			_scrolling = false;
+		}
+
+		public void OpenGridProperties( Control grid )
+		{
+            DataGrid dataGrid = grid as DataGrid;
+			DataGridInfo info = _gridInfos[dataGrid];
+			// Widths the user changed by dragging on the grid are copied into the column data
+			// first, so the settings dialog starts from what is on screen.
+			SyncColumnWidth( dataGrid, info );
+			
+			List<GridColumnData> settColumns = 
+				AppSession.GlobalCommands.ShowGridSettings(dataGrid, info.Columns);
+			if( settColumns != null )
+			{
+				this.CreateGridColumns( dataGrid, info.Decorator, settColumns, false );
+				this.SaveGridSettings( dataGrid, info );
+			}
+		}
+
+		private void SyncColumnWidth( DataGrid grid, DataGridInfo info )
+		{
+			DataGridTableStyle style = grid.TableStyles[ 0 ];
+			foreach( DataGridColumnStyle col in style.GridColumnStyles )
+			{
+				GridColumnData dataCol = info.Columns.FirstOrDefault( i => i.MappingName == col.MappingName );
+				if( dataCol != null )
+				{
+					dataCol.Width = col.Width;
+				}
+			}
+		}
+
+		public void LoadGridSettings( Control grid, string fileName )
+		{			
+			DataGrid dataGrid = grid as DataGrid;			
+			if( dataGrid.TableStyles.Count > 0 )
+			{
+				DataGridInfo info = _gridInfos[dataGrid];
+				info.SettingsFileName = fileName;
+
+				CreateGridColumns( dataGrid, info.Decorator, info.Columns, true );
+                LoadGridSettings( dataGrid, info );
+			}
+		}
+
+		private void CreateGridTable( DataGrid grid, DataGridInfo info )
+		{
+			DataGridTableStyle style = new DataGridTableStyle();
+			style.MappingName = info.TableName;
+			grid.TableStyles.Add( style );
+			CreateGridColumns( grid, info.Decorator, info.Columns, true );
+		}
+
+		private void CreateGridColumns( DataGrid grid, GridDecorator decorator, IEnumerable<GridColumnData> columns, 
+			bool useDefaultSettings )
+		{
+			DataGridTableStyle style = grid.TableStyles[ 0 ];	
+			// Cell painting is unhooked while the column styles are rebuilt and hooked again at
+			// the end. This brackets the clear-and-add work below.
+			decorator.UnRegCellPaint();
+			style.GridColumnStyles.Clear();
+
+			int width = 0;
+			foreach( GridColumnData colData in columns )
+			{
+				// On a default layout, columns hidden by default are skipped. When the column list
+				// comes from saved settings, every listed column is shown.
+				if( useDefaultSettings && !colData.VisibleByDefault )
+					continue;
+
+				DataGridTextBoxColumnEx col = 
+					new DataGridTextBoxColumnEx() { Format = colData.Format, HeaderText = colData.Header, 
+						MappingName = colData.MappingName, Width = colData.Width, NullText = colData.NullText };
+
+				width += colData.Width;						
+				style.GridColumnStyles.Add( col );
+			}
+
+			// Leftover width is only shared out on a default layout. Widths loaded from a file or
+			// chosen in the settings dialog are kept as they are.
+			if( useDefaultSettings && width < grid.ClientSize.Width - _gridVScrollWidth )
+			{
+				// The leftover is split evenly, and any remainder from the integer division is
+				// left unused. For example, 50 spare pixels over 3 columns adds 16 to each.
+				int wPlus = ( grid.ClientSize.Width - _gridVScrollWidth - width ) / style.GridColumnStyles.Count;
+				foreach( DataGridTextBoxColumnEx col in style.GridColumnStyles )
+				{					
+					col.Width += wPlus;
+				}
+			}
+
+			decorator.RegCellPaint();
+		}
+
+		private string GetGridSettPath( string fileName )
+		{
+			string appPath = Path.Combine( AppSession.AppPath, SETT_FOLDER );
+			if( !Directory.Exists( appPath ) )
+			{
+				Directory.CreateDirectory( appPath );
+			}
+			appPath = Path.Combine( appPath, string.Format( SETT_FILE_NAME_FORMAT, fileName ) );
+			return appPath;
+		}
+
+		private void LoadGridSettings( DataGrid grid, DataGridInfo info )
+		{
+			try
+			{
+				// A grid registered without a settings file name keeps its default layout.
+				if( string.IsNullOrEmpty( info.SettingsFileName ) )
+					return;
+
+				string path = GetGridSettPath( info.SettingsFileName );
+				if( File.Exists( path ) )
+				{
+					DataGridTableStyle style = grid.TableStyles[ 0 ];
+
+					List<GridColumnData> loadedCols = new List<GridColumnData>();
+					using( StreamReader sr = File.OpenText( path ) )
+					{
+						while( !sr.EndOfStream )
+						{
+							string line = sr.ReadLine();
+							string[] parts = line.Split( ';' );
+							// Lines that do not split into exactly a name and a width are ignored.
+							if( parts.Length == 2 )
+							{
+								GridColumnData col = info.Columns.FirstOrDefault( c => c.MappingName == parts[0] );
+								if( col != null )
+								{
+									int width = -1;
+									try
+									{
+										// A width that will not parse keeps the column's current
+										// width, but the column is still added.
+										width = int.Parse( parts[ 1 ] );
+									}
+									catch
+									{
+									}
+
+									if( width != -1 )
+									{
+										col.Width = width;
+									}
+									// Only columns named in the file are shown, in the order the
+									// file lists them. A column missing from the file is left
+									// hidden.
+									loadedCols.Add( col );
+								}
+							}
+						}
+
+						// The grid is rebuilt only once the whole file has been read. An empty but
+						// existing file therefore leaves the grid with no columns.
+						CreateGridColumns( grid, info.Decorator, loadedCols, false );
+					}
+				}
+			}
+			catch
+			{				
+			}				
+		}
+
+		private void SaveGridSettings( DataGrid grid, DataGridInfo info )
+		{
+			try
+			{
+				string path = GetGridSettPath( info.SettingsFileName );
+				StringBuilder sb = new StringBuilder();
+
+				DataGridTableStyle style = grid.TableStyles[ 0 ];
+				foreach( DataGridColumnStyle col in style.GridColumnStyles )
+				{
+					sb.AppendFormat( SETT_FILE_DATA_FORMAT, col.MappingName, col.Width );
+					sb.AppendLine();
+				}
+
+				using( StreamWriter sw = File.CreateText( path ) )
+				{
+					sw.Write( sb.ToString() );
+				}
+			}
+			catch
+			{				
+			}		
+		}
+
+		public void SaveGridSettings()
+		{
+			foreach( DataGrid grid in _gridInfos.Keys )
+			{
+				DataGridInfo info = _gridInfos[ grid ];
+				SaveGridSettings( grid, info );
+			}
+		}
+
+		private void ActivateContextMenuActiveRowFix( DataGrid grid )
+		{
+			if( grid.ContextMenu != null )
+			{
+                grid.ContextMenu.Popup += new EventHandler(
+					delegate(object sender, EventArgs e)
+					{
+						try
+						{
+							// The popup event gives no position, so the screen position of the
+							// last message is read instead. Its low and high halves hold X and Y.
+							int messagePos = WndApiHelper.GetMessagePos();
+							IntParts msgPos = new IntParts() { Number = messagePos };
+							Point pt = new Point( msgPos.Low, msgPos.High );
+							pt = grid.PointToClient( pt );
+							DataGrid.HitTestInfo hitTest = grid.HitTest( pt.X, pt.Y );
+							if( hitTest.Type == DataGrid.HitTestType.Cell || hitTest.Type == DataGrid.HitTestType.RowHeader )
+							{
+								// The row under the press becomes the current row, so menu
+								// commands act on the row the user pressed rather than the row
+								// selected before.
+								grid.CurrentRowIndex = hitTest.Row;
+							}
+						}
+						catch
+						{
+						}
+					});
+            }
+		}
+
+        private void ActivateCellTooltip(DataGrid grid)
+        {
+            try
+            {
+                var graphics = grid.CreateGraphics();
+
+                TextBox lb = new TextBox();
+                lb.Font = grid.Font;
+                lb.Visible = false;
+                lb.Width = grid.Width;
+                lb.BackColor = SystemColors.Info;
+                lb.ReadOnly = true;
+                grid.Controls.Add(lb);
+
+                grid.LostFocus += delegate(object sender, EventArgs e)
+                  {
+                      lb.Visible = false;
+                  };
+
+                grid.CurrentCellChanged += delegate(object sender, EventArgs e)
+                   {
+                       // A row or column number of -1 means there is no current cell, so no
+                       // tooltip is shown.
+                       if (grid.CurrentCell.RowNumber != -1 && grid.CurrentCell.ColumnNumber != -1)
+                       {
+                           DataGridTextBoxColumnEx col = grid.TableStyles[0].GridColumnStyles[grid.CurrentCell.ColumnNumber] as DataGridTextBoxColumnEx;
+                           object value = grid[grid.CurrentCell.RowNumber, grid.CurrentCell.ColumnNumber];
+                           if (value != null)
+                           {
+                               if (value.GetType() == typeof(string))
+                               {
+                                   lb.Multiline = false;
+                                   lb.Height = 23;
+                                   lb.Text = String.Format("{0:" + col.Format + "}", value);
+                                   SizeF textSize = graphics.MeasureString(lb.Text, lb.Font);
+                                   // Text wider than the grid gets a two-line box of double
+                                   // height, 46 pixels instead of 23.
+                                   if (textSize.Width > grid.Width)
+                                   {
+                                       lb.Multiline = true;
+                                       lb.Height += lb.Height;
+                                   }
+                                   lb.Visible = true;
+                               }
+                           }
+                       }
+                   };
+            }
+            catch (Exception) { }
+        }
+
+	}
+}
