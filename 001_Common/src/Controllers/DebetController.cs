@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows.Forms;
 using Common.Classes;
 using Common.Controls;
-using Common.Data;
 using Common.DB;
 
 namespace Common.Controllers

@@ -4,9 +4,6 @@ using System.Windows.Forms;
 using Common.Classes;
 using Common.Controllers;
 using Common.DB;
-using Common.Properties;
-using ICanFormsGPSManagerService;
-using ValidatingTextFields.Classes;
 
 namespace Common.Interfaces
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Collections.Generic;
-using Common.Reflection;
 using Common.Classes;
 using System.Linq;
 using System.Windows.Forms;

@@ -2,8 +2,6 @@ using System;
 using Common.Controllers;
 using NorviTor.Classes;
 using Common.DB;
-using Common.Classes.Settings;
-using Context;
 using Common.Classes;
 
 namespace NorviTor.Controls

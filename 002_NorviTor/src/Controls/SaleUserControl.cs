@@ -2,7 +2,6 @@ using System.Windows.Forms;
 using Common;
 using Common.Controllers;
 using Common.DB;
-using Controls;
 using NorviTor.Classes;
 using NorviTor.Controls;
 

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Common.DB;
 using Common.Classes;
-using Common.Utils;
 using NorviTor.Classes;
 using Common.Controllers;
 using Common.Properties;

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Common.Classes;
 using Common.Controllers;
 using Common.DB;
-using Common.Forms;
 using NorviTor.Classes;
 using Common.GPS;
 using NorviTor.Controls;

@@ -9,7 +9,6 @@ using Common.Classes;
 using Common.Controllers;
 using Common.DB;
 using Common.GPS;
-using Common.Utils;
 
 using NorviTor.Classes;
 using NorviTor.Controls;

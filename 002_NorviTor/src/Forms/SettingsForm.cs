@@ -2,8 +2,6 @@ using System;
 using System.Windows.Forms;
 using Common.Classes;
 using NorviTor.Classes;
-using NorviTor.Core;
-using NorviTor.Core.ToolTips;
 using PrinterSettings=Common.Classes.PrinterSettings;
 using RouteAction=Common.Classes.RouteAction;
 

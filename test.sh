@@ -1,0 +1,14 @@
+#!/usr/bin/env bash
+# Builds everything and runs all tests under Mono and Xvfb; ends with "N passed, N failed".
+set -uo pipefail
+cd "$(dirname "$0")"
+log=$(mktemp)
+export MONO_ENV_OPTIONS="${MONO_ENV_OPTIONS:---debug}"
+xvfb-run -a -s "-screen 0 1024x768x24" dotnet test NorviTor.slnx -nologo 2>&1 | tee "$log"
+rc=${PIPESTATUS[0]}
+sum() { grep -oE "$1: +[0-9]+" "$log" | awk '{s+=$2} END {print s+0}'; }
+p=$(sum Passed); f=$(sum Failed); s=$(sum Skipped)
+rm -f "$log"
+echo "$p passed, $f failed, $s skipped"
+if [ "$rc" -eq 0 ] && [ "$p" -eq 0 ]; then echo "no tests ran" >&2; exit 1; fi
+exit "$rc"
