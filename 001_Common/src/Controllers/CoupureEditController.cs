@@ -64,11 +64,11 @@ namespace Common.Controllers
             return _appSession.DbHelper.SetCoupure(DocHeader, ListSource);
         }
 
-        public string CalcTotals()
+        public decimal CalcTotals()
         {
-            if (DocHeader == null) return string.Empty;
+            if (DocHeader == null) return 0;
 
-            var result = string.Empty;
+            decimal result = 0;
             try
             {
                 var data = ListSource.List as System.ComponentModel.BindingList<CoupureDetailDto>;
@@ -76,8 +76,8 @@ namespace Common.Controllers
                 {
                     DocHeader.Total = data.Sum(i => i.Nominal * i.Count);
 
-                    result = string.Format("Итого: {0:0.00}", DocHeader.Total);
-                    DoOnTotalCalculated(new TotalsCalculatedEventArgs() { CalcResult = result });
+                    result = DocHeader.Total ?? 0;
+                    DoOnTotalCalculated(new TotalsCalculatedEventArgs() { CalcResult = string.Format("Итого: {0:0.00}", result) });
                 }
             }
             catch

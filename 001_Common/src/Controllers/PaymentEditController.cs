@@ -59,6 +59,7 @@ namespace Common.Controllers
                         if (doc.OrderId != null)
                         {
                             DocHeader.BaseDoc = _appSession.DbHelper.GetDoc((Guid)doc.OrderId);
+                            _payedAmount = _appSession.DbHelper.GetPayedAmount(doc.OrderId, doc.Id, DbConstants.GetDocPayedAmount);
                         }
 
 
@@ -217,11 +218,12 @@ namespace Common.Controllers
                             else
                                 if (DocHeader.BaseDebet != null)
                                 {
-                                    // Compared with the debt's document amount, while the message
-                                    // shows the remaining debt amount.
-                                    if (total > DocHeader.BaseDebet.DocAmount)
+                                    // Compared with what is left of the debt; an edited payment is
+                                    // already counted in it, so its original amount is added back.
+                                    decimal left = DocHeader.BaseDebet.DebetAmount + (_originalDoc != null ? _originalDoc.Summa * (_originalDoc.Course ?? 1) : 0);
+                                    if (total > left)
                                     {
-                                        total = DocHeader.BaseDebet.DebetAmount;
+                                        total = left;
                                         err = string.Format("Введенная сумма больше необходимой ({0:0.00})", total);
                                     }
                                 }
@@ -278,6 +280,16 @@ namespace Common.Controllers
         {
             if (!EventsEnabled) return;
             ShowCustomerInfo();
+        }
+
+        public void ShowFirmaInfo_Click(object sender, EventArgs e)
+        {
+            if (!EventsEnabled) return;
+            // Firms are customers of type Firma in the same cache.
+            if (DocHeader != null && DocHeader.FirmaId.HasValue)
+            {
+                _appSession.GlobalCommands.ShowCustomerInfo(DocHeader.FirmaId.Value);
+            }
         }
 
         private void ShowCustomerInfo()

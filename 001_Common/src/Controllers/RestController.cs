@@ -160,7 +160,7 @@ namespace Common.Controllers
         /// Rows with no RestCount count as 0; a source that is null or not a BindingList of RestDto
         /// gives 0. Example: 2.5, null, 1.25 gives 3.750.
         /// </summary>
-        private decimal CalcTotals(BindingSource source)
+        internal static decimal CalcTotals(BindingSource source)
         {
             if (source != null)
             {

@@ -440,7 +440,7 @@ group by d.dep_id
             }
         }
 
-        private string GetUnitTypeName(short? id)
+        public string GetUnitTypeName(short? id)
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
@@ -866,6 +866,13 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                 {
                                     doc.CustomerName = customer.Name;
                                     doc.CustomerAddress = customer.Address1;
+                                }
+                                // The total as the document list computes it (FillDocAdditionals).
+                                var totals = new List<TotalDto>();
+                                GetItems(totals, @"select sum(d.price*d.cnt*d.qty) total, d.ord_id id from ord_det d where d.ord_id = @id group by d.ord_id", prms, DataConverter.DocTotalRowToDto);
+                                if (totals.Count == 1 && totals[0].Total.HasValue)
+                                {
+                                    doc.Total = totals[0].Total - totals[0].Total * (doc.Discount ?? 0) / 100;
                                 }
                                 return doc;
                             }
@@ -1503,6 +1510,34 @@ join ord_hd as doc on det.ord_id = doc.id
 where (doc.cust_id = @cust_id) and (coalesce (doc.state, 0) > 1)
 group by det.prod_id, prod.name
 ", prms, DataConverter.HistoryByCustomerGroupedRowToDto);
+        }
+
+        /// <summary>
+        /// The note hints of conf DOC_NOTES (forDocument) or DOC_ITEM_NOTES, one menu item each.
+        /// </summary>
+        public void FillComments(Menu.MenuItemCollection menuItems, bool forDocument)
+        {
+            using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
+            {
+                try
+                {
+                    if (base.DbProvider.OpenConnection())
+                    {
+                        try
+                        {
+                            base.DbProvider.GetMenuItems(menuItems, forDocument ? DbConstants.GetDocumentComments : DbConstants.GetGoodsPositionComments, null);
+                        }
+                        finally
+                        {
+                            base.DbProvider.CloseConnection();
+                        }
+                    }
+                }
+                catch (Exception exception)
+                {
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                }
+            }
         }
 
         public void DeleteCoupure(Guid id)

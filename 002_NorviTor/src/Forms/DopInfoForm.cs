@@ -120,13 +120,7 @@ namespace NorviTor.Forms
         dto.DocOldCount = _internalDto.DocOldCount;
         dto.DocOldCountDate = _internalDto.DocOldCountDate;
         dto.DocOldUnitType = _internalDto.DocOldUnitType;
-        // The unit name comes from the list's current row, not from DocOldUnitType, so the combo
-        // must be bound to that same list.
-        var shortSimpleDictionaryDto = _appSession.DbHelper.UnitTypes.Current as ShortSimpleDictionaryDto;
-        if (shortSimpleDictionaryDto != null)
-        {
-          dto.DocOldUnitTypeName = shortSimpleDictionaryDto.Name;
-        }
+        dto.DocOldUnitTypeName = _appSession.DbHelper.GetUnitTypeName(dto.DocOldUnitType);
       }
       // The copy is cleared so that the next Open starts without this product's values.
       _internalDto.DocNotes = null;

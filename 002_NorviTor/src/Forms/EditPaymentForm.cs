@@ -243,6 +243,13 @@ namespace NorviTor.Forms
                 base.OKClicked();
             }
         }
+
+        protected override void CancelClicked()
+        {
+            // The list holds the edited payment itself, so its old values are put back.
+            _controller.CancelChanges();
+            base.CancelClicked();
+        }
         #endregion
 
         #region Designer Code

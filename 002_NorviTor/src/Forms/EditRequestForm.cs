@@ -1107,6 +1107,7 @@ namespace NorviTor.Forms
 
         public void OpenCopy(Common.Classes.DocType docType, DocDto copiedDoc)
         {
+            _docDto = null;
             _docType = docType;
             // Events are suppressed while the checkbox is set, for the same reason as in Open. A
             // null copied document shows all products.

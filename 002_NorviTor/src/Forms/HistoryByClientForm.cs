@@ -35,6 +35,13 @@ namespace NorviTor.Forms
       _mainMenu.MenuItems.Add(_menuItems.Close);
       _menuItems.GridProps.Click += ShowGridProps_Click;
       _menuItems.Close.Click += OKButton_Click;
+      _upDown.OnButtonClicked += _upDown_OnButtonClicked;
+    }
+
+    private void _upDown_OnButtonClicked(object sender, UpDownButtonClickedArgs e)
+    {
+      // The buttons move the row of the visible tab's grid, as the arrow keys do.
+      Common.Classes.WndApiHelper.SendMessage(GetActiveGrid().Handle, (uint)Common.Classes.WndApiHelper.Messages.WM_KEYDOWN, new System.IntPtr((int)e.KeyData), System.IntPtr.Zero);
     }
 
     protected override void Init()
@@ -53,7 +60,7 @@ namespace NorviTor.Forms
       
       // Сгруппорованный
       _appSession.DataGridHelper.Register(_grListGrouped, typeof(HistoryByCustomerGroupedDto).Name, 
-          GridDefinitions.HistoryByCustomerGroupedGrid(), Name, GridDecorations.ActiveRowDecorator());
+          GridDefinitions.HistoryByCustomerGroupedGrid(), Name + _grListGrouped.Name, GridDecorations.ActiveRowDecorator());
       _historyByCustomerGroupedController = _appSession.ControllerManager.GetController<HistoryByCustomerGroupedController>();
       _historyByCustomerGroupedController.OnTotalCalculated += Controller_OnTotalCalculated; // считаем итог
       _historyByCustomerGroupedController.Init(this);

@@ -26,6 +26,13 @@ namespace NorviTor.Forms
             _mainMenu.MenuItems.Add(_menuItems.Close);
             _menuItems.GridProps.Click += ShowGridProps_Click;
             _menuItems.Close.Click += OKButton_Click;
+            _upDown.OnButtonClicked += _upDown_OnButtonClicked;
+        }
+
+        private void _upDown_OnButtonClicked(object sender, NorviTor.Controls.UpDownButtonClickedArgs e)
+        {
+            // The buttons move the row of the visible tab's grid, as the arrow keys do.
+            WndApiHelper.SendMessage(GetActiveGrid().Handle, (uint)WndApiHelper.Messages.WM_KEYDOWN, new System.IntPtr((int)e.KeyData), System.IntPtr.Zero);
         }
 
         protected override void Dispose(bool disposing)
