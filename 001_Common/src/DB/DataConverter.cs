@@ -160,8 +160,8 @@ namespace Common.DB
 
         /// <summary>
         /// Writes enums such as pay_type and tax_type as boxed enum values, but type_id as an int.
-        /// Only the listed members go through ToDbNull. price_type, price_id and deb_id are read by
-        /// DocRowToDto but never written here.
+        /// Only the listed members go through ToDbNull. deb_id is read by DocRowToDto but never
+        /// written here.
         /// </summary>
         public static void SetDocRowData(DocDto item, DataRow row)
         {
@@ -178,8 +178,9 @@ namespace Common.DB
             row["print_state"] = ToDbNull(item.PrintState);
             row["notes"] = ToDbNull(item.Notes);
             row["firm_id"] = ToDbNull(item.FirmaId);
-            // StorageId is assigned without ToDbNull, unlike its neighbours.
-            row["dep_id"] = item.StorageId;
+            row["dep_id"] = ToDbNull(item.StorageId);
+            row["price_type"] = ToDbNull(item.PriceType);
+            row["price_id"] = ToDbNull(item.PriceId);
             row["parent_id"] = ToDbNull(item.ParentId);
             row["parent2_id"] = ToDbNull(item.Parent2Id);
             row["disc"] = ToDbNull(item.Discount);
@@ -237,7 +238,7 @@ namespace Common.DB
             row["dt_pay"] = item.DocDate;
             row["num"] = item.Number;
             row["type_id"] = item.TypeId;
-            row["firm_id"] = item.FirmaId;
+            row["firm_id"] = ToDbNull(item.FirmaId);
             row["deb_id"] = ToDbNull(item.DebetId);
             row["ord_id"] = ToDbNull(item.OrderId);
             row["cust_id"] = ToDbNull(item.CustomerId);

@@ -1060,6 +1060,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                     tr.Rollback();
                                     MessageBox.Show(exception.Message);
                                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                    return false;
                                 }
                                 finally
                                 {
@@ -1228,6 +1229,7 @@ from pay_hd
                                         tr.Rollback();
                                         MessageBox.Show(exception.Message);
                                         this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                        return false;
                                     }
                                     finally
                                     {
@@ -1439,6 +1441,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                                     tr.Rollback();
                                     MessageBox.Show(exception.Message);
                                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                    return false;
                                 }
                                 finally
                                 {
@@ -2118,7 +2121,34 @@ where price_type = @price_type and price_id = @price_id
 
         private bool WriteLogToDb(string logStr)
         {
-            return true;
+            try
+            {
+                if (!base.DbProvider.OpenConnection())
+                    return false;
+                try
+                {
+                    // The line is "id;type;time;message" as WriteLog joins it; the message may
+                    // itself hold ';'.
+                    var fields = logStr.Split(new[] { ';' }, 4);
+                    using (var cmd = base.DbProvider.GetCommand(DbConstants.SetLog))
+                    {
+                        base.DbProvider.AddParameter(cmd, "@id", new Guid(fields[0]));
+                        base.DbProvider.AddParameter(cmd, "@type_id", fields[1]);
+                        base.DbProvider.AddParameter(cmd, "@dt_log", DateTime.Parse(fields[2]));
+                        base.DbProvider.AddParameter(cmd, "@msg", fields[3]);
+                        cmd.ExecuteNonQuery();
+                    }
+                    return true;
+                }
+                finally
+                {
+                    base.DbProvider.CloseConnection();
+                }
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         private void WriteLogToFile(string logStr)

@@ -158,6 +158,7 @@ namespace Common.DB
             using (new StopwatchHelper("Validate"))
             {
                 _connectionString = connectionString;
+                IsValid = false;
                 try
                 {
                     // Any old connection is dropped first so the new connection string takes
