@@ -111,21 +111,21 @@ namespace NorviTor.Classes
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Created,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.SentToServer,
                 PredicateTrueColor = Constants.State1ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Confirmed,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.InProgress,
                 PredicateTrueColor = Constants.State2ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Deleted,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.Completed,
                 PredicateTrueColor = Constants.State3ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
@@ -143,21 +143,21 @@ namespace NorviTor.Classes
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Created,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.SentToServer,
                 PredicateTrueColor = Constants.State1ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Confirmed,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.InProgress,
                 PredicateTrueColor = Constants.State2ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Deleted,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.Completed,
                 PredicateTrueColor = Constants.State3ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
@@ -175,21 +175,21 @@ namespace NorviTor.Classes
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Created,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.SentToServer,
                 PredicateTrueColor = Constants.State1ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Confirmed,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.InProgress,
                 PredicateTrueColor = Constants.State2ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Deleted,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.Completed,
                 PredicateTrueColor = Constants.State3ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
@@ -207,21 +207,21 @@ namespace NorviTor.Classes
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Created,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.SentToServer,
                 PredicateTrueColor = Constants.State1ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Confirmed,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.InProgress,
                 PredicateTrueColor = Constants.State2ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
             decorator.Decorations.Add(new GridMemberDecoration<DocDto>
             {
                 MappingName = "ReadOnly",
-                Predicate = d => d.State.HasValue && d.State.Value == DocState.Deleted,
+                Predicate = d => d.State.HasValue && d.State.Value == DocState.Completed,
                 PredicateTrueColor = Constants.State3ColumnColor,
                 PredicateFalseColor = Constants.State0ColumnColor
             });
