@@ -34,7 +34,7 @@ namespace Common.Classes
         {	
             get 
             { 
-                return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+                return System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             }
         }
         public string DatabaseFilePath
@@ -54,7 +54,7 @@ namespace Common.Classes
         {
             get
             {
-                return Path.Combine(this.AppPath, "Reports\\Base");
+                return Path.Combine(this.AppPath, "Reports", "Base");
             }
         }
 

@@ -17,7 +17,7 @@ namespace Common.Classes
         /// Fixed once per process, so every SaveToFile call in one run appends to the same file.
         /// </summary>
         private static string PERF_LOG_FILE_NAME = string.Format("perf_{0:ddMMyy_HH_mm}.txt", DateTime.Now);
-        private static readonly string _appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase);
+        private static readonly string _appPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
         private static List<string> _logs = new List<string>();
         private readonly Stopwatch _sw;
         private readonly string _methodName;
@@ -42,10 +42,10 @@ namespace Common.Classes
         /// </summary>
         public static void SaveToFile()
         {
-            if (!Directory.Exists(Path.GetDirectoryName(_appPath) + @"\\" + LOG_FILES_FOLDER))
-                Directory.CreateDirectory(Path.GetDirectoryName(_appPath) + @"\\" + LOG_FILES_FOLDER);
+            if (!Directory.Exists(Path.Combine(_appPath, LOG_FILES_FOLDER)))
+                Directory.CreateDirectory(Path.Combine(_appPath, LOG_FILES_FOLDER));
 
-            StreamWriter streamWriter = new StreamWriter(Path.GetDirectoryName(_appPath) + @"\\" + LOG_FILES_FOLDER + @"\\" + PERF_LOG_FILE_NAME, true, Encoding.GetEncoding("windows-1252"));
+            StreamWriter streamWriter = new StreamWriter(Path.Combine(_appPath, LOG_FILES_FOLDER, PERF_LOG_FILE_NAME), true, Encoding.GetEncoding("windows-1252"));
             foreach (string log in _logs)
                 streamWriter.WriteLine(log);
 

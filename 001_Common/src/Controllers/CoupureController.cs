@@ -245,7 +245,7 @@ namespace Common.Controllers
             {
                 if (_appSession.AdminHelper.CheckAccess("CoupureReport"))
                 {
-                    _appSession.Print("CoupureReport", new Dictionary<string, object> { { "@doc_id", current.Id } }, preview ? Print.ReportDestination.Viewer : Print.ReportDestination.Printer);
+                    _appSession.Print("CoupureReport", new Dictionary<string, object> { { "@doc_id", current.Id } }, preview ? Print.ReportDestination.Browser : Print.ReportDestination.Printer);
                 }
             }
         }

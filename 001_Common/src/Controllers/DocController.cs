@@ -388,7 +388,7 @@ namespace Common.Controllers
 
             // The selected document's Id is the only report parameter.
             var args = new Dictionary<string, object> { { "@doc_id", current.Id } };
-            ReportDestination dest = preview ? ReportDestination.Preview : ReportDestination.Printer;
+            ReportDestination dest = preview ? ReportDestination.Browser : ReportDestination.Printer;
 
             // The report prints only when the user holds the access right with the same name as
             // the report; without it nothing happens and no message is shown.

@@ -232,7 +232,7 @@ namespace Common.Controllers
         {
             if (_appSession.AdminHelper.CheckAccess("RestReport"))
             {
-                _appSession.Print("RestReport", null, preview ? ReportDestination.PrintPreview : ReportDestination.Printer);
+                _appSession.Print("RestReport", null, preview ? ReportDestination.Browser : ReportDestination.Printer);
             }
         }
     }

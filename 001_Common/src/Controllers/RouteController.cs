@@ -285,7 +285,7 @@ namespace Common.Controllers
             {
                 {"@dt", DateTime.Now.Date}
             };
-            _appSession.Print("WorkProtocol", parameters, preview ? ReportDestination.Preview : ReportDestination.Printer);
+            _appSession.Print("WorkProtocol", parameters, preview ? ReportDestination.Browser : ReportDestination.Printer);
         }
 
         #endregion

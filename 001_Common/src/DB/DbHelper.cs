@@ -917,7 +917,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                     DocDate = DateTime.Now, 
                     DeliveryDate = DateTime.Now.AddDays(1), 
                     Number = GetNewDocNumber(prefix),
-                    State = DocState.Working
+                    State = DocState.New
                 };
                 try
                 {

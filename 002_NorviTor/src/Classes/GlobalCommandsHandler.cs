@@ -87,7 +87,7 @@ namespace NorviTor.Classes
         {
             if(AppSession.AdminHelper.CheckAccess("ROUTELIST"))
             {
-                ShowWindow(Common.Classes.Windows.RouteList);
+                ShowWindow(Common.Classes.Windows.Route);
             }
         }
 
@@ -95,7 +95,7 @@ namespace NorviTor.Classes
         {
             if (AppSession.AdminHelper.CheckAccess("REQUESTLIST"))
             {
-                ShowWindow(Common.Classes.Windows.RequestList);
+                ShowWindow(Common.Classes.Windows.Request);
             }
         }
 
@@ -103,7 +103,7 @@ namespace NorviTor.Classes
         {
             if (AppSession.AdminHelper.CheckAccess("SALELIST"))
             {
-                ShowWindow(Common.Classes.Windows.SaleList);
+                ShowWindow(Common.Classes.Windows.Sale);
             }
         }
 
@@ -111,7 +111,7 @@ namespace NorviTor.Classes
         {
             if (AppSession.AdminHelper.CheckAccess("PAYMENTLIST"))
             {
-                ShowWindow(Common.Classes.Windows.PaymentList);
+                ShowWindow(Common.Classes.Windows.Payment);
             }
         }
 
@@ -119,7 +119,7 @@ namespace NorviTor.Classes
         {
             if (AppSession.AdminHelper.CheckAccess("COUPURELIST"))
             {
-                ShowWindow(Common.Classes.Windows.CoupureList);
+                ShowWindow(Common.Classes.Windows.Coupure);
             }
         }
 
@@ -127,7 +127,7 @@ namespace NorviTor.Classes
         {
             if (AppSession.AdminHelper.CheckAccess("RESTLIST"))
             {
-                ShowWindow(Common.Classes.Windows.ProdList);
+                ShowWindow(Common.Classes.Windows.Rest);
             }
         }
 
@@ -135,7 +135,7 @@ namespace NorviTor.Classes
         {
             if (AppSession.AdminHelper.CheckAccess("DEBETLIST"))
             {
-                ShowWindow(Common.Classes.Windows.DebetList);
+                ShowWindow(Common.Classes.Windows.Debet);
             }
         }
 
@@ -146,7 +146,7 @@ namespace NorviTor.Classes
                 var form = FormsManager.GetForm<ListForm>();
                 form.Init(AppSession);
                 form.SetTextFilterValue(customerName, null);
-                form.ShowWindow(Common.Classes.Windows.DebetList);
+                form.ShowWindow(Common.Classes.Windows.Debet);
             }
         }
 
@@ -712,11 +712,11 @@ namespace NorviTor.Classes
             using (var frm = new SyncProgressForm())
             {
                 frm.BtnAbortSync.Enabled = false;
-                if (frm.Open(AppSession, Common.Classes.SyncConnType.Auto))
+                if (frm.Open(AppSession, Common.Classes.SyncConnType.RemoteAuto))
                 {
                     frm.Close();
                     // The sound path is relative to AppSession.AppPath.
-                    var path = System.IO.Path.Combine(AppSession.AppPath, @"Sounds\CNAB4SE.WAV");
+                    var path = System.IO.Path.Combine(AppSession.AppPath, "Sounds", "CNAB4SE.WAV");
                     var snd = new Common.Classes.Sound(path);
                     snd.Play(3);                    
                 }

@@ -185,12 +185,12 @@ namespace NorviTor.Controls
 
         protected ViewFilterInfo FilterByDate( BindingSource datesSource)
         {
-            return ShowFilter(FilterCriteria.Dates);
+            return ShowFilter(FilterCriteria.ByDate);
         }
 
         public ViewFilterInfo FilterByText()
         {
-            return ShowFilter(FilterCriteria.Text);
+            return ShowFilter(FilterCriteria.ByText);
         }
 
         public virtual void ClearDateFilter()

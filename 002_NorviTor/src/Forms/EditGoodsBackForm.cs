@@ -262,9 +262,9 @@ namespace NorviTor.Forms
 				_controller.EnableEvents();
 			}
 
-			// The GPS state stays CREATING_ORDER until OK restores ACTIVE.
-			_appSession.GpsManager.GPSState = GPSState.CREATING_ORDER;
-			_controller.Open(DocType.BACK, dto, customerId);
+			// The GPS state stays StartedByUser until OK restores Execution.
+			_appSession.GpsManager.GPSState = GPSState.StartedByUser;
+			_controller.Open(DocType.GoodsBack, dto, customerId);
 			OpenForm();
 		}
 
@@ -329,7 +329,7 @@ namespace NorviTor.Forms
 				{
 					_appSession.GpsManager.WriteInfoRightNow(51, _docDto.CustomerId);
 				}
-				_appSession.GpsManager.GPSState = GPSState.ACTIVE;
+				_appSession.GpsManager.GPSState = GPSState.Execution;
 				base.OKClicked();
 			}
 		}

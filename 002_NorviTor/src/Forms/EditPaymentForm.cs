@@ -131,9 +131,9 @@ namespace NorviTor.Forms
 
         private void Open(PaymentDto doc)
         {
-            // GPS tracking runs while the form is open; it is switched off only after a successful
+            // GPS tracking runs while the form is open; it goes back to the timetable only after a successful
             // save, so OpenByBase and Cancel leave it unchanged here.
-            _appSession.GpsManager.GPSState = GPSState.GPS;
+            _appSession.GpsManager.GPSState = GPSState.StartedByUser;
 
             _controller.Open(doc);
             OpenForm();
@@ -239,7 +239,7 @@ namespace NorviTor.Forms
                 {
                     _appSession.GpsManager.WriteInfoRightNow(31, _paymentDocDto.CustomerId);
                 }
-                _appSession.GpsManager.GPSState = GPSState.Off;
+                _appSession.GpsManager.GPSState = GPSState.Execution;
                 base.OKClicked();
             }
         }

@@ -1049,8 +1049,8 @@ namespace NorviTor.Forms
         {
             // Price category is editable only when the header's price type is Category. A null
             // price type keeps both combos disabled.
-            _edPriceCategorR.Enabled = _controller.DocHeader.PriceType == PriceType.Category && _controller.DocHeader.PriceType.HasValue;
-            _edPriceCategorS.Enabled = _controller.DocHeader.PriceType == PriceType.Category && _controller.DocHeader.PriceType.HasValue;
+            _edPriceCategorR.Enabled = _controller.DocHeader.PriceType == PriceType.ByCategory && _controller.DocHeader.PriceType.HasValue;
+            _edPriceCategorS.Enabled = _controller.DocHeader.PriceType == PriceType.ByCategory && _controller.DocHeader.PriceType.HasValue;
         }
         
         private void Controller_OnProdGroupSelected(object sender, ProdGroupDataEventArgs e)
@@ -1114,7 +1114,7 @@ namespace NorviTor.Forms
             try
             {
                 if (copiedDoc != null)
-                    _edShowAllProd.Checked = copiedDoc.State == DocState.None;
+                    _edShowAllProd.Checked = copiedDoc.State == DocState.New;
                 else
                     _edShowAllProd.Checked = true;
             }
@@ -1179,7 +1179,7 @@ namespace NorviTor.Forms
                 // A document in state None shows all products. Any other state shows the filtered
                 // list.
                 if (dto != null)
-                    _edShowAllProd.Checked = dto.State == DocState.None;
+                    _edShowAllProd.Checked = dto.State == DocState.New;
                 else
                     _edShowAllProd.Checked = true;
             }
@@ -1187,7 +1187,7 @@ namespace NorviTor.Forms
             {
                 _controller.EnableEvents();
             }
-            _appSession.GpsManager.GPSState = GPSState.Local;
+            _appSession.GpsManager.GPSState = GPSState.StartedByUser;
 
             _controller.Open(docType, dto, customerId);
             
@@ -1305,7 +1305,7 @@ namespace NorviTor.Forms
                         _appSession.GpsManager.WriteInfoRightNow((short)21, _docDto.CustomerId);
                     }
                 }
-                _appSession.GpsManager.GPSState = GPSState.Idle;
+                _appSession.GpsManager.GPSState = GPSState.Execution;
                 base.OKClicked();
             }
         }

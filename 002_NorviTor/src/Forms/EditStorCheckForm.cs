@@ -639,10 +639,10 @@ namespace NorviTor.Forms
             {
                 _controller.EnableEvents();
             }
-            // GPS switches to position-info mode for the time the document is open. OKClicked
-            // switches it back to Tracking only after a successful save.
-            _appSession.GpsManager.GPSState = GPSState.PositionInfo;
-            _controller.Open(DocType.StoreCheck, dto, customerId);
+            // GPS is started by the user for the time the document is open. OKClicked
+            // switches it back to Execution only after a successful save.
+            _appSession.GpsManager.GPSState = GPSState.StartedByUser;
+            _controller.Open(DocType.StorCheck, dto, customerId);
 
             OpenForm();
         }
@@ -717,7 +717,7 @@ namespace NorviTor.Forms
                     _appSession.GpsManager.WriteInfoRightNow(41, _docDto.CustomerId);
                 }
 
-                _appSession.GpsManager.GPSState = GPSState.Tracking;
+                _appSession.GpsManager.GPSState = GPSState.Execution;
                 base.OKClicked();
             }
         }

@@ -95,8 +95,8 @@ namespace NorviTor.Forms
             }
 
             _pnDates.Visible = _filterCriteria == FilterCriteria.ByDate;
-            _pnCustomers.Visible = _filterCriteria == FilterCriteria.ByClient;
-            if (_filterCriteria == FilterCriteria.ByClient)
+            _pnCustomers.Visible = _filterCriteria == FilterCriteria.ByText;
+            if (_filterCriteria == FilterCriteria.ByText)
             {
                 _pnCustomers.BringToFront();
                 _edCustName.Focus();
@@ -133,7 +133,7 @@ namespace NorviTor.Forms
                 // is empty otherwise.
                 return new ViewFilterInfo()
                            {
-                               CustomerName = filterCriteria == FilterCriteria.ByClient ? _edCustName.Text : string.Empty,
+                               CustomerName = filterCriteria == FilterCriteria.ByText ? _edCustName.Text : string.Empty,
                                Date = dates != null && dates.Current != null ? dates.Current as DatesDto : null
                            };
             }
@@ -148,7 +148,7 @@ namespace NorviTor.Forms
             {
                 case Keys.Up:
                 case Keys.Down:
-                    if (_filterCriteria == FilterCriteria.ByClient)
+                    if (_filterCriteria == FilterCriteria.ByText)
                     {
                         // Up/Down are forwarded to the customer list so they move its selection
                         // while focus stays in the name box. In date mode they return false and

@@ -15,7 +15,7 @@ namespace NorviTor.Forms
 		#region --//-- declare data section --//--
 		private System.ComponentModel.IContainer components = null;
 		private AppSession _appSession;
-		private SyncConnType _connectionType = SyncConnType.Auto;
+		private SyncConnType _connectionType = SyncConnType.RemoteAuto;
 		private readonly CloseMainMenu _menuItems;
 		#endregion
 
@@ -60,27 +60,27 @@ namespace NorviTor.Forms
 			// selection.
 			switch (_connectionType) 
 			{
-				case SyncConnType.OfficeToAuto:
+				case SyncConnType.LocalAuto:
 					_rbLocalArea.Checked = true;
 					_rbConnAuto.Checked = true;
 					break;
-				case SyncConnType.OfficeToWiFi:
+				case SyncConnType.LocalWiFi:
 					_rbLocalArea.Checked = true;
 					_rbConnWiFi.Checked = true;
 					break;
-				case SyncConnType.OfficeToGprs:
+				case SyncConnType.LocalGprs:
 					_rbLocalArea.Checked = true;
 					_rbConnGprs.Checked = true;
 					break;
-				case SyncConnType.Auto:
+				case SyncConnType.RemoteAuto:
 					_rbGlobalArea.Checked = true;
 					_rbConnAuto.Checked = true;
 					break;
-				case SyncConnType.WiFi:
+				case SyncConnType.RemoteWiFi:
 					_rbGlobalArea.Checked = true;
 					_rbConnWiFi.Checked = true;
 					break;
-				case SyncConnType.Gprs:
+				case SyncConnType.RemoteGprs:
 					_rbGlobalArea.Checked = true;
 					_rbConnGprs.Checked = true;
 					break;
@@ -142,20 +142,20 @@ namespace NorviTor.Forms
 			if (_rbGlobalArea.Checked)
 			{
 				if (_rbConnAuto.Checked)
-					_connectionType = SyncConnType.Auto;
+					_connectionType = SyncConnType.RemoteAuto;
 				else if (_rbConnWiFi.Checked)
-					_connectionType = SyncConnType.WiFi;
+					_connectionType = SyncConnType.RemoteWiFi;
 				else if (_rbConnGprs.Checked)
-					_connectionType = SyncConnType.Gprs;
+					_connectionType = SyncConnType.RemoteGprs;
 			}
 			else if (_rbLocalArea.Checked) 
 			{
 				if (_rbConnAuto.Checked)
-					_connectionType = SyncConnType.OfficeToAuto;
+					_connectionType = SyncConnType.LocalAuto;
 				else if (_rbConnWiFi.Checked)
-					_connectionType = SyncConnType.OfficeToWiFi;
+					_connectionType = SyncConnType.LocalWiFi;
 				else if (_rbConnGprs.Checked)
-					_connectionType = SyncConnType.OfficeToGprs;
+					_connectionType = SyncConnType.LocalGprs;
 			}
 
 			// The panel is disabled to block a second Start while sync runs. The finally block
@@ -170,7 +170,7 @@ namespace NorviTor.Forms
 					if (frm.Open(_appSession, _connectionType))
 		      {
 		        Close();
-						var wavFile = System.IO.Path.Combine(_appSession.AppPath, @"Sounds\CNAB4SE.WAV");
+						var wavFile = System.IO.Path.Combine(_appSession.AppPath, "Sounds", "CNAB4SE.WAV");
 						var snd = new Sound(wavFile);
 						snd.Play(3);
 		      }
