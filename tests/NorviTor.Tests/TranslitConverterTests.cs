@@ -14,5 +14,15 @@ namespace NorviTor.Tests
             Assert.Equal("ghbdtn", converter.DecodeCyr("привет"));
             Assert.Equal("ivanov", converter.CyrToTranslit("иванов"));
         }
+
+        [Fact]
+        public void LatinTypedNameWithZhJoAndShortIKeepsTheLongerSpelling()
+        {
+            // zh, jo and i' must be read as ж, ё and й before z, j and ' are read alone.
+            var converter = new TranslitConverter();
+            Assert.Equal("жук", converter.TranslitToCyr("zhuk"));
+            Assert.Equal("ёлка", converter.TranslitToCyr("jolka"));
+            Assert.Equal("мой", converter.TranslitToCyr("moi'"));
+        }
     }
 }

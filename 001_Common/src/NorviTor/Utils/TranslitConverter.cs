@@ -12,7 +12,7 @@ namespace NorviTor.Utils
 	public class TranslitConverter
 	{
 		/// <summary>
-		/// Later entries are matched first when converting back, so the order of entries matters.
+		/// When converting back, longer Latin values are matched before shorter ones.
 		/// </summary>
 		private const string TRANSLIT_DICT =
 		  "а=a^б=b^в=v^г=g^д=d^е=e^ё=jo^ж=zh|j^з=z^и=i^й=i'^к=k^" +
@@ -78,17 +78,12 @@ namespace NorviTor.Utils
 		private string LatinToCyr(string inStr, List<DictItem> list)
 		{
 			var result = inStr;
-			// Entries are matched in reverse so that multi-letter values are replaced before their
-			// single letters. For example, sh turns into ш before s and h are handled on their
-			// own.
-			for (var i = list.Count - 1; i >= 0; i--)
+			// Longer values are replaced before shorter ones, so multi-letter values are replaced
+			// before their single letters: sh turns into ш before s and h, zh into ж before z, jo
+			// into ё before j. Each option of a value with several (zh|j) counts on its own.
+			foreach (var item in list.SelectMany(d => d.Value.Split('|').Select(v => new DictItem(d.Key, v))).OrderByDescending(d => d.Value.Length))
 			{
-				var item = list[i];
-				// Values with several options are applied as a regex pattern, so the | acts as
-				// alternation.
-				if (item.MultiValue)
-					result = Regex.Replace(result, item.Value, item.Key);
-				else if (!string.IsNullOrEmpty(item.Value))
+				if (!string.IsNullOrEmpty(item.Value))
 					result = result.Replace(item.Value, item.Key);
 			}
 			return result;
