@@ -108,7 +108,7 @@ namespace Common.Classes
             }
 
             // проверяем его
-            if (_denyList.Keys.Contains(entityName))
+            if (_denyList.Keys.Contains(entityName.ToUpper()))
             {
                 if (showMessage)
                 {

@@ -17,8 +17,8 @@ namespace Common.Classes
         }
 
         /// <summary>
-        /// Copies a 240x240 area from the top-left of the screen into a bitmap. The path and file
-        /// name are built but nothing is written.
+        /// Copies a 240x240 area from the top-left of the screen into a bitmap and saves it as a
+        /// PNG in the Exceptions folder.
         /// </summary>
         public void LogException(Exception ex)
         {
@@ -54,6 +54,8 @@ namespace Common.Classes
 
             // The screen DC must be released to the desktop window it was taken from.
             WndApiHelper.ReleaseDC(hdc, sourceDc);
+            g.ReleaseHdc();
+            bmp.Save(fileName + ".png", System.Drawing.Imaging.ImageFormat.Png);
             bmp.Dispose();
             g.Dispose();
         }

@@ -80,7 +80,7 @@ namespace Common.Controllers
                             // reloaded only when no entry matches the document date.
                             _internalList.Add(dto);
                             var dates = DatesSource.List as BindingList<DatesDto>;
-                            var found = dates.FirstOrDefault(i => i.Date == dto.DocDate);
+                            var found = dates.FirstOrDefault(i => i.Date == dto.DocDate.Date);
                             if (found == null)
                             {
                                 RefreshDatesSource();

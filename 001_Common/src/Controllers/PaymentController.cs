@@ -97,7 +97,7 @@ namespace Common.Controllers
                         _internalList.Add(dto);
 
                         var dates = DatesSource.List as BindingList<DatesDto>;
-                        var dt = dates.FirstOrDefault(i => i.Date == dto.DocDate);
+                        var dt = dates.FirstOrDefault(i => i.Date == dto.DocDate.Date);
 
                         // The date list is reloaded only when a payment falls on a date that is
                         // not listed yet.
