@@ -80,7 +80,7 @@ namespace Common.Controllers
                             // reloaded only when no entry matches the document date.
                             _internalList.Add(dto);
                             var dates = DatesSource.List as BindingList<DatesDto>;
-                            var found = dates.FirstOrDefault(i => i.Date == dto.DocDate);
+                            var found = dates.FirstOrDefault(i => i.Date == dto.DocDate.Date);
                             if (found == null)
                             {
                                 RefreshDatesSource();
@@ -245,7 +245,7 @@ namespace Common.Controllers
             {
                 if (_appSession.AdminHelper.CheckAccess("CoupureReport"))
                 {
-                    _appSession.Print("CoupureReport", new Dictionary<string, object> { { "@doc_id", current.Id } }, preview ? Print.ReportDestination.Viewer : Print.ReportDestination.Printer);
+                    _appSession.Print("CoupureReport", new Dictionary<string, object> { { "@doc_id", current.Id } }, preview ? Print.ReportDestination.Browser : Print.ReportDestination.Printer);
                 }
             }
         }
