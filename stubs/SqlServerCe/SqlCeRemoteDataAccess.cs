@@ -44,7 +44,7 @@ namespace System.Data.SqlServerCe
                 var exists = new SqlCeCommand("select count(*) from information_schema.tables t where upper(t.table_name) = @name", conn);
                 exists.Parameters.AddWithValue("@name", localTableName.ToUpperInvariant());
                 if (Convert.ToInt32(exists.ExecuteScalar()) > 0)
-                    throw new SqlCeException("The table already exists. [ Table name = " + localTableName + " ]");
+                    throw new SqlCeException("The table already exists. [ Table name = " + localTableName + " ]", SqlCeException.E_FAIL, null);
                 using (var tx = conn.BeginTransaction())
                 {
                     var columns = new StringBuilder();
@@ -101,7 +101,7 @@ namespace System.Data.SqlServerCe
                 string message = e.Message;
                 if (e.Response != null)
                     using (var reader = new StreamReader(e.Response.GetResponseStream(), Encoding.UTF8)) message = reader.ReadToEnd();
-                throw new SqlCeException("RDA: " + message);
+                throw new SqlCeException("RDA: " + message, SqlCeException.E_FAIL, e);
             }
         }
 

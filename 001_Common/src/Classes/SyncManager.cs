@@ -98,7 +98,7 @@ namespace Common.Classes
                 progress = new Timer(delegate
                 {
                     string state = agent.CurrentState ?? string.Empty;
-                    if (state == lastState) return;
+                    if (state == lastState || state.Length == 0) return;
                     lastState = state;
                     Report(state, host);
                 }, null, 0, ProgressInterval);

@@ -239,7 +239,10 @@ namespace Microsoft.Synchronization.Data.SqlServerCe
         /// <summary>Opens the database, creating it with the metadata tables first when allowed.</summary>
         private SqlCeConnection Open()
         {
-            if (_createDatabase && !DatabaseExists()) File.Create(DatabasePath()).Dispose();
+            if (_createDatabase && !DatabaseExists())
+            {
+                using (var engine = new SqlCeEngine(_connectionString)) engine.CreateDatabase();
+            }
             var conn = new SqlCeConnection(_connectionString);
             conn.Open();
             if (!TableExists(conn, "sync_client"))
