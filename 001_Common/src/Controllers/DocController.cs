@@ -89,7 +89,7 @@ namespace Common.Controllers
                             // A document dated on a day with no entry yet needs the date list
                             // reloaded so that day can be chosen.
                             var list2 = DatesSource.List as BindingList<DatesDto>;
-                            DatesDto date = list2.FirstOrDefault(i => i.Date == dto.DocDate);
+                            DatesDto date = list2.FirstOrDefault(i => i.Date == dto.DocDate.Date);
                             if (date == null)
                             {
                                 RefreshDatesSource();
@@ -388,7 +388,7 @@ namespace Common.Controllers
 
             // The selected document's Id is the only report parameter.
             var args = new Dictionary<string, object> { { "@doc_id", current.Id } };
-            ReportDestination dest = preview ? ReportDestination.Preview : ReportDestination.Printer;
+            ReportDestination dest = preview ? ReportDestination.Browser : ReportDestination.Printer;
 
             // The report prints only when the user holds the access right with the same name as
             // the report; without it nothing happens and no message is shown.
