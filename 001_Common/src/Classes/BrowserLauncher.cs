@@ -65,6 +65,7 @@ namespace Common.Classes
         private static string GetReportPath(string reportFormName, AppSession appSession)
         {
             var settPath = Path.Combine(appSession.AppPath, SETT_FOLDER);
+            Directory.CreateDirectory(settPath);
 
             var path = Path.Combine(settPath, string.Format("{0}.html", reportFormName));
 
@@ -84,10 +85,20 @@ namespace Common.Classes
         
         private static void BrowserStart(string path)
         {
-            // Shell execute opens the HTML file in the application registered for it.
-            var psi = new ProcessStartInfo { UseShellExecute = true, FileName = path };
+            // Shell execute opens the HTML file in the application registered for it. Mono cannot
+            // shell-open a file, so on Linux the desktop's opener is started directly; a missing
+            // opener leaves the written page unopened instead of breaking the click.
+            var psi = Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ProcessStartInfo { UseShellExecute = false, FileName = "xdg-open", Arguments = "\"" + path + "\"" }
+                : new ProcessStartInfo { UseShellExecute = true, FileName = path };
 
-            Process.Start(psi);
+            try
+            {
+                Process.Start(psi);
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+            }
         }
         #endregion
     }
