@@ -47,6 +47,8 @@ namespace Common.Classes
         /// </summary>
         private static bool SaveFile(string output, string path)
         {
+            // The Reports folder does not ship with the program; it is made on first use.
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (StreamWriter writer = new StreamWriter(path, false, Encoding.UTF8))
             {
                 try
@@ -65,7 +67,6 @@ namespace Common.Classes
         private static string GetReportPath(string reportFormName, AppSession appSession)
         {
             var settPath = Path.Combine(appSession.AppPath, SETT_FOLDER);
-            Directory.CreateDirectory(settPath);
 
             var path = Path.Combine(settPath, string.Format("{0}.html", reportFormName));
 
@@ -86,8 +87,8 @@ namespace Common.Classes
         private static void BrowserStart(string path)
         {
             // Shell execute opens the HTML file in the application registered for it. Mono cannot
-            // shell-open a file, so on Linux the desktop's opener is started directly; a missing
-            // opener leaves the written page unopened instead of breaking the click.
+            // shell-open a file, so on Linux the desktop's opener (xdg-open) is started directly.
+            // Where there is none, the page is left in place and the click goes on.
             var psi = Environment.OSVersion.Platform == PlatformID.Unix
                 ? new ProcessStartInfo { UseShellExecute = false, FileName = "xdg-open", Arguments = "\"" + path + "\"" }
                 : new ProcessStartInfo { UseShellExecute = true, FileName = path };
@@ -96,8 +97,9 @@ namespace Common.Classes
             {
                 Process.Start(psi);
             }
-            catch (System.ComponentModel.Win32Exception)
+            catch (Exception ex)
             {
+                Trace.WriteLine(string.Format("No program opens {0}: {1}", path, ex.Message));
             }
         }
         #endregion
