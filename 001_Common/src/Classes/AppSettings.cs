@@ -14,6 +14,7 @@ namespace Common.Classes
 		private const string DEFAULT_USER_NAME = "NorviTor";
 		private const string DEFAULT_ROUTE_ACTION = "CreateRequest";
 		private const string DEFAULT_CONNECTION_TYPE = "RemoteAuto";
+		private const string DEFAULT_EPHEMERIS_URL = "http://service.mio-tech.com/eeservice/packedephemeris.ee";
 		#endregion
 
 		#region Registry Methods
@@ -94,6 +95,15 @@ namespace Common.Classes
 			set { SetValue("ConnGprsEntry", value); }
 		}
 		
+		//
+		// Адрес загрузки данных GPS (эфемерид)
+		//
+		public string EphemerisUrl
+		{
+			get { return GetValue("EphemerisUrl", DEFAULT_EPHEMERIS_URL); }
+			set { SetValue("EphemerisUrl", value); }
+		}
+
 		public string Printer
 		{
 			get { return GetValue("Printer", string.Empty); }

@@ -85,9 +85,7 @@ namespace Common.Controllers
                 {
                     if (allowsSendReportSms)
                     {
-                        // cmd is null on this branch, so the Ignore reply carries an empty command
-                        // field.
-                        var report = new Report(AppSession, cmd, Report.Result.Ignore, senderAddress);
+                        var report = new Report(AppSession, smsCmd, Report.Result.Ignore, senderAddress);
                         report.SendMessage();
                     }
                 }
@@ -108,9 +106,7 @@ namespace Common.Controllers
                         MessageBoxIcon.Exclamation,
                         MessageBoxDefaultButton.Button1))
                     {
-                        // 600000 ms is 10 minutes, while the prompt above tells the user 6
-                        // minutes.
-                        var postponeSyncExecution = new Timer { Interval = 600000 };
+                        var postponeSyncExecution = new Timer { Interval = 360000 };
                         postponeSyncExecution.Tick += PostponeSyncExecution_Tick;
                         postponeSyncExecution.Enabled = true;
                     }
