@@ -157,7 +157,6 @@ namespace NorviTor.Forms
             this._lbCaption.BackColor = System.Drawing.Color.FromArgb(55, 145, 211);
             this._lbCaption.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold);
             this._lbCaption.Size = new System.Drawing.Size(240, 17);
-            this._lbCaption.Text = "GPS";
             // 
             // panel1
             // 
