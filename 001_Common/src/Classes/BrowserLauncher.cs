@@ -47,6 +47,8 @@ namespace Common.Classes
         /// </summary>
         private static bool SaveFile(string output, string path)
         {
+            // The Reports folder does not ship with the program; it is made on first use.
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (StreamWriter writer = new StreamWriter(path, false, Encoding.UTF8))
             {
                 try
@@ -84,10 +86,18 @@ namespace Common.Classes
         
         private static void BrowserStart(string path)
         {
-            // Shell execute opens the HTML file in the application registered for it.
+            // Shell execute opens the HTML file in the application registered for it (xdg-open
+            // on Linux). Where there is none, the page is left in place and the click goes on.
             var psi = new ProcessStartInfo { UseShellExecute = true, FileName = path };
 
-            Process.Start(psi);
+            try
+            {
+                Process.Start(psi);
+            }
+            catch (Exception ex)
+            {
+                Trace.WriteLine(string.Format("No program opens {0}: {1}", path, ex.Message));
+            }
         }
         #endregion
     }

@@ -8,7 +8,7 @@ namespace Common
 {
 	static class Program
 	{
-		[MTAThread]
+		[STAThread]
 		static void Main()
 		{
 			GlobalCommandsHandler commands = new GlobalCommandsHandler();

@@ -97,6 +97,13 @@ namespace NorviTor.Controls
             _edText.Text = string.Empty;
         }
 
+        private void _searchTimer_Tick(object sender, EventArgs e)
+        {
+            // One refresh per pause in typing: the timer is stopped until the text changes again.
+            _searchTimer.Enabled = false;
+            _controller.Refresh();
+        }
+
         #endregion
 
         #region Реакция на события контроллера

@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Text;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using NorviTor.Classes;
 using Common.Classes;
@@ -328,6 +329,8 @@ namespace NorviTor.Controls
 			DataGridInfo info = new DataGridInfo() { Columns = columns, TableName = tableName, 
 				SettingsFileName = settingsFileName, Decorator = new GridDecorator(g, decoration) };
 			_gridInfos.Add( g, info );
+			// The handheld's grid has no caption bar; the desktop grid shows one.
+			g.CaptionVisible = false;
 
 			SetupScrollBars( g, info );
 			CreateGridTable( g, info );
@@ -426,9 +429,10 @@ namespace NorviTor.Controls
 				// never scrolls both ways at once.
 				if( Math.Abs(_deltaX) > Math.Abs(_deltaY) )
 				{
-					info.HScroll.Value -= _deltaX;
+					ScrollGrid( grid, false, -_deltaX );
+					_deltaX = 0;
 				}
-				else if( info.VScroll.Visible )
+				else if( GetScrollBar( grid, true ).Visible )
 				{
 					// Both operands are ints, so the quotient is already whole before it becomes a
 					// double. For example, a drag of 45 pixels with 20-pixel rows gives a shift of
@@ -437,7 +441,7 @@ namespace NorviTor.Controls
 					double shift = _deltaY / rowHeight;
 					if( Math.Abs(shift) >= 1 )
 					{
-						info.VScroll.Value -= (int)Math.Round(shift);
+						ScrollGrid( grid, true, -(int)Math.Round(shift) );
 						// Only the vertical total is reset after a scroll step, so a slow drag
 						// keeps adding up until it covers a full row.
 						_deltaY = 0;
@@ -454,6 +458,37 @@ namespace NorviTor.Controls
 		private void Grid_MouseUp(object sender, MouseEventArgs e)
 		{
 			_scrolling = false;
+		}
+
+		/// <summary>
+		/// The grid's own scroll bar. Under Mono a grid has no scroll bar children until data is
+		/// bound, so the bars found at Register may be missing; the grid always has both.
+		/// </summary>
+		private static ScrollBar GetScrollBar( DataGrid grid, bool vertical )
+		{
+			PropertyInfo bar = typeof( DataGrid ).GetProperty( vertical ? "VertScrollBar" : "HorizScrollBar",
+				BindingFlags.Instance | BindingFlags.NonPublic );
+			return (ScrollBar)bar.GetValue( grid, null );
+		}
+
+		/// <summary>
+		/// Moves a scroll bar by delta, kept within its range, and scrolls the grid with it the way
+		/// the grid does for its own bars: setting Value alone does not scroll a desktop DataGrid.
+		/// A hidden bar means there is nothing to scroll that way.
+		/// </summary>
+		private static void ScrollGrid( DataGrid grid, bool vertical, int delta )
+		{
+			ScrollBar bar = GetScrollBar( grid, vertical );
+			if( !bar.Visible )
+				return;
+			int max = Math.Max( bar.Minimum, bar.Maximum - bar.LargeChange + 1 );
+			int value = Math.Min( max, Math.Max( bar.Minimum, bar.Value + delta ) );
+			if( value == bar.Value )
+				return;
+			MethodInfo scrolled = typeof( DataGrid ).GetMethod( vertical ? "GridVScrolled" : "GridHScrolled",
+				BindingFlags.Instance | BindingFlags.NonPublic );
+			scrolled.Invoke( grid, new object[] { bar, new ScrollEventArgs( ScrollEventType.ThumbPosition, value ) } );
+			bar.Value = value;
 		}
 
 		public void OpenGridProperties( Control grid )

@@ -296,12 +296,10 @@ namespace NorviTor.Forms
 					 if(index == _list.Controls.Count - 1)
 					 {
 						_list.Controls.SetChildIndex(_current, 0);
-						_list.Controls.SetChildIndex(_list.Controls[index - 1], _list.Controls.Count - 1);
 					 }
 					 else
 					 {
 						_list.Controls.SetChildIndex(_current, index + 1);
-						_list.Controls.SetChildIndex(_list.Controls[index + 1], index);
 					 }
 					break;
 				case "_btnDown":
@@ -314,7 +312,6 @@ namespace NorviTor.Forms
 					else
 					{
 						_list.Controls.SetChildIndex(_current, index - 1);
-						_list.Controls.SetChildIndex(_list.Controls[index - 1], index);
 					}
 					break;
 			}

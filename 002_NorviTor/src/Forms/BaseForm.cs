@@ -1,0 +1,203 @@
+using System;
+using System.Windows.Forms;
+using Common.Classes;
+using Common.Controllers;
+
+namespace NorviTor.Forms
+{
+    /// <summary>
+    /// Base of the program's forms: the soft-key menu, the caption bar and the input panel site
+    /// are created here, before a subclass's InitializeComponent adds its own controls to them.
+    /// All forms are modal and end with OK or Cancel.
+    /// </summary>
+    public class BaseForm : Form, IView
+    {
+        #region Members
+
+        //Флаг хранящий результат инициализации
+        private bool _initialized = false;
+        protected AppSession _appSession;
+
+        #endregion
+
+        #region Constructors
+
+        public BaseForm()
+        {
+            InitializeComponent();
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        /// <summary>
+        /// Only the first call takes effect; forms are cached and Init is called before every use.
+        /// </summary>
+        public void Init(AppSession appSession)
+        {
+            if (!_initialized)
+            {
+                _initialized = true;
+                _appSession = appSession;
+                _appSession.OnInputPanelStateChanged += AppSession_OnInputPanelStateChanged;
+                Init();
+            }
+        }
+
+        public void ThreadSafeExecute(NoParamsDelegate method)
+        {
+            // Off the UI thread the call is queued and returns at once, so the caller cannot rely
+            // on the method having run.
+            if (InvokeRequired)
+                BeginInvoke(method);
+            else
+                method();
+        }
+
+        public virtual ViewFilterInfo GetFilter()
+        {
+            return null;
+        }
+
+        #endregion
+
+        #region Protected Methods
+
+        protected virtual void Init()
+        { }
+
+        /// <summary>
+        /// Returns true when the key was used, so it goes no further.
+        /// </summary>
+        protected virtual bool ProcessKey(Keys key)
+        {
+            return false;
+        }
+
+        protected virtual DataGrid GetActiveGrid()
+        {
+            return null;
+        }
+
+        protected virtual void SetCaption()
+        {
+            _lbCaption.Text = Text;
+        }
+
+        protected virtual void OKClicked()
+        {
+            DialogResult = DialogResult.OK;
+        }
+
+        protected virtual void CancelClicked()
+        {
+            DialogResult = DialogResult.Cancel;
+        }
+
+        protected void OKButton_Click(object sender, EventArgs e)
+        {
+            OKClicked();
+        }
+
+        protected void CancelButton_Click(object sender, EventArgs e)
+        {
+            CancelClicked();
+        }
+
+        protected void ShowGridProps_Click(object sender, EventArgs e)
+        {
+            _appSession.GlobalCommands.ShowGridProps(GetActiveGrid());
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (ProcessKey(e.KeyCode))
+                e.Handled = true;
+            base.OnKeyDown(e);
+        }
+
+        protected override void OnTextChanged(EventArgs e)
+        {
+            base.OnTextChanged(e);
+            // The caption bar stands in for the title bar, so it follows the form's Text; the
+            // base Form may set Text before the caption bar exists.
+            if (_lbCaption != null)
+                SetCaption();
+        }
+
+        /// <summary>
+        /// The site under the form's controls takes the height of the on-screen keyboard, so the
+        /// keyboard never covers the field being typed into.
+        /// </summary>
+        private void AppSession_OnInputPanelStateChanged(object sender, InputPanelEventArgs e)
+        {
+            _pnInputPanelSite.Height = e.Visible ? e.Height : 0;
+        }
+
+        #endregion
+
+        #region Designer
+
+        private void InitializeComponent()
+        {
+            this._mainMenu = new System.Windows.Forms.MainMenu();
+            this.panel1 = new System.Windows.Forms.Panel();
+            this._lbCaption = new System.Windows.Forms.Label();
+            this._pnInputPanelSite = new System.Windows.Forms.Panel();
+            this.panel1.SuspendLayout();
+            this.SuspendLayout();
+            // 
+            // panel1
+            // 
+            this.panel1.Controls.Add(this._lbCaption);
+            this.panel1.Dock = System.Windows.Forms.DockStyle.Top;
+            this.panel1.Location = new System.Drawing.Point(0, 0);
+            this.panel1.Name = "panel1";
+            this.panel1.Size = new System.Drawing.Size(240, 17);
+            // 
+            // _lbCaption
+            // 
+            this._lbCaption.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(55)))), ((int)(((byte)(145)))), ((int)(((byte)(211)))));
+            this._lbCaption.Dock = System.Windows.Forms.DockStyle.Fill;
+            this._lbCaption.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Bold);
+            this._lbCaption.ForeColor = System.Drawing.Color.White;
+            this._lbCaption.Location = new System.Drawing.Point(0, 0);
+            this._lbCaption.Name = "_lbCaption";
+            this._lbCaption.Size = new System.Drawing.Size(240, 17);
+            this._lbCaption.Text = "BaseForm";
+            // 
+            // _pnInputPanelSite
+            // 
+            this._pnInputPanelSite.Dock = System.Windows.Forms.DockStyle.Bottom;
+            this._pnInputPanelSite.Location = new System.Drawing.Point(0, 268);
+            this._pnInputPanelSite.Name = "_pnInputPanelSite";
+            this._pnInputPanelSite.Size = new System.Drawing.Size(240, 0);
+            // 
+            // BaseForm
+            // 
+            this.AutoScaleDimensions = new System.Drawing.SizeF(96F, 96F);
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Dpi;
+            this.ClientSize = new System.Drawing.Size(240, 268);
+            this.Controls.Add(this._pnInputPanelSite);
+            this.Controls.Add(this.panel1);
+            this.Menu = this._mainMenu;
+            this.Name = "BaseForm";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
+            this.Text = "BaseForm";
+            this.panel1.ResumeLayout(false);
+            this.ResumeLayout(false);
+        }
+
+        protected System.Windows.Forms.MainMenu _mainMenu;
+        protected System.Windows.Forms.Panel panel1;
+        protected System.Windows.Forms.Label _lbCaption;
+        protected System.Windows.Forms.Panel _pnInputPanelSite;
+
+        #endregion
+    }
+}
