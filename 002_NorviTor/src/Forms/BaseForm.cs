@@ -16,6 +16,7 @@ namespace NorviTor.Forms
 
         //Флаг хранящий результат инициализации
         private bool _initialized = false;
+        private bool _processingKey = false;
         protected AppSession _appSession;
 
         #endregion
@@ -114,11 +115,27 @@ namespace NorviTor.Forms
 
         #region Event Handlers
 
-        protected override void OnKeyDown(KeyEventArgs e)
+        /// <summary>
+        /// A form with KeyPreview sees every key before the focused control, as on the handheld:
+        /// here a grid or text box would use the arrows first. A key a form sends on to one of its
+        /// controls from ProcessKey is left to that control.
+        /// </summary>
+        protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
-            if (ProcessKey(e.KeyCode))
-                e.Handled = true;
-            base.OnKeyDown(e);
+            if (KeyPreview && !_processingKey)
+            {
+                _processingKey = true;
+                try
+                {
+                    if (ProcessKey(keyData & Keys.KeyCode))
+                        return true;
+                }
+                finally
+                {
+                    _processingKey = false;
+                }
+            }
+            return base.ProcessCmdKey(ref msg, keyData);
         }
 
         protected override void OnTextChanged(EventArgs e)
