@@ -138,6 +138,17 @@ namespace NorviTor.Forms
             return base.ProcessCmdKey(ref msg, keyData);
         }
 
+        /// <summary>
+        /// The forms set their window hooks (taps, double-clicks) on activation. Without a window
+        /// manager, as under Xvfb, a shown form is never activated, so it is activated here.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            if (ActiveForm != this)
+                OnActivated(EventArgs.Empty);
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
