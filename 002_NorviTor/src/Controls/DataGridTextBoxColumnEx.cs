@@ -11,6 +11,10 @@ namespace NorviTor.Controls
         {
             try
             {
+                // Mono repaints a grid while its list is being reset, with rows the list no longer
+                // holds; those keep the default brushes.
+                if (rowNum >= source.Count)
+                    return;
                 // Handlers get the column, row and data source and may replace either brush; a
                 // null brush keeps the default.
                 DataGridColorEventArgs eventArgs = new DataGridColorEventArgs(MappingName, rowNum, source);
