@@ -581,6 +581,11 @@ namespace NorviTor.Controls
 			}
 
 			decorator.RegCellPaint();
+
+			// Mono's grid does not follow changes to its column list; taking the style out and
+			// back in makes it lay the new columns out.
+			grid.TableStyles.Remove( style );
+			grid.TableStyles.Add( style );
 		}
 
 		private string GetGridSettPath( string fileName )
