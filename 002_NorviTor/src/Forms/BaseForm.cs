@@ -81,6 +81,13 @@ namespace NorviTor.Forms
             return null;
         }
 
+        /// <summary>
+        /// The forms keep the fonts of their designers; there is no font setting to apply.
+        /// </summary>
+        protected void SetFont()
+        {
+        }
+
         protected virtual void SetCaption()
         {
             _lbCaption.Text = Text;
