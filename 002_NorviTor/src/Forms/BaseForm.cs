@@ -44,6 +44,31 @@ namespace NorviTor.Forms
                 _appSession.OnInputPanelStateChanged += AppSession_OnInputPanelStateChanged;
                 Init();
             }
+            else
+            {
+                CreateGridHandles(this);
+            }
+        }
+
+        /// <summary>
+        /// Mono destroys a dialog's windows when it closes; a grid whose list then changes before
+        /// the form is shown again throws ("CurrentCell cannot be set at this time"). Its window is
+        /// made again first.
+        /// </summary>
+        private static void CreateGridHandles(Control parent)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                if (control is DataGrid)
+                {
+                    if (!control.IsHandleCreated)
+                        control.Handle.ToString();
+                }
+                else
+                {
+                    CreateGridHandles(control);
+                }
+            }
         }
 
         public void ThreadSafeExecute(NoParamsDelegate method)
