@@ -32,7 +32,8 @@ namespace NorviTor.Tests
         public readonly AppSession Session;
         public readonly string DbPath;
 
-        public DocumentSession()
+        /// <param name="seed">More rows, written before the program reads the database.</param>
+        public DocumentSession(Action<DocumentSession> seed = null)
         {
             using (var key = Registry.CurrentUser.CreateSubKey(SettingsKey))
             {
@@ -48,6 +49,8 @@ namespace NorviTor.Tests
             Session = new AppSession(Commands, Grids);
             DbPath = TestDatabase.Create(Path.Combine(Path.Combine(Session.AppPath, "db"), "doctest_ppctrade.sdf"));
             Seed();
+            if (seed != null)
+                seed(this);
 
             Session.Init();
             Commands.AppSession = Session;
@@ -124,6 +127,7 @@ namespace NorviTor.Tests
         {
             var pending = new Queue<Action<Form>>(steps);
             var answered = new HashSet<Form>();
+            Form shown = null;
             Exception error = null;
             var until = DateTime.Now.AddSeconds(30);
             using (var timer = new Timer { Interval = 50 })
@@ -143,6 +147,12 @@ namespace NorviTor.Tests
                     answered.RemoveWhere(f => !f.Visible);
                     var top = Application.OpenForms.Cast<Form>()
                         .LastOrDefault(f => f.Modal && f.Visible && !answered.Contains(f));
+                    // A dialog is answered on the tick after it is first seen, once it has loaded.
+                    if (top != shown)
+                    {
+                        shown = top;
+                        return;
+                    }
                     if (top == null)
                         return;
                     if (error != null || pending.Count == 0)
@@ -152,6 +162,7 @@ namespace NorviTor.Tests
                         return;
                     }
                     answered.Add(top);
+                    shown = null;
                     var step = pending.Dequeue();
                     // Posted rather than run in the tick: the timer does not tick again while its
                     // handler runs, and a step may open a dialog that needs the next step.
@@ -203,6 +214,17 @@ namespace NorviTor.Tests
                     return (T)field.GetValue(owner);
             }
             throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>A step that picks the customer in the customer search.</summary>
+        public static Action<Form> ChooseCustomer(int customerId)
+        {
+            return form =>
+            {
+                var customers = Field<Common.Controllers.SearchCustomerController>(form, "_controller").ListSource.Cast<Common.DB.CustomerDto>().ToList();
+                Field<DataGrid>(form, "_grList").CurrentRowIndex = customers.FindIndex(c => c.Id == customerId);
+                Menu(form, "ОК");
+            };
         }
 
         /// <summary>Chooses a soft key of the form's menu by its caption.</summary>

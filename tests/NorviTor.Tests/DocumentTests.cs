@@ -28,6 +28,14 @@ namespace NorviTor.Tests
             Type(details.ProdCount, count);
         }
 
+        private static void Goods(Form form)
+        {
+            // A tap moves the focus to the button, so the box left behind takes its value.
+            var button = Field<Button>(form, "_btnGoods2");
+            button.Focus();
+            button.PerformClick();
+        }
+
         private static DocDto Listed(DocumentSession s, DocType type, string number)
         {
             DocController list = type == DocType.Request ? (DocController)s.Controller<RequestController>() : s.Controller<SaleController>();
@@ -59,7 +67,7 @@ namespace NorviTor.Tests
             {
                 Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
                 {
-                    Field<Button>(form, "_btnGoods2").PerformClick();
+                    Goods(form);
                     Pick(form, TestDatabase.MilkId, "4");
                     Menu(form, "ОК");
                 });
@@ -91,6 +99,232 @@ namespace NorviTor.Tests
                 Assert.Equal(TestDatabase.RequestId, s.Scalar("select parent_id from ord_hd where num = '42'"));
                 // Logged as a new request (10), not as an edit of the request first opened (11).
                 Assert.Equal((short)10, s.Scalar("select type from svc_gps"));
+
+                // "По последнему": the customer's newest request is the copy just made.
+                Dialogs(() => s.Commands.CreateNewDocByLast(TestDatabase.CustomerId, DocType.Request), form => Menu(form, "ОК"));
+                Assert.Equal(s.Scalar("select id from ord_hd where num = '42'"), s.Scalar("select parent_id from ord_hd where num = '43'"));
+                Assert.Equal(new object[] { 2m, (short)2, 10, 1.50m }, Line(s, "43", TestDatabase.BreadId));
+            }
+        }
+
+        [Fact]
+        public void EditedRequestKeepsItsPricesAndSavesTheNewCount()
+        {
+            using (var s = new DocumentSession())
+            {
+                var request = Listed(s, DocType.Request, "41");
+                Dialogs(() => s.Commands.ShowEditRequestForm(request), form =>
+                {
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "7");
+                    Menu(form, "ОК");
+                });
+
+                // The stored 12.00 stays, though the customer's price is 12.50 today.
+                Assert.Equal(new object[] { 7m, (short)1, 1, 12.00m }, Line(s, "41", TestDatabase.MilkId));
+                Assert.Equal(new object[] { 2m, (short)2, 10, 1.25m }, Line(s, "41", TestDatabase.BreadId));
+                Assert.Equal(2, s.Scalar("select count(*) from ord_det where ord_id = @id", "@id", TestDatabase.RequestId));
+                Assert.Equal(109m, request.Total);
+            }
+        }
+
+        [Fact]
+        public void CancelledEditLeavesTheListedRequestAsItWas()
+        {
+            using (var s = new DocumentSession())
+            {
+                var request = Listed(s, DocType.Request, "41");
+                Dialogs(() => s.Commands.ShowEditRequestForm(request), form =>
+                {
+                    var discount = Field<TextBox>(form, "_edDiscR");
+                    discount.Focus();
+                    discount.Text = "10";
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "9");
+                    Assert.Equal((short)10, request.Discount);
+                    Menu(form, "Отменить");
+                }, Answer("закрыть накладную", DialogResult.Yes));
+
+                Assert.Null(request.Discount);
+                Assert.Equal(61m, request.Total);
+                Assert.Equal(new object[] { 3m, (short)1, 1, 12.00m }, Line(s, "41", TestDatabase.MilkId));
+            }
+        }
+
+        [Fact]
+        public void SaleFromARequestTakesItsCustomerAndLinesAndTheAgentsStorage()
+        {
+            using (var s = new DocumentSession())
+            {
+                var request = Listed(s, DocType.Request, "41");
+                Dialogs(() => s.Commands.CreateNewSale(request), form => Menu(form, "ОК"));
+
+                var sale = Listed(s, DocType.Sale, "1");
+                Assert.Equal(TestDatabase.CustomerId, sale.CustomerId);
+                Assert.Equal(TestDatabase.StorageId, s.Scalar("select dep_id from ord_hd where id = @id", "@id", sale.Id));
+                Assert.Equal(TestDatabase.RequestId, s.Scalar("select parent_id from ord_hd where id = @id", "@id", sale.Id));
+                Assert.Equal(new object[] { 3m, (short)1, 1, 12.50m }, Line(s, "1", TestDatabase.MilkId));
+                Assert.Equal(new object[] { 2m, (short)2, 10, 1.50m }, Line(s, "1", TestDatabase.BreadId));
+            }
+        }
+
+        [Fact]
+        public void RequestFromAStoreCheckShowsTheShelfAndTheLastRequest()
+        {
+            using (var s = new DocumentSession())
+            {
+                var storCheck = s.Controller<StorCheckController>().ListSource.Cast<DocDto>().Single(d => d.Id == StorCheckId);
+                Dialogs(() => s.Commands.CreateNewRequestByStorCheckAndLastRequest(storCheck), form =>
+                {
+                    var milk = Field<PodborController>(form, "_controller").ListSource.Cast<ProdRestDto>().Single(p => p.ProdId == TestDatabase.MilkId);
+                    Assert.Equal(6m, milk.CurrentRest);
+                    Assert.Equal(3m, milk.LastUnloadCnt);
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "5");
+                    Menu(form, "ОК");
+                });
+
+                Assert.Equal(TestDatabase.RequestId, s.Scalar("select parent_id from ord_hd where num = '42'"));
+                Assert.Equal(StorCheckId, s.Scalar("select parent2_id from ord_hd where num = '42'"));
+                Assert.Equal(new object[] { 5m, (short)1, 1, 12.50m }, Line(s, "42", TestDatabase.MilkId));
+            }
+        }
+
+        [Fact]
+        public void PickedProductGroupFiltersThePick()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    Goods(form);
+                    var details = Field<DocDetails>(form, "_docDetails");
+                    // Enter on the goods tab opens the groups.
+                    WndApiHelper.SendMessage(details.ProdList.Handle, WndMessages.WM_KEYDOWN, new IntPtr((int)Keys.Enter), IntPtr.Zero);
+                    Assert.Equal("Молочные", Field<TextBox>(form, "_edProdGroup").Text);
+                    var shown = Field<PodborController>(form, "_controller").ListSource.Cast<ProdRestDto>().Select(p => p.ProdId);
+                    Assert.Equal(new[] { TestDatabase.MilkId }, shown);
+                    Menu(form, "Отменить");
+                }, groups =>
+                {
+                    var tree = Field<TreeView>(groups, "_tvGroups");
+                    tree.ExpandAll();
+                    tree.SelectedNode = tree.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>()).Single(n => n.Text == "Молочные");
+                    Assert.Equal("Молочные", tree.SelectedNode.Text);
+                    Menu(groups, "ОК");
+                }, Answer("закрыть накладную", DialogResult.Yes));
+            }
+        }
+
+        [Fact]
+        public void SaleHistoryOfAProductShowsItsSalesStockAndProperties()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, string.Empty);
+                    Field<System.Collections.Generic.Dictionary<string, EventHandler>>(form, "_commands")["История продаж"](form, EventArgs.Empty);
+                    Menu(form, "Отменить");
+                }, history =>
+                {
+                    var sales = (BindingSource)Field<DataGrid>(history, "_grList").DataSource;
+                    var sale = sales.Cast<SaleHistoryDto>().Single();
+                    Assert.Equal(4m, sale.Count);
+                    Assert.Equal(44m, sale.Summa);
+                    Assert.Equal("Итого: 44.00", Field<Label>(history, "_lbListInfo").Text);
+                    Assert.Equal("Склад", ((BindingSource)Field<DataGrid>(history, "_grRest").DataSource).Cast<RestDto>().Single().StorageName);
+                    // 50 in store less the 4 of the delivered sale not yet closed (state below 3).
+                    Assert.Equal("Всего остаток: 46.000", Field<Label>(history, "_lbRestInfo").Text);
+                    var info = ((System.Data.DataTable)((BindingSource)Field<DataGrid>(history, "_grAddInfo").DataSource).DataSource).Rows.Cast<System.Data.DataRow>()
+                        .ToDictionary(r => (string)r["name"], r => (string)r["value"]);
+                    Assert.Equal("Молоко", info["Наименование"]);
+                    Assert.Equal("Молочные", info["Группа"]);
+                    Assert.Equal("шт", info["ЕИ"]);
+                    Menu(history, "Закрыть");
+                }, Answer("закрыть накладную", DialogResult.Yes));
+            }
+        }
+
+        [Fact]
+        public void CustomerHistoryListsEachLineAndEachProduct()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.ShowSaleHistoryByCustomer("Иванов", TestDatabase.CustomerId), history =>
+                {
+                    var lines = ((BindingSource)Field<DataGrid>(history, "_grList").DataSource).Cast<HistoryByCustomerDto>().ToList();
+                    var products = ((BindingSource)Field<DataGrid>(history, "_grListGrouped").DataSource).Cast<HistoryByCustomerGroupedDto>().ToList();
+                    Assert.Equal(new[] { 44m, 12m }, lines.Select(l => l.Summa).OrderByDescending(x => x));
+                    Assert.Equal(new[] { "Молоко", "Хлеб" }, products.Select(p => p.ProductName).OrderBy(x => x));
+                    Assert.Equal("Итого: 56.00", Field<Label>(history, "_lbInfo").Text);
+                    Menu(history, "Закрыть");
+                });
+            }
+        }
+
+        [Fact]
+        public void NewStoreCheckKeepsTheShelfCountAndTheLastDelivery()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Controller<StorCheckController>().Add_Click(null, EventArgs.Empty), form =>
+                {
+                    Field<Button>(form, "_btnCustomerSearchS").PerformClick();
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "6");
+                    Field<DocDetails>(form, "_docDetails").BtnDopInfo.PerformClick();
+                    Menu(form, "ОК");
+                }, ChooseCustomer(TestDatabase.CustomerId), info =>
+                {
+                    // Typed on the form's keyboard into the box last tapped.
+                    var oldCount = Field<TextBox>(info, "_edOldCnt");
+                    oldCount.Focus();
+                    Type(oldCount, "10");
+                    var notes = Field<TextBox>(info, "_edNotes");
+                    notes.Focus();
+                    Type(notes, "витрина");
+                    Menu(info, "ОК");
+                });
+
+                Assert.Equal((short)3, s.Scalar("select type_id from ord_hd where num = '1'"));
+                Assert.Equal(6m, s.Scalar("select cnt from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
+                Assert.Equal(10m, s.Scalar("select old_cnt from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
+                Assert.Equal("витрина", s.Scalar("select notes from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
+            }
+        }
+
+        [Fact]
+        public void NewGoodsBackIsSaved()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Controller<GoodsBackController>().Add_Click(null, EventArgs.Empty), form =>
+                {
+                    Field<Button>(form, "_btnCustomerSearchS").PerformClick();
+                    Goods(form);
+                    Pick(form, TestDatabase.BreadId, "3");
+                    Menu(form, "ОК");
+                }, ChooseCustomer(TestDatabase.CustomerId));
+
+                Assert.Equal(TestDatabase.CustomerId, s.Scalar("select cust_id from ord_hd where type_id = 4"));
+                Assert.Equal(3m, s.Scalar("select det.cnt from ord_det det join ord_hd d on d.id = det.ord_id where d.type_id = 4 and det.prod_id = @p", "@p", TestDatabase.BreadId));
+            }
+        }
+
+        [Fact]
+        public void DeletedRequestLeavesTheDatabaseAndTheList()
+        {
+            using (var s = new DocumentSession())
+            {
+                var requests = s.Controller<RequestController>();
+                requests.ListSource.Position = requests.ListSource.IndexOf(Listed(s, DocType.Request, "41"));
+                Dialogs(() => requests.Delete_Click(null, EventArgs.Empty), Answer("Удалить?", DialogResult.Yes));
+
+                Assert.Equal(0, s.Scalar("select count(*) from ord_det where ord_id = @id", "@id", TestDatabase.RequestId));
+                Assert.Equal(0, s.Scalar("select count(*) from ord_hd where id = @id", "@id", TestDatabase.RequestId));
+                Assert.Null(Listed(s, DocType.Request, "41"));
             }
         }
     }

@@ -44,31 +44,18 @@ namespace NorviTor.Forms
                 _appSession.OnInputPanelStateChanged += AppSession_OnInputPanelStateChanged;
                 Init();
             }
-            else
-            {
-                CreateGridHandles(this);
-            }
         }
 
         /// <summary>
-        /// Mono destroys a dialog's windows when it closes; a grid whose list then changes before
-        /// the form is shown again throws ("CurrentCell cannot be set at this time"). Its window is
-        /// made again first.
+        /// Mono destroys a dialog's window when ShowDialog returns; .NET keeps it until the form is
+        /// disposed. The program reuses its dialogs, and a destroyed window loses what the user
+        /// chose (a tree's selected node) and makes a bound grid throw when its list changes
+        /// ("CurrentCell cannot be set at this time"). The window is kept until disposal.
         /// </summary>
-        private static void CreateGridHandles(Control parent)
+        protected override void DestroyHandle()
         {
-            foreach (Control control in parent.Controls)
-            {
-                if (control is DataGrid)
-                {
-                    if (!control.IsHandleCreated)
-                        control.Handle.ToString();
-                }
-                else
-                {
-                    CreateGridHandles(control);
-                }
-            }
+            if (Disposing || IsDisposed)
+                base.DestroyHandle();
         }
 
         public void ThreadSafeExecute(NoParamsDelegate method)
@@ -130,6 +117,16 @@ namespace NorviTor.Forms
 
         protected void OKButton_Click(object sender, EventArgs e)
         {
+            // The OK soft key takes no focus: the box being typed in hands its value to the bound
+            // object here, as leaving it would (.NET's EndEdit pulls it, Mono's does not).
+            Control active = ActiveControl;
+            while (active is ContainerControl && ((ContainerControl)active).ActiveControl != null)
+                active = ((ContainerControl)active).ActiveControl;
+            if (active != null)
+            {
+                foreach (Binding binding in active.DataBindings)
+                    binding.WriteValue();
+            }
             OKClicked();
         }
 

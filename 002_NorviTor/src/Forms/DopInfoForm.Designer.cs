@@ -139,7 +139,7 @@ namespace NorviTor.Forms
       // 
       // _edOldCntDate
       // 
-      this._edOldCntDate.DataBindings.Add(new System.Windows.Forms.Binding("Value", this._source, "DocOldCountDate", true));
+      this._edOldCntDate.DataBindings.Add(new System.Windows.Forms.Binding("Value", this._source, "DocOldCountDate", true, System.Windows.Forms.DataSourceUpdateMode.OnValidation, System.DateTime.Today));
       this._edOldCntDate.Font = new System.Drawing.Font("Tahoma", 10F, System.Drawing.FontStyle.Regular);
       this._edOldCntDate.Format = System.Windows.Forms.DateTimePickerFormat.Short;
       this._edOldCntDate.Location = new System.Drawing.Point(132, 1);
