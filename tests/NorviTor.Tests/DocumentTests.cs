@@ -264,6 +264,86 @@ namespace NorviTor.Tests
             }
         }
 
+        /// <summary>A tap on the scroller's down button, as the pen gives it.</summary>
+        private static void ScrollDown(UpDownScroller scroller)
+        {
+            int y = Field<int>(scroller, "BTN_HEIGHT") + Field<int>(scroller, "BTN_Y_INDENT") + 5;
+            var tap = new MouseEventArgs(MouseButtons.Left, 1, 5, y, 0);
+            typeof(Control).GetMethod("OnMouseDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(scroller, new object[] { tap });
+            typeof(Control).GetMethod("OnMouseUp", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(scroller, new object[] { tap });
+        }
+
+        [Fact]
+        public void SaleHistoryScrollerMovesTheVisibleTabsRow()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.ShowSaleHistory("Молоко", TestDatabase.MilkId, "Иванов", TestDatabase.CustomerId), history =>
+                {
+                    Field<TabControl>(history, "tcMain").SelectedIndex = 2;
+                    ScrollDown(Field<UpDownScroller>(history, "_upDown"));
+                    Assert.Equal(1, Field<DataGrid>(history, "_grAddInfo").CurrentRowIndex);
+                    Menu(history, "Закрыть");
+                });
+            }
+        }
+
+        [Fact]
+        public void CustomerHistoryScrollerMovesTheListAndEachGridKeepsItsOwnColumns()
+        {
+            using (var s = new DocumentSession())
+            {
+                var settings = System.IO.Path.Combine(s.Session.AppPath, "sett");
+                bool hadSettings = System.IO.Directory.Exists(settings);
+                try
+                {
+                    Dialogs(() => s.Commands.ShowSaleHistoryByCustomer("Иванов", TestDatabase.CustomerId), history =>
+                    {
+                        var list = Field<DataGrid>(history, "_grList");
+                        ScrollDown(Field<UpDownScroller>(history, "_upDown"));
+                        Assert.Equal(1, list.CurrentRowIndex);
+
+                        // Saved as the program saves on exit, then read back for the "Все" grid.
+                        s.Grids.SaveGridSettings();
+                        s.Grids.LoadGridSettings(list, history.Name);
+                        var columns = list.TableStyles[0].GridColumnStyles.Cast<DataGridColumnStyle>().Select(c => c.MappingName);
+                        Assert.Contains("DocDate", columns);
+                        Menu(history, "Закрыть");
+                    });
+                }
+                finally
+                {
+                    if (!hadSettings && System.IO.Directory.Exists(settings))
+                        System.IO.Directory.Delete(settings, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void NotesWithoutALastDeliveryLeaveItsUnitEmpty()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "1");
+                    Field<DocDetails>(form, "_docDetails").BtnDopInfo.PerformClick();
+                    var milk = (ProdRestDto)Field<PodborController>(form, "_controller").ListSource.Current;
+                    Assert.Equal("срочно", milk.DocNotes);
+                    Assert.Null(milk.DocOldUnitType);
+                    Assert.Equal(string.Empty, milk.DocOldUnitTypeName);
+                    Menu(form, "Отменить");
+                }, info =>
+                {
+                    var notes = Field<TextBox>(info, "_edNotes");
+                    notes.Focus();
+                    Type(notes, "срочно");
+                    Menu(info, "ОК");
+                }, Answer("закрыть накладную", DialogResult.Yes));
+            }
+        }
+
         [Fact]
         public void NewStoreCheckKeepsTheShelfCountAndTheLastDelivery()
         {
