@@ -55,7 +55,14 @@ namespace NorviTor.Classes
 
         public void CloseApplication(object sender, EventArgs e)
         {
-            AppSession.CloseApplication();
+            // Exit is chosen in the main menu, a modal dialog. Under Mono a quit asked for inside
+            // a dialog ends only the dialog's message loop, so the main window's loop closes the
+            // program once the dialog is gone.
+            var form = FormsManager.TryGetForm<ListForm>();
+            if (form != null && form.IsHandleCreated)
+                form.BeginInvoke(new MethodInvoker(AppSession.CloseApplication));
+            else
+                AppSession.CloseApplication();
         }
 
         public Form GetMainForm()

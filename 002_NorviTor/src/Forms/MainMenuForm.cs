@@ -447,6 +447,7 @@ namespace NorviTor.Forms
             this.Menu = this.mainMenu1;
             this.MinimizeBox = false;
             this.Name = "MainMenuForm";
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "MainMenuForm";
             this.WindowState = System.Windows.Forms.FormWindowState.Maximized;
             this._pnTop.ResumeLayout(false);
@@ -535,6 +536,7 @@ namespace NorviTor.Forms
 
             _vScrollBar.ValueChanged += new EventHandler(_vScrollBar_ValueChanged);
 
+            _btnExit.Click += new EventHandler(_btnClose_Click);
             _btnExit.Click += new EventHandler(appSession.GlobalCommands.CloseApplication);
             _btnSync.Click += new EventHandler(_btnClose_Click);
             _btnSync.Click += new EventHandler(appSession.GlobalCommands.ShowSyncProgress);
