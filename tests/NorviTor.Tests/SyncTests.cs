@@ -140,7 +140,7 @@ namespace NorviTor.Tests
             // the agent's own settings, the firms, and the stock pulled by RDA
             Assert.Equal("Петренко Иван", _session.DbHelper.GetConfValue("USER", "NAME"));
             Assert.Contains("ООО \"Северный торг\"", _session.DbHelper.Firms.Cast<CustomerDto>().Select(c => c.Name));
-            var rests = new BindingSource();
+            var rests = new BindingSource { DataSource = typeof(RestDto) };
             _session.DbHelper.FillRestByProd(rests, 1);
             Assert.Equal(new decimal?[] { 240m, 60m }, rests.Cast<RestDto>().OrderBy(r => r.StorageId).Select(r => r.RestCount));
         }
@@ -178,7 +178,7 @@ namespace NorviTor.Tests
             Synchronize();
 
             Assert.Null(_session.SyncManager.LastError);
-            var rests = new BindingSource();
+            var rests = new BindingSource { DataSource = typeof(RestDto) };
             _session.DbHelper.FillRestByProd(rests, 2);
             Assert.Equal(7m, rests.Cast<RestDto>().Single(r => r.StorageId == 10).RestCount);
             Assert.Equal(10, LocalScalar("select count(*) from prod_rest"));
