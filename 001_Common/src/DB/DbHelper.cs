@@ -440,7 +440,7 @@ group by d.dep_id
             }
         }
 
-        private string GetUnitTypeName(short? id)
+        public string GetUnitTypeName(short? id)
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
@@ -867,6 +867,13 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                     doc.CustomerName = customer.Name;
                                     doc.CustomerAddress = customer.Address1;
                                 }
+                                // The total as the document list computes it (FillDocAdditionals).
+                                var totals = new List<TotalDto>();
+                                GetItems(totals, @"select sum(d.price*d.cnt*d.qty) total, d.ord_id id from ord_det d where d.ord_id = @id group by d.ord_id", prms, DataConverter.DocTotalRowToDto);
+                                if (totals.Count == 1 && totals[0].Total.HasValue)
+                                {
+                                    doc.Total = totals[0].Total - totals[0].Total * (doc.Discount ?? 0) / 100;
+                                }
                                 return doc;
                             }
                         }
@@ -1060,6 +1067,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                     tr.Rollback();
                                     MessageBox.Show(exception.Message);
                                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                    return false;
                                 }
                                 finally
                                 {
@@ -1228,6 +1236,7 @@ from pay_hd
                                         tr.Rollback();
                                         MessageBox.Show(exception.Message);
                                         this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                        return false;
                                     }
                                     finally
                                     {
@@ -1439,6 +1448,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                                     tr.Rollback();
                                     MessageBox.Show(exception.Message);
                                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                    return false;
                                 }
                                 finally
                                 {
@@ -1503,6 +1513,34 @@ join ord_hd as doc on det.ord_id = doc.id
 where (doc.cust_id = @cust_id) and (coalesce (doc.state, 0) > 1)
 group by det.prod_id, prod.name
 ", prms, DataConverter.HistoryByCustomerGroupedRowToDto);
+        }
+
+        /// <summary>
+        /// The note hints of conf DOC_NOTES (forDocument) or DOC_ITEM_NOTES, one menu item each.
+        /// </summary>
+        public void FillComments(Menu.MenuItemCollection menuItems, bool forDocument)
+        {
+            using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
+            {
+                try
+                {
+                    if (base.DbProvider.OpenConnection())
+                    {
+                        try
+                        {
+                            base.DbProvider.GetMenuItems(menuItems, forDocument ? DbConstants.GetDocumentComments : DbConstants.GetGoodsPositionComments, null);
+                        }
+                        finally
+                        {
+                            base.DbProvider.CloseConnection();
+                        }
+                    }
+                }
+                catch (Exception exception)
+                {
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                }
+            }
         }
 
         public void DeleteCoupure(Guid id)
@@ -2118,7 +2156,34 @@ where price_type = @price_type and price_id = @price_id
 
         private bool WriteLogToDb(string logStr)
         {
-            return true;
+            try
+            {
+                if (!base.DbProvider.OpenConnection())
+                    return false;
+                try
+                {
+                    // The line is "id;type;time;message" as WriteLog joins it; the message may
+                    // itself hold ';'.
+                    var fields = logStr.Split(new[] { ';' }, 4);
+                    using (var cmd = base.DbProvider.GetCommand(DbConstants.SetLog))
+                    {
+                        base.DbProvider.AddParameter(cmd, "@id", new Guid(fields[0]));
+                        base.DbProvider.AddParameter(cmd, "@type_id", fields[1]);
+                        base.DbProvider.AddParameter(cmd, "@dt_log", DateTime.Parse(fields[2]));
+                        base.DbProvider.AddParameter(cmd, "@msg", fields[3]);
+                        cmd.ExecuteNonQuery();
+                    }
+                    return true;
+                }
+                finally
+                {
+                    base.DbProvider.CloseConnection();
+                }
+            }
+            catch
+            {
+                return false;
+            }
         }
 
         private void WriteLogToFile(string logStr)
