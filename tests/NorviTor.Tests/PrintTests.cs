@@ -32,6 +32,17 @@ namespace NorviTor.Tests
             _session.DbHelper.Init();
             typeof(AppSession).GetProperty("AdminHelper").SetValue(_session, new AdminHelper(_session), null);
 
+            // The runner may load Common.dll from a shadow copy: the definitions shipped beside
+            // the tests go where the program looks for them.
+            var shipped = Path.Combine(Path.GetDirectoryName(new Uri(typeof(PrintTests).Assembly.CodeBase).LocalPath), "Reports", "Base");
+            Directory.CreateDirectory(_session.ReportPath);
+            foreach (var file in Directory.GetFiles(shipped))
+            {
+                var target = Path.Combine(_session.ReportPath, Path.GetFileName(file));
+                if (Path.GetFullPath(file) != Path.GetFullPath(target))
+                    File.Copy(file, target, true);
+            }
+
             _reportFile = Path.Combine(_session.AppPath, "Reports", "report.html");
             File.Delete(_reportFile);
             var bin = Path.Combine(Path.GetTempPath(), "print-tests-" + Guid.NewGuid().ToString("N"));

@@ -75,7 +75,7 @@ namespace Common.Print
         {
             if (!BluetoothWrapper.IsSupported)
             {
-                MessageBox.Show("Bluetooth не поддерживается. Печать невозможна.", "NorviTor");
+                MessageBox.Show("Bluetooth не поддерживается.\nПечать невозможна.", "NorviTor");
                 return;
             }
 
