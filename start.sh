@@ -12,6 +12,6 @@ mkdir -p "$reg"
 grep -q 'name="EphemerisUrl"' "$reg/values.xml" || sed -i "s|</values>|<value name=\"EphemerisUrl\" type=\"string\">http://127.0.0.1:$PORT/eeservice/packedephemeris.ee</value></values>|" "$reg/values.xml"
 mono stubs/OfficeServer/bin/Debug/net48/OfficeServer.exe "$PORT" &
 server=$!
-trap 'kill $server 2>/dev/null' EXIT
+trap 'kill $server 2>/dev/null' EXIT INT TERM
 exe=002_NorviTor/bin/Debug/net48/NorviTor.exe
 if [ -n "${DISPLAY:-}" ]; then mono --debug "$exe"; else xvfb-run -a mono --debug "$exe"; fi
