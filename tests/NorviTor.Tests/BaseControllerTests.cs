@@ -120,6 +120,7 @@ namespace NorviTor.Tests
             // AppSession.Init adds DbHelper.DataSyncComplete first: it rereads the database and
             // resets or reloads the controllers before the session's own handler runs.
             var session = CommonTestSession.Create();
+            System.IO.File.Delete(session.DatabaseFilePath); // no database yet: the sync's end resets the data
             session.DbHelper.Init();
             var controller = new CountingController(session);
             controller.Init(new TestView());
