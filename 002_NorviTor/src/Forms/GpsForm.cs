@@ -56,7 +56,7 @@ namespace NorviTor.Forms
             _position = null;
             _lbCustomer.Text = customer != null ? customer.Name : string.Empty;
             _lbCustPoint.Text = customer != null && customer.X.HasValue && customer.Y.HasValue
-                ? string.Format("{0:0.000000} / {1:0.000000}", customer.X, customer.Y)
+                ? string.Format("{0:0.000000} / {1:0.000000}", customer.Y, customer.X)
                 : "не задана";
             ShowPosition();
 
@@ -205,7 +205,7 @@ namespace NorviTor.Forms
             this.label2.Location = new System.Drawing.Point(4, 58);
             this.label2.Name = "label2";
             this.label2.Size = new System.Drawing.Size(232, 16);
-            this.label2.Text = "Точка клиента (X / Y):";
+            this.label2.Text = "Точка клиента (шир. / долг.):";
             // 
             // _lbCustPoint
             // 
