@@ -93,11 +93,6 @@ namespace NorviTor.Forms
             _lbCaption.Text = Text;
         }
 
-        // The forms keep the fonts their designer code sets; nothing to adjust on a desktop screen.
-        protected virtual void SetFont()
-        {
-        }
-
         protected virtual void OKClicked()
         {
             DialogResult = DialogResult.OK;
