@@ -86,9 +86,12 @@ namespace Common.Classes
         
         private static void BrowserStart(string path)
         {
-            // Shell execute opens the HTML file in the application registered for it (xdg-open
-            // on Linux). Where there is none, the page is left in place and the click goes on.
-            var psi = new ProcessStartInfo { UseShellExecute = true, FileName = path };
+            // Shell execute opens the HTML file in the application registered for it. Mono cannot
+            // shell-open a file, so on Linux the desktop's opener (xdg-open) is started directly.
+            // Where there is none, the page is left in place and the click goes on.
+            var psi = Environment.OSVersion.Platform == PlatformID.Unix
+                ? new ProcessStartInfo { UseShellExecute = false, FileName = "xdg-open", Arguments = "\"" + path + "\"" }
+                : new ProcessStartInfo { UseShellExecute = true, FileName = path };
 
             try
             {
