@@ -322,6 +322,12 @@ namespace NorviTor.Tests
                 Ui.Page(ui, "Оплаты");
                 Assert.Equal("petr", ui.ActiveView.TextFilter.Text);
                 Assert.Equal(0, Ui.Rows(ui.ActiveView.List));
+
+                // The stock list narrows as a product name is typed (after a pause in typing).
+                Ui.Page(ui, "Остатки");
+                ui.ActiveView.TextFilter.Text = "hleb";
+                Ui.WaitFor(() => Ui.Rows(ui.ActiveView.List) == 1);
+                Assert.Equal(1, Ui.Rows(ui.ActiveView.List));
             }
         }
 
