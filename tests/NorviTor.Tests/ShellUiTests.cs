@@ -73,6 +73,11 @@ namespace NorviTor.Tests
                 return;
             _closed = true;
             Grids.SaveGridSettings();
+            // The stock query the rest list schedules 150 ms ahead would otherwise run in a later
+            // test, into this session's disposed grids.
+            var rest = Session.ControllerManager.GetController<Common.Controllers.RestController>();
+            if (rest != null)
+                Ui.Field<Timer>(rest, "_timer").Stop();
             // Exit from the main menu has already closed the services and the forms.
             if (Main.IsDisposed)
                 return;
