@@ -178,33 +178,6 @@ namespace NorviTor.Forms
                 OnActivated(EventArgs.Empty);
         }
 
-        /// <summary>
-        /// Mono destroys a modal form's windows when ShowDialog returns, and its DataGrid throws
-        /// "CurrentCell cannot be set at this time" when its list moves while it has no window.
-        /// The forms are kept for reuse with their grids bound to controllers' lists, which are
-        /// reloaded while the form is closed (by a sync, or before the next ShowDialog), so the
-        /// grids get their windows back at once.
-        /// </summary>
-        protected override void DestroyHandle()
-        {
-            base.DestroyHandle();
-            if (!Disposing && !RecreatingHandle)
-                CreateGridHandles(Controls);
-        }
-
-        private static void CreateGridHandles(Control.ControlCollection controls)
-        {
-            foreach (Control control in controls)
-            {
-                // Reading Handle creates the window; the form's own stays absent until it is shown.
-                if (control is DataGrid)
-                {
-                    IntPtr handle = control.Handle;
-                }
-                CreateGridHandles(control.Controls);
-            }
-        }
-
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);
