@@ -50,11 +50,12 @@ namespace NorviTor.Forms
         /// Mono destroys a dialog's window when ShowDialog returns; .NET keeps it until the form is
         /// disposed. The program reuses its dialogs, and a destroyed window loses what the user
         /// chose (a tree's selected node) and makes a bound grid throw when its list changes
-        /// ("CurrentCell cannot be set at this time"). The window is kept until disposal.
+        /// ("CurrentCell cannot be set at this time"). The window is kept until disposal; a window
+        /// made again (a changed style) still goes.
         /// </summary>
         protected override void DestroyHandle()
         {
-            if (Disposing || IsDisposed)
+            if (Disposing || IsDisposed || RecreatingHandle)
                 base.DestroyHandle();
         }
 
