@@ -237,7 +237,7 @@ namespace NorviTor.Tests
                     Assert.Equal("Склад", ((BindingSource)Field<DataGrid>(history, "_grRest").DataSource).Cast<RestDto>().Single().StorageName);
                     // 50 in store less the 4 of the delivered sale not yet closed (state below 3).
                     Assert.Equal("Всего остаток: 46.000", Field<Label>(history, "_lbRestInfo").Text);
-                    var info = ((System.Data.DataTable)((BindingSource)Field<DataGrid>(history, "_grAddInfo").DataSource).DataSource).Rows.Cast<System.Data.DataRow>()
+                    var info = ((System.Data.DataTable)Field<DataGrid>(history, "_grAddInfo").DataSource).Rows.Cast<System.Data.DataRow>()
                         .ToDictionary(r => (string)r["name"], r => (string)r["value"]);
                     Assert.Equal("Молоко", info["Наименование"]);
                     Assert.Equal("Молочные", info["Группа"]);

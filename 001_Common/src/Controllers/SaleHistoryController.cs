@@ -27,13 +27,15 @@ namespace Common.Controllers
             { "un_name4", "Упаковка 4" }, { "qty4", "Кол-во в упаковке 4" }, { "wgt4", "Вес упаковки 4" }
         };
 
-        private readonly DataTable _addInfo;
-
         public event EventHandler<TotalsCalculatedEventArgs> OnRestTotalCalculated = delegate { };
 
         public BindingSource ListSource { get; private set; }
         public BindingSource RestSource { get; private set; }
-        public BindingSource AddInfoSource { get; private set; }
+        /// <summary>
+        /// The table itself, not a BindingSource over it: the grid style is found by the list's
+        /// name, which Mono's BindingSource gives as "DataRowView" instead of the table's name.
+        /// </summary>
+        public DataTable AddInfoSource { get; private set; }
 
         public SaleHistoryController(AppSession appSession)
             : base(appSession)
@@ -44,11 +46,9 @@ namespace Common.Controllers
             RestSource.DataSource = typeof(RestDto);
 
             // The grid style of the properties tab is registered under this table name.
-            _addInfo = new DataTable("add_info");
-            _addInfo.Columns.Add("name", typeof(string));
-            _addInfo.Columns.Add("value", typeof(string));
-            AddInfoSource = new BindingSource();
-            AddInfoSource.DataSource = _addInfo;
+            AddInfoSource = new DataTable("add_info");
+            AddInfoSource.Columns.Add("name", typeof(string));
+            AddInfoSource.Columns.Add("value", typeof(string));
         }
 
         protected override void InternalResetData()
@@ -57,7 +57,7 @@ namespace Common.Controllers
 
             ListSource.Clear();
             RestSource.Clear();
-            _addInfo.Rows.Clear();
+            AddInfoSource.Rows.Clear();
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Common.Controllers
 
         private void FillAddInfo(int prodId)
         {
-            _addInfo.Rows.Clear();
+            AddInfoSource.Rows.Clear();
             var info = _appSession.DbHelper.GetProdInfo(prodId);
             if (info == null || info.Rows.Count == 0)
                 return;
@@ -97,10 +97,9 @@ namespace Common.Controllers
                 string column = ProdInfoNames[i, 0];
                 if (info.Columns.Contains(column) && row[column] != DBNull.Value && !string.IsNullOrEmpty(row[column].ToString()))
                 {
-                    _addInfo.Rows.Add(ProdInfoNames[i, 1], row[column].ToString());
+                    AddInfoSource.Rows.Add(ProdInfoNames[i, 1], row[column].ToString());
                 }
             }
-            AddInfoSource.ResetBindings(false);
         }
     }
 }
