@@ -102,6 +102,7 @@ namespace NorviTor.Tests
         public void Dispose()
         {
             Session.GpsManager.GPSState = GPSState.Closed;
+            Session.SmsCmdController.Dispose();
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
             {
                 form.Dispose();
