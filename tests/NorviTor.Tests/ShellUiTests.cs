@@ -36,6 +36,7 @@ namespace NorviTor.Tests
             {
                 settings.UserName = User;
                 settings.ValidTablesCount = 0;
+                settings.EphemerisUrl = "http://127.0.0.1:9/eeservice/packedephemeris.ee"; // this machine, never the outside address
                 var path = Path.Combine(Path.GetDirectoryName(typeof(AppSession).Assembly.Location), "db", User + "_ppctrade.sdf");
                 File.Delete(path);
                 if (withDatabase)
