@@ -7,10 +7,6 @@ export MONO_ENV_OPTIONS="${MONO_ENV_OPTIONS:---debug}"
 # The program keeps its settings in the (Mono) registry under HOME: tests get a HOME of their own.
 export NUGET_PACKAGES="${NUGET_PACKAGES:-$HOME/.nuget/packages}" DOTNET_CLI_HOME="${DOTNET_CLI_HOME:-$HOME}"
 export HOME=$(mktemp -d)
-# GPS assistance data is never fetched from the outside address: the setting points at this machine.
-mkdir -p "$HOME/.mono/registry/CurrentUser/software/norvitor"
-echo '<values><value name="EphemerisUrl" type="string">http://127.0.0.1:9/eeservice/packedephemeris.ee</value></values>' \
-    > "$HOME/.mono/registry/CurrentUser/software/norvitor/values.xml"
 xvfb-run -a -s "-screen 0 1024x768x24" dotnet test NorviTor.slnx -nologo 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 sum() { grep -oE "$1: +[0-9]+" "$log" | awk '{s+=$2} END {print s+0}'; }
