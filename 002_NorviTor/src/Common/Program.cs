@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.ExceptionServices;
 using System.Windows.Forms;
 using NorviTor.Classes;
 using NorviTor.Controls;
@@ -36,6 +37,13 @@ namespace Common
 					   session.DbHelper.WriteLog(ex.ToString());
 				   }
 			   });
+
+			// Mono's message loop catches an exception thrown from a control's event and leaves
+			// the loop; thrown on, it reaches the handlers above and ends the program.
+			Application.ThreadException += delegate(object sender, System.Threading.ThreadExceptionEventArgs e)
+			{
+				ExceptionDispatchInfo.Capture(e.Exception).Throw();
+			};
 
 			Application.Run(session.GlobalCommands.GetMainForm());
 			// Grid settings are saved only after Run returns normally; an unhandled exception
