@@ -103,6 +103,10 @@ namespace NorviTor.Tests
         {
             Session.GpsManager.GPSState = GPSState.Closed;
             Session.SmsCmdController.Dispose();
+            // The stock query the rest list schedules ahead would run into a later test.
+            var rest = Controller<Common.Controllers.RestController>();
+            if (rest != null)
+                Field<Timer>(rest, "_timer").Stop();
             foreach (var form in Application.OpenForms.Cast<Form>().ToList())
             {
                 form.Dispose();

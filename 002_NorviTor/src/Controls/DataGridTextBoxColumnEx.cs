@@ -34,6 +34,14 @@ namespace NorviTor.Controls
             }
         }
 
+        /// <summary>
+        /// The handheld's grid shows no edit box. Mono's puts a focused text box over the tapped
+        /// (or new current) cell, which takes the keys from a filter box and the double-tap.
+        /// </summary>
+        protected override void Edit(CurrencyManager source, int rowNum, Rectangle bounds, bool readOnly, string displayText, bool cellIsVisible)
+        {
+        }
+
         public event DataGridColorEventHandler CellPaint
         {
             add { _cellPaint += value; }

@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.Text;
 using System.IO;
@@ -331,6 +332,10 @@ namespace NorviTor.Controls
 			_gridInfos.Add( g, info );
 			// The handheld's grid has no caption bar; the desktop grid shows one.
 			g.CaptionVisible = false;
+			// The handheld's grid cannot be edited or sorted and offers no new row.
+			g.ReadOnly = true;
+			g.AllowSorting = false;
+			g.DataSourceChanged += Grid_DataSourceChanged;
 
 			SetupScrollBars( g, info );
 			CreateGridTable( g, info );
@@ -344,6 +349,38 @@ namespace NorviTor.Controls
 			if( activateTooltip )
 			{
 				ActivateCellTooltip( g );
+			}
+		}
+
+		/// <summary>
+		/// A read-only Mono grid still offers a new row while its list allows new items, and fails
+		/// on an empty list if it does not. It also moves to the list's position before it follows
+		/// a changed list, and then reads past the rows (and the first shown row) it still holds;
+		/// the list's own PositionChanged comes first, so a grid that lags is bound again there.
+		/// </summary>
+		private void Grid_DataSourceChanged( object sender, EventArgs e )
+		{
+			object source = ( (DataGrid)sender ).DataSource;
+			if( source is BindingSource )
+			{
+				( (BindingSource)source ).AllowNew = false;
+				( (BindingSource)source ).PositionChanged -= Source_PositionChanged;
+				( (BindingSource)source ).PositionChanged += Source_PositionChanged;
+			}
+			else if( source is DataTable )
+				( (DataTable)source ).DefaultView.AllowNew = false;
+		}
+
+		private void Source_PositionChanged( object sender, EventArgs e )
+		{
+			foreach( DataGrid grid in _gridInfos.Keys.Where( g => g.DataSource == sender ).ToList() )
+			{
+				Array rows = (Array)typeof( DataGrid ).GetField( "rows", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( grid );
+				if( rows != null && rows.Length != ( (BindingSource)sender ).Count )
+				{
+					grid.DataSource = null;
+					grid.DataSource = sender;
+				}
 			}
 		}
 

@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using Common.Controllers;
+using Common.DB;
+using NorviTor.Controls;
+using Xunit;
+using static NorviTor.Tests.DocumentSession;
+
+namespace NorviTor.Tests
+{
+    /// <summary>The list grids as the handheld's behave under Mono (issues 15 and 18).</summary>
+    public class ListGridTests
+    {
+        private const int DrinksGroupId = 5;
+
+        private static BaseUserControl View(DocumentSession s, string caption)
+        {
+            var main = s.Commands.GetMainForm();
+            for (int i = 0; i < 9 && Field<BaseUserControl>(main, "_activeControl").Caption != caption; i++)
+                Field<BaseUserControl>(main, "_activeControl")._btnNext.PerformClick();
+            return Field<BaseUserControl>(main, "_activeControl");
+        }
+
+        /// <summary>The control that has the keyboard focus, as a key from the keypad reaches it.</summary>
+        private static Control Focused(Control root)
+        {
+            return root.Focused ? root : root.Controls.Cast<Control>().Select(Focused).FirstOrDefault(c => c != null);
+        }
+
+        private static void TypeWhereFocused(Form form, string text)
+        {
+            foreach (char c in text)
+                Common.Classes.WndApiHelper.SendMessage(Focused(form).Handle, Common.Classes.WndMessages.WM_CHAR, new IntPtr(c), IntPtr.Zero);
+        }
+
+        [Fact]
+        public void AListGridTakesNoEditsNewRowsOrSorts()
+        {
+            using (var s = new DocumentSession())
+            {
+                var view = View(s, "Дебеторка");
+                var grid = view.List;
+                var form = grid.FindForm();
+                var shown = Enumerable.Range(0, 2).Select(r => grid[r, 1]).ToList();
+                var first = grid.GetCellBounds(0, 1);
+                var last = grid.GetCellBounds(1, 1);
+
+                // A tap on a row, then the keypad: the cell stays as it was.
+                Ui.Tap(grid, first.X + 5, first.Y + 5);
+                TypeWhereFocused(form, "9");
+                Ui.Tap(grid, last.X + 5, last.Y + 5);
+                // Below the last row, where Mono's grid offers a new one.
+                Ui.Tap(grid, last.X + 5, last.Bottom + 5);
+                // A column header.
+                Ui.Tap(grid, first.X + 5, first.Y - 5);
+                Application.DoEvents();
+
+                Assert.Equal(2, Ui.Rows(grid));
+                Assert.Equal(shown, Enumerable.Range(0, 2).Select(r => grid[r, 1]));
+            }
+        }
+
+        [Fact]
+        public void AWordTypedIntoTheProductPickFiltersByAllItsLetters()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    Field<Button>(form, "_btnGoods2").PerformClick();
+                    var box = Field<TextBox>(form, "_edFreeText");
+                    box.Focus();
+                    TypeWhereFocused(form, "мол");
+
+                    Assert.Equal("мол", box.Text);
+                    Assert.Equal(new[] { TestDatabase.MilkId },
+                        Field<PodborController>(form, "_controller").ListSource.Cast<ProdRestDto>().Select(p => p.ProdId));
+                    Menu(form, "Отменить");
+                }, Answer("закрыть накладную", DialogResult.Yes));
+            }
+        }
+
+        [Fact]
+        public void TheStockListGoesThroughAnEmptyGroupAndBackToAFullOne()
+        {
+            using (var s = new DocumentSession(d =>
+            {
+                d.Execute("insert into prod_gr (id, name, parent) values (@id, 'Напитки', 1)", "@id", DrinksGroupId);
+                for (int i = 0; i < 20; i++)
+                    d.Execute("insert into prod (id, name, code, group_id, un) values (@id, @name, @code, 1, 1)",
+                        "@id", 100 + i, "@name", "Сок " + i, "@code", "S" + i);
+            }))
+            {
+                var view = View(s, "Остатки");
+                var rest = s.Controller<RestController>();
+                var groupBox = Field<TextBox>(view, "_edDates");
+                // A row far down the list: the grid scrolls to it.
+                view.List.CurrentRowIndex = rest.ListSource.Count - 1;
+                Application.DoEvents();
+
+                groupBox.Tag = new ProductGroupDto { Id = DrinksGroupId, Name = "Напитки" };
+                rest.Refresh();
+                Application.DoEvents();
+                Assert.Equal(0, rest.ListSource.Count);
+
+                groupBox.Tag = new ProductGroupDto { Id = DairyGroupId, Name = "Молочные" };
+                rest.Refresh();
+                Application.DoEvents();
+                Ui.WaitFor(() => rest.RestSource.Count > 0);
+
+                Assert.Equal(TestDatabase.MilkId, ((ProdRestDto)rest.ListSource.Current).ProdId);
+                Assert.Equal(46m, rest.RestSource.Cast<RestDto>().Single().RestCount);
+            }
+        }
+    }
+}
