@@ -315,13 +315,19 @@ namespace NorviTor.Tests
                 debts._btnClearDates.PerformClick();
                 Assert.Equal(2, Ui.Rows(debts.List));
 
-                // The customer is typed in Latin letters on the on-screen keyboard.
+                // The customer is typed in Latin letters on the on-screen keyboard. The reused
+                // filter opens on its customer panel now (issue 17).
+                bool customersShown = false, datesShown = true;
                 Ui.WhenShown<FilterForm>(f =>
                 {
+                    customersShown = Ui.Find<Panel>(f, "_pnCustomers").Visible;
+                    datesShown = Ui.Find<Panel>(f, "_pnDates").Visible;
                     Ui.TypeOnKeyboard(Ui.Find<VirtualKeyboardFull>(f, "_virtualKeyboardFull"), "petr");
                     Ui.Press(f, "ОК");
                 });
                 Ui.Tap(debts.TextFilter);
+                Assert.True(customersShown);
+                Assert.False(datesShown);
                 Assert.Equal("Петров", ((Common.DB.DebetDto)debts.List.BindingContext[debts.List.DataSource].Current).CustomerName);
                 Assert.Equal(1, Ui.Rows(debts.List));
                 // The customer filter is set on every view that takes it.

@@ -179,6 +179,16 @@ namespace NorviTor.Forms
                 OnActivated(EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Without a window manager a reused dialog shown again would stay behind its owner.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (Visible)
+                BringToFront();
+        }
+
         protected override void OnTextChanged(EventArgs e)
         {
             base.OnTextChanged(e);

@@ -93,7 +93,16 @@ namespace NorviTor.Forms
                 _upDown1.Visible = _upDown2.Visible = false;
                 _edDates.Dock = _edCustList.Dock = DockStyle.Fill;
             }
+        }
 
+        /// <summary>
+        /// The form is reused and loads once: the mode Open asks for is chosen at every showing.
+        /// </summary>
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (!Visible)
+                return;
             _pnDates.Visible = _filterCriteria == FilterCriteria.ByDate;
             _pnCustomers.Visible = _filterCriteria == FilterCriteria.ByText;
             if (_filterCriteria == FilterCriteria.ByText)
