@@ -345,6 +345,66 @@ namespace NorviTor.Tests
         }
 
         [Fact]
+        public void APayTypeChosenOnceRepricesTheLines()
+        {
+            using (var s = new DocumentSession())
+            {
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    Field<ComboBox>(form, "_edPayTypeR").SelectedIndex = 1;
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "4");
+                    Menu(form, "ОК");
+                });
+
+                // The customer's non-cash price.
+                Assert.Equal(new object[] { 4m, (short)1, 1, 13.00m }, Line(s, "42", TestDatabase.MilkId));
+            }
+        }
+
+        [Fact]
+        public void ExtraInfoOpenedForTwoProductsInARowKeepsEachOnesNote()
+        {
+            using (var s = new DocumentSession())
+            {
+                string shownForBread = null;
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    Goods(form);
+                    Pick(form, TestDatabase.MilkId, "1");
+                    Field<DocDetails>(form, "_docDetails").BtnDopInfo.PerformClick();
+                    // The dialog helper sees the reused form closed before it is shown again.
+                    for (var until = DateTime.Now.AddMilliseconds(200); DateTime.Now < until; )
+                        Application.DoEvents();
+                    Pick(form, TestDatabase.BreadId, "2");
+                    Field<DocDetails>(form, "_docDetails").BtnDopInfo.PerformClick();
+                    Menu(form, "ОК");
+                }, info =>
+                {
+                    var keyboard = Field<VirtualKeyboardFull>(info, "_virtualKeyboardFull");
+                    Field<TextBox>(info, "_edNotes").Focus();
+                    Ui.TypeOnKeyboard(keyboard, "note");
+                    // A press on the keyboard's window takes the focus; letters typed after it count too.
+                    WndApiHelper.SendMessage(keyboard.Handle, WndMessages.WM_LBUTTONDOWN, new IntPtr(1), new IntPtr(0x10001));
+                    WndApiHelper.SendMessage(keyboard.Handle, 0x202 /* WM_LBUTTONUP */, IntPtr.Zero, new IntPtr(0x10001));
+                    Ui.TypeOnKeyboard(keyboard, "a");
+                    Menu(info, "ОК");
+                }, info =>
+                {
+                    shownForBread = Field<TextBox>(info, "_edNotes").Text;
+                    Field<TextBox>(info, "_edNotes").Focus();
+                    Ui.TypeOnKeyboard(Field<VirtualKeyboardFull>(info, "_virtualKeyboardFull"), "b");
+                    Menu(info, "ОК");
+                });
+
+                const string notes = "select det.notes from ord_det det join ord_hd d on d.id = det.ord_id where d.num = '42' and det.prod_id = @p";
+                Assert.Equal(string.Empty, shownForBread);
+                Assert.Equal("notea", s.Scalar(notes, "@p", TestDatabase.MilkId));
+                Assert.Equal("b", s.Scalar(notes, "@p", TestDatabase.BreadId));
+            }
+        }
+
+        [Fact]
         public void NewStoreCheckKeepsTheShelfCountAndTheLastDelivery()
         {
             using (var s = new DocumentSession())
@@ -372,6 +432,8 @@ namespace NorviTor.Tests
                 Assert.Equal(6m, s.Scalar("select cnt from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
                 Assert.Equal(10m, s.Scalar("select old_cnt from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
                 Assert.Equal("витрина", s.Scalar("select notes from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
+                // The last delivery date box shows today when untouched, and so it is saved.
+                Assert.Equal(DateTime.Today, s.Scalar("select old_cnt_date from ord_det where prod_id = @p and ord_id = (select id from ord_hd where type_id = 3 and num = '1')", "@p", TestDatabase.MilkId));
             }
         }
 

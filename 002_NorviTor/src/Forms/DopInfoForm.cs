@@ -85,6 +85,20 @@ namespace NorviTor.Forms
       _podborController.FillTextBox(sender, _edNotes);
     }
 
+    /// <summary>
+    /// The on-screen keyboard keeps the focus, so the boxes it types into and the date box hand
+    /// over what they show.
+    /// </summary>
+    protected override void OKClicked()
+    {
+      foreach (Control box in new Control[] { _edNotes, _edOldCnt, _edOldCntDate })
+      {
+        if (box.Visible)
+          box.DataBindings[0].WriteValue();
+      }
+      base.OKClicked();
+    }
+
     public void Open(ProdRestDto dto, bool isStorCheck, PodborController podborController)
     {
       _podborController = podborController;
@@ -113,7 +127,7 @@ namespace NorviTor.Forms
       _internalDto.DocOldCount = dto.DocOldCount;
       _internalDto.DocOldCountDate = dto.DocOldCountDate;
       _internalDto.DocOldUnitType = dto.DocOldUnitType;
-      _source.ResetCurrentItem();
+      _source.ResetBindings(false);
       if (ShowDialog() == DialogResult.OK)
       {
         dto.DocNotes = _internalDto.DocNotes;

@@ -1062,21 +1062,26 @@ namespace NorviTor.Forms
             _edProdGroup.Tag = e.ProductGroup;
         }
 
-        private void ReloadCustomerData()
+        private void ReloadCustomerData(Control changed = null)
         {
-            // EndEdit commits the bound control values into the header before the controller reads
-            // them.
+            // The changed box commits its value into the header before the controller reads it:
+            // Mono's EndEdit does not pull it, and a combo box writes its choice only when left.
+            if (changed != null)
+                foreach (Binding binding in changed.DataBindings)
+                    binding.WriteValue();
             _headerSource.EndEdit();
             _controller.ReloadCustomerData();
         }
 
-        private void ReloadProdRests()
+        private void ReloadProdRests(Control changed)
         {
+            foreach (Binding binding in changed.DataBindings)
+                binding.WriteValue();
             _headerSource.EndEdit();
             _controller.ReloadProdRests();
-            // The controller may change header fields during the reload, and ResetCurrentItem
+            // The controller may change header fields during the reload, and ResetBindings
             // pushes those changes back to the bound controls.
-            _headerSource.ResetCurrentItem();
+            _headerSource.ResetBindings(false);
         }
 
         #endregion
@@ -1339,7 +1344,7 @@ namespace NorviTor.Forms
             // for its own document type, so one change does not reload the customer twice.
             if (_docType == Common.Classes.DocType.Request)
             {
-                ReloadCustomerData();
+                ReloadCustomerData((Control)sender);
             }
         }
 
@@ -1347,7 +1352,7 @@ namespace NorviTor.Forms
         {
             if (_docType == Common.Classes.DocType.Sale)
             {
-                ReloadCustomerData();
+                ReloadCustomerData((Control)sender);
             }
         }
 
@@ -1355,7 +1360,7 @@ namespace NorviTor.Forms
         {
             if (_docType == Common.Classes.DocType.Request)
             {
-                ReloadCustomerData();
+                ReloadCustomerData((Control)sender);
             }
         }
 
@@ -1363,7 +1368,7 @@ namespace NorviTor.Forms
         {
             if (_docType == Common.Classes.DocType.Sale)
             {
-                ReloadCustomerData();
+                ReloadCustomerData((Control)sender);
             }
         }
 
@@ -1372,12 +1377,12 @@ namespace NorviTor.Forms
             if (_docType == Common.Classes.DocType.Sale)
             {
                 // The handler is detached while the product stock reloads and reattached in
-                // finally. Otherwise a selection change raised by ResetCurrentItem would re-enter
+                // finally. Otherwise a selection change raised by ResetBindings would re-enter
                 // this handler and reload the stock again.
                 _edStorageS.SelectedValueChanged -= new EventHandler(_edStorageS_SelectedValueChanged);
                 try
                 {
-                    ReloadProdRests();
+                    ReloadProdRests(_edStorageS);
                 }
                 finally
                 {
