@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Common.Controllers;
@@ -32,6 +33,39 @@ namespace NorviTor.Tests
         {
             foreach (char c in text)
                 Common.Classes.WndApiHelper.SendMessage(Focused(form).Handle, Common.Classes.WndMessages.WM_CHAR, new IntPtr(c), IntPtr.Zero);
+        }
+
+        /// <summary>Whether a control shows any dark pixel (its caption) inside its 3-pixel border.</summary>
+        private static bool ShowsCaption(Control control)
+        {
+            using (var bitmap = new Bitmap(control.Width, control.Height))
+            {
+                control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
+                for (int x = 3; x < control.Width - 3; x++)
+                    for (int y = 3; y < control.Height - 3; y++)
+                        if (bitmap.GetPixel(x, y).GetBrightness() < 0.3f)
+                            return true;
+            }
+            return false;
+        }
+
+        [Fact]
+        public void SmallButtonsAndLabelsShowTheirCaptions()
+        {
+            using (var s = new DocumentSession())
+            {
+                var view = View(s, "Маршрут");
+                Assert.True(ShowsCaption(view._btnNext));
+                Assert.True(ShowsCaption(Field<Button>(view, "_btnHelp")));
+                var labels = new bool[2];
+                Dialogs(() => s.Commands.CreateNewRequest(TestDatabase.CustomerId), form =>
+                {
+                    labels[0] = ShowsCaption(Field<Label>(form, "label1"));
+                    labels[1] = ShowsCaption(Field<Label>(form, "label2"));
+                    Menu(form, "Отменить");
+                }, Answer("закрыть накладную", DialogResult.Yes));
+                Assert.Equal(new[] { true, true }, labels);
+            }
         }
 
         [Fact]
@@ -102,7 +136,7 @@ namespace NorviTor.Tests
                 groupBox.Tag = new ProductGroupDto { Id = DrinksGroupId, Name = "Напитки" };
                 rest.Refresh();
                 Application.DoEvents();
-                Assert.Equal(0, rest.ListSource.Count);
+                Assert.Empty(rest.ListSource);
 
                 groupBox.Tag = new ProductGroupDto { Id = DairyGroupId, Name = "Молочные" };
                 rest.Refresh();

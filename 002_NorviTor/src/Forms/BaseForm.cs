@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 using Common.Classes;
 using Common.Controllers;
@@ -179,14 +180,63 @@ namespace NorviTor.Forms
                 OnActivated(EventArgs.Empty);
         }
 
+        protected override void OnLoad(EventArgs e)
+        {
+            FitCaptions(this);
+            base.OnLoad(e);
+        }
+
+        private static readonly Graphics Measuring = Graphics.FromImage(new Bitmap(1, 1));
+
         /// <summary>
-        /// Without a window manager a reused dialog shown again would stay behind its owner.
+        /// Mono draws no line of a button's or label's caption that is taller than the room inside
+        /// it, and wraps a caption that is too wide onto such a line (the handheld's draws it
+        /// clipped): a caption that does not fit gets the largest smaller size of its font that
+        /// does, at set-up and whenever it changes.
+        /// </summary>
+        public static void FitCaptions(Control parent)
+        {
+            foreach (Control c in parent.Controls)
+            {
+                if (c is Button || c is Label)
+                {
+                    FitCaption(c, EventArgs.Empty);
+                    c.TextChanged += FitCaption;
+                }
+                FitCaptions(c);
+            }
+        }
+
+        private static void FitCaption(object sender, EventArgs e)
+        {
+            Control c = (Control)sender;
+            // A button's text keeps 4 pixels from each side, but has at least the font's height.
+            int margin = c is Button ? 8 : 0;
+            Size room = c.ClientSize - c.Padding.Size - new Size(margin, margin);
+            if (room.Width <= 0)
+                return;
+            for (Font font = c.Font; font.Size > 6; font = new Font(font.FontFamily, font.Size - 0.25f, font.Style))
+            {
+                // A word wider than the room comes out wider here; Mono breaks it onto a new line.
+                SizeF text = Measuring.MeasureString(c.Text.Length > 0 ? c.Text : "0", font, room.Width);
+                if (text.Width <= room.Width && text.Height <= Math.Max(room.Height, margin > 0 ? font.Height : 0))
+                {
+                    if (font != c.Font)
+                        c.Font = font;
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Without a window manager a reused dialog shown again would stay behind its owner; it
+        /// is raised once its window is shown.
         /// </summary>
         protected override void OnVisibleChanged(EventArgs e)
         {
             base.OnVisibleChanged(e);
             if (Visible)
-                BringToFront();
+                BeginInvoke((MethodInvoker)BringToFront);
         }
 
         protected override void OnTextChanged(EventArgs e)

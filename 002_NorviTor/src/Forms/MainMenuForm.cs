@@ -474,6 +474,7 @@ namespace NorviTor.Forms
             base.OnLoad(e);
             // Layout runs on load, after InitializeComponent has set all panel sizes.
             InitLayout();
+            BaseForm.FitCaptions(this);
         }
 
         #endregion Form Events
