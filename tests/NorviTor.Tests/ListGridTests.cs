@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using Common.Classes;
 using Common.Controllers;
 using Common.DB;
 using NorviTor.Controls;
@@ -32,7 +33,7 @@ namespace NorviTor.Tests
         private static void TypeWhereFocused(Form form, string text)
         {
             foreach (char c in text)
-                Common.Classes.WndApiHelper.SendMessage(Focused(form).Handle, Common.Classes.WndMessages.WM_CHAR, new IntPtr(c), IntPtr.Zero);
+                WndApiHelper.SendMessage(Focused(form).Handle, WndMessages.WM_CHAR, new IntPtr(c), IntPtr.Zero);
         }
 
         /// <summary>Whether a control shows any dark pixel (its caption) inside its 3-pixel border.</summary>
@@ -88,6 +89,10 @@ namespace NorviTor.Tests
                 Ui.Tap(grid, last.X + 5, last.Bottom + 5);
                 // A column header.
                 Ui.Tap(grid, first.X + 5, first.Y - 5);
+                // A row chosen by its header, then Delete as the message loop hands it on.
+                Ui.Tap(grid, 3, first.Y + 5);
+                var delete = Message.Create(grid.Handle, (int)WndApiHelper.WM_KEYDOWN, new IntPtr((int)Keys.Delete), IntPtr.Zero);
+                grid.PreProcessControlMessage(ref delete);
                 Application.DoEvents();
 
                 Assert.Equal(2, Ui.Rows(grid));

@@ -336,6 +336,7 @@ namespace NorviTor.Controls
 			g.ReadOnly = true;
 			g.AllowSorting = false;
 			g.DataSourceChanged += Grid_DataSourceChanged;
+			g.PreviewKeyDown += Grid_PreviewKeyDown;
 
 			SetupScrollBars( g, info );
 			CreateGridTable( g, info );
@@ -369,6 +370,16 @@ namespace NorviTor.Controls
 			}
 			else if( source is DataTable )
 				( (DataTable)source ).DefaultView.AllowNew = false;
+		}
+
+		/// <summary>
+		/// Mono's grid removes its selected rows on Delete, read-only or not: the key goes to the
+		/// grid as a plain key, which does nothing.
+		/// </summary>
+		private static void Grid_PreviewKeyDown( object sender, PreviewKeyDownEventArgs e )
+		{
+			if( e.KeyCode == Keys.Delete )
+				e.IsInputKey = true;
 		}
 
 		private void Source_PositionChanged( object sender, EventArgs e )
