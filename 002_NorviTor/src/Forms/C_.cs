@@ -353,10 +353,12 @@ namespace NorviTor.Controls
 			}
 		}
 
+		private static readonly FieldInfo GridRows = typeof( DataGrid ).GetField( "rows", BindingFlags.Instance | BindingFlags.NonPublic );
+
 		/// <summary>
-		/// A read-only Mono grid still offers a new row while its list allows new items, and fails
-		/// on an empty list if it does not. It also moves to the list's position before it follows
-		/// a changed list, and then reads past the rows (and the first shown row) it still holds;
+		/// A read-only Mono grid still adds an item to an empty list that allows new ones, and
+		/// reads past its rows there. It also moves to the list's position before it follows a
+		/// changed list, and then reads past the rows (and the first shown row) it still holds;
 		/// the list's own PositionChanged comes first, so a grid that lags is bound again there.
 		/// </summary>
 		private void Grid_DataSourceChanged( object sender, EventArgs e )
@@ -386,7 +388,7 @@ namespace NorviTor.Controls
 		{
 			foreach( DataGrid grid in _gridInfos.Keys.Where( g => g.DataSource == sender ).ToList() )
 			{
-				Array rows = (Array)typeof( DataGrid ).GetField( "rows", BindingFlags.Instance | BindingFlags.NonPublic ).GetValue( grid );
+				Array rows = (Array)GridRows.GetValue( grid );
 				if( rows != null && rows.Length != ( (BindingSource)sender ).Count )
 				{
 					grid.DataSource = null;
