@@ -18,10 +18,7 @@ namespace NorviTor.Tests
 
         private static BaseUserControl View(DocumentSession s, string caption)
         {
-            var main = s.Commands.GetMainForm();
-            for (int i = 0; i < 9 && Field<BaseUserControl>(main, "_activeControl").Caption != caption; i++)
-                Field<BaseUserControl>(main, "_activeControl")._btnNext.PerformClick();
-            return Field<BaseUserControl>(main, "_activeControl");
+            return Ui.Page(s.Commands.GetMainForm(), caption);
         }
 
         /// <summary>The control that has the keyboard focus, as a key from the keypad reaches it.</summary>
@@ -32,8 +29,9 @@ namespace NorviTor.Tests
 
         private static void TypeWhereFocused(Form form, string text)
         {
+            // One key at a time: the focus may move between keys.
             foreach (char c in text)
-                WndApiHelper.SendMessage(Focused(form).Handle, WndMessages.WM_CHAR, new IntPtr(c), IntPtr.Zero);
+                Type(Focused(form), c.ToString());
         }
 
         /// <summary>Whether a control shows any dark pixel (its caption) inside its 3-pixel border.</summary>

@@ -148,8 +148,15 @@ namespace NorviTor.Tests
 
         public static void Page(UiSession ui, string caption)
         {
-            for (int i = 0; i < 9 && ui.ActiveView.Caption != caption; i++)
-                ui.ActiveView._btnNext.PerformClick();
+            Page(ui.Main, caption);
+        }
+
+        /// <summary>Pages the main list form to the view with the caption and returns that view.</summary>
+        public static BaseUserControl Page(Form main, string caption)
+        {
+            for (int i = 0; i < 9 && Field<BaseUserControl>(main, "_activeControl").Caption != caption; i++)
+                Field<BaseUserControl>(main, "_activeControl")._btnNext.PerformClick();
+            return Field<BaseUserControl>(main, "_activeControl");
         }
 
         public static T Find<T>(Control root, string name) where T : Control

@@ -125,11 +125,18 @@ namespace NorviTor.Forms
             while (active is ContainerControl && ((ContainerControl)active).ActiveControl != null)
                 active = ((ContainerControl)active).ActiveControl;
             if (active != null)
-            {
-                foreach (Binding binding in active.DataBindings)
-                    binding.WriteValue();
-            }
+                WriteBindings(active);
             OKClicked();
+        }
+
+        /// <summary>
+        /// The box hands what it shows to the bound object, as leaving it would; Mono's EndEdit
+        /// does not pull it.
+        /// </summary>
+        protected static void WriteBindings(Control box)
+        {
+            foreach (Binding binding in box.DataBindings)
+                binding.WriteValue();
         }
 
         protected void CancelButton_Click(object sender, EventArgs e)

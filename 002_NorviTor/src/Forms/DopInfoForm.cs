@@ -94,7 +94,7 @@ namespace NorviTor.Forms
       foreach (Control box in new Control[] { _edNotes, _edOldCnt, _edOldCntDate })
       {
         if (box.Visible)
-          box.DataBindings[0].WriteValue();
+          WriteBindings(box);
       }
       base.OKClicked();
     }

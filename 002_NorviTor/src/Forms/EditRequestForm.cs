@@ -1067,16 +1067,14 @@ namespace NorviTor.Forms
             // The changed box commits its value into the header before the controller reads it:
             // Mono's EndEdit does not pull it, and a combo box writes its choice only when left.
             if (changed != null)
-                foreach (Binding binding in changed.DataBindings)
-                    binding.WriteValue();
+                WriteBindings(changed);
             _headerSource.EndEdit();
             _controller.ReloadCustomerData();
         }
 
         private void ReloadProdRests(Control changed)
         {
-            foreach (Binding binding in changed.DataBindings)
-                binding.WriteValue();
+            WriteBindings(changed);
             _headerSource.EndEdit();
             _controller.ReloadProdRests();
             // The controller may change header fields during the reload, and ResetBindings
