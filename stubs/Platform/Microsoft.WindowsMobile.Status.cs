@@ -1,7 +1,6 @@
 // Stands in for Microsoft.WindowsMobile.Status (Windows Mobile state notifications). No device
-// state changes here, so Changed is raised only by SystemState.SimulateChange.
+// state changes here, so Changed is raised only by SimulateChange, on the SystemState a test names.
 using System;
-using System.Collections.Generic;
 
 namespace Microsoft.WindowsMobile.Status
 {
@@ -24,27 +23,17 @@ namespace Microsoft.WindowsMobile.Status
 
     public class SystemState
     {
-        private static readonly List<SystemState> Watchers = new List<SystemState>();
-        private readonly SystemProperty _property;
-
         public event ChangeEventHandler Changed;
 
         public SystemState(SystemProperty property)
         {
-            _property = property;
-            lock (Watchers) Watchers.Add(this);
         }
 
-        /// <summary>Test hook: raises Changed (on the caller's thread) on every SystemState that watches the property.</summary>
-        public static void SimulateChange(SystemProperty property, object newValue)
+        /// <summary>Test hook: raises Changed on this SystemState, on the caller's thread.</summary>
+        public void SimulateChange(object newValue)
         {
-            SystemState[] watchers;
-            lock (Watchers) watchers = Watchers.FindAll(w => w._property == property).ToArray();
-            foreach (var w in watchers)
-            {
-                if (w.Changed != null)
-                    w.Changed(w, new ChangeEventArgs(newValue));
-            }
+            if (Changed != null)
+                Changed(this, new ChangeEventArgs(newValue));
         }
     }
 }

@@ -86,13 +86,10 @@ namespace NorviTor.Tests
 
         public void Dispose()
         {
-            // Closed ends the GPS thread within its 3 s beat (Close would wait for it). Every
-            // manager made stays a watcher of the power-source stand-in, so this one is left with
-            // its receiver closed and nothing buffered.
+            // Closed ends the GPS thread within its 3 s beat (Close would wait for it).
             var gps = Session.GpsManager;
             gps.GPSState = GPSState.Closed;
             ((GpsService)typeof(GpsManager).GetProperty("GpsService", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gps, null)).Stop();
-            gps.WriteInfoRightNow(0, -1);
             Session.SmsCmdController.Dispose();
             foreach (var form in Session.FormsManager.Forms.ToList())
                 form.Dispose();
@@ -295,7 +292,9 @@ namespace NorviTor.Tests
             var minute = (int)DateTime.Now.TimeOfDay.TotalMinutes;
             var inTimetable = minute >= 360 && minute < 1200 && (minute - 360) % 7 < 2;
 
-            SystemState.SimulateChange(SystemProperty.PowerSource, 1);
+            // the power-source watcher of this program's GPS manager; those of closed programs stay still
+            var power = (SystemState)typeof(GpsManager).GetProperty("SystemState", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_program.Session.GpsManager, null);
+            power.SimulateChange(1);
 
             if (inTimetable)
             {
