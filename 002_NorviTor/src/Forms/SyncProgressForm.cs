@@ -130,6 +130,7 @@ namespace NorviTor.Forms
             this.Location = new Point(0, 0);
             this.MinimizeBox = false;
             this.Name = "SyncProgressForm";
+            this.StartPosition = FormStartPosition.Manual;
             this.Text = "Синхронизация данных";
             this.WindowState = FormWindowState.Maximized;
             this._pnBase.ResumeLayout(false);

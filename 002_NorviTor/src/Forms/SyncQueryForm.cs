@@ -329,6 +329,7 @@ namespace NorviTor.Forms
 			this.Controls.Add(this._pnBase);
 			this.Menu = this._mainMenu;
 			this.Name = "SyncQueryForm";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Синхронизация данных";
 			this._pnBase.ResumeLayout(false);
 			this.panel3.ResumeLayout(false);
