@@ -33,11 +33,12 @@ namespace NorviTor.Tests
         }
 
         [Fact]
-        public void PaymentWithoutFirmAndDocumentWithoutStorageAreSaved()
+        public void PaymentWithoutFirmOrCustomerAndDocumentWithoutStorageAreSaved()
         {
-            var payment = new PaymentDto { Id = Guid.NewGuid(), DocDate = DateTime.Now, Number = "2", CustomerId = TestDatabase.CustomerId, DebetId = TestDatabase.DebetId + 1, Summa = 50m };
+            var payment = new PaymentDto { Id = Guid.NewGuid(), DocDate = DateTime.Now, Number = "2", DebetId = TestDatabase.DebetId + 1, Summa = 50m };
             _provider.UpdateItem(@"select * from pay_hd where id = @id", payment.Id, payment, DataConverter.SetPaymentRowData);
             Assert.Equal(DBNull.Value, TestDatabase.Scalar(_dbPath, "select firm_id from pay_hd where id = @id", "@id", payment.Id));
+            Assert.Equal(DBNull.Value, TestDatabase.Scalar(_dbPath, "select cust_id from pay_hd where id = @id", "@id", payment.Id));
 
             var doc = NewDoc();
             doc.StorageId = null;

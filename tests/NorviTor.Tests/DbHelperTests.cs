@@ -164,6 +164,32 @@ namespace NorviTor.Tests
         }
 
         [Fact]
+        public void SavesReportFalseWhenTheDatabaseCannotBeOpened()
+        {
+            var helper = Open();
+            var doc = helper.NewDoc(DocType.Request);
+            doc.CustomerId = TestDatabase.CustomerId;
+            var payment = helper.NewPayment();
+            payment.CustomerId = TestDatabase.CustomerId;
+            payment.Summa = 10m;
+            var details = new BindingSource { DataSource = typeof(CoupureDetailDto) };
+            var coupure = helper.NewCoupure(details);
+            File.Delete(_dbPath);
+
+            bool docSaved = true, paymentSaved = true, coupureSaved = true;
+            // the first open fails with a message; later opens are refused
+            Assert.Equal(1, ClosedMessageBoxes(() =>
+            {
+                docSaved = helper.SetDoc(doc);
+                paymentSaved = helper.SetPayment(payment);
+                coupureSaved = helper.SetCoupure(coupure, details);
+            }));
+            Assert.False(docSaved);
+            Assert.False(paymentSaved);
+            Assert.False(coupureSaved);
+        }
+
+        [Fact]
         public void LogLinesGoToSvcLogElseToTheLogFile()
         {
             var helper = Open();

@@ -67,5 +67,18 @@ namespace NorviTor.Tests
             Assert.Equal(3, controller.DatesSource.Count);
             Assert.Same(chosen, controller.DatesSource.Current);
         }
+
+        [Fact]
+        public void DateComparerTakesEntriesOfOneDateAsOneWhateverTheirDescription()
+        {
+            var dates = new[]
+            {
+                new DatesDto { Date = DateTime.Today, Description = "Маршрут" },
+                new DatesDto { Date = DateTime.Today, Description = "Заявка" },
+                new DatesDto { Date = DateTime.Today },
+            };
+
+            Assert.Single(System.Linq.Enumerable.Distinct(dates, new DateComparer()));
+        }
     }
 }

@@ -209,5 +209,17 @@ namespace NorviTor.Tests
             Assert.False(_session.DbHelper.IsDatabaseValid);
             Assert.Equal(0, _session.DbHelper.Firms.Count);
         }
+
+        [Fact]
+        public void DialUpParametersHoldEachTextInItsWideField()
+        {
+            var dialParams = new RASManager.RASDIALPARAMS { entryName = "GPRS", password = "pass" };
+            dialParams.size = System.Runtime.InteropServices.Marshal.SizeOf(dialParams);
+
+            var bytes = RASManager.RASDIALPARAMS.ToBytes(dialParams);
+
+            var at = (int)System.Runtime.InteropServices.Marshal.OffsetOf(typeof(RASManager.RASDIALPARAMS), "password");
+            Assert.Equal("pass", System.Text.Encoding.Unicode.GetString(bytes, at, 8));
+        }
     }
 }

@@ -168,7 +168,7 @@ namespace Common.Classes
                     {
                         bw.Write(Encoding.Unicode.GetBytes(value.entryName));
                     }
-                    offset += RAS_MaxIpxAddress;
+                    offset += (RAS_MaxEntryName + 1) * RAS_CHAR_SIZE;
                     // Seeks from the start to the next field's offset, so a short string does not
                     // move the later fields.
                     bw.Seek(offset, SeekOrigin.Begin);
@@ -177,14 +177,14 @@ namespace Common.Classes
                     {
                         bw.Write(Encoding.Unicode.GetBytes(value.phoneNumber));
                     }
-                    offset += RAS_MaxPhoneNumber + 1;
+                    offset += (RAS_MaxPhoneNumber + 1) * RAS_CHAR_SIZE;
                     bw.Seek(offset, SeekOrigin.Begin);
                     //Callback Number
                     if (value.callbackNumber != null)
                     {
                         bw.Write(Encoding.Unicode.GetBytes(value.callbackNumber));
                     }
-                    offset += RAS_MaxCallbackNumber + 1;
+                    offset += (RAS_MaxCallbackNumber + 1) * RAS_CHAR_SIZE;
                     bw.Seek(offset, SeekOrigin.Begin);
 
                     //User Name
@@ -192,21 +192,21 @@ namespace Common.Classes
                     {
                         bw.Write(Encoding.Unicode.GetBytes(value.userName));
                     }
-                    offset += UNLEN + 1;
+                    offset += (UNLEN + 1) * RAS_CHAR_SIZE;
                     bw.Seek(offset, SeekOrigin.Begin);
                     //Password
                     if (value.password != null)
                     {
                         bw.Write(Encoding.Unicode.GetBytes(value.password));
                     }
-                    offset += PWLEN + 1;
+                    offset += (PWLEN + 1) * RAS_CHAR_SIZE;
                     bw.Seek(offset, SeekOrigin.Begin);
                     //Domain
                     if (value.domain != null)
                     {
                         bw.Write(Encoding.Unicode.GetBytes(value.domain));
                     }
-                    offset += DNLEN + 1;
+                    offset += (DNLEN + 1) * RAS_CHAR_SIZE;
                     bw.Seek(offset, SeekOrigin.Begin);
 
                     //The remaining values
@@ -484,9 +484,9 @@ namespace Common.Classes
                     //Call api 
                     int result = RasEnumDevices(ptrToRasDevInfo, ref size, ref devicesReturned);
 
-                    if (result != (int)RasError.ERROR_SUCCESS)
+                    if (result == (int)RasError.ERROR_BUFFER_TOO_SMALL)
                     {
-                        //something went wrong
+                        //the buffer was too small: size now holds what the API asked for
                         retry = true;
                     }
                     else if (result == (int)RasError.ERROR_SUCCESS)
@@ -538,9 +538,9 @@ namespace Common.Classes
 
                     int result = RasEnumConnections(ptrToRasConn, ref size, ref entriesReturned);
 
-                    if (result != (int)RasError.ERROR_SUCCESS)
+                    if (result == (int)RasError.ERROR_BUFFER_TOO_SMALL)
                     {
-                        //try again
+                        //try again with the size the API asked for
                         retry = true;
                     }
                     else if (result == (int)RasError.ERROR_SUCCESS)
@@ -560,6 +560,7 @@ namespace Common.Classes
                 {
                     if (ptrToRasConn != IntPtr.Zero)
                         Marshal.FreeHGlobal(ptrToRasConn);
+                    ptrToRasConn = IntPtr.Zero;
                 }
             } while (retry);
 
@@ -621,6 +622,7 @@ namespace Common.Classes
         public static int GetStatus()
         {
             RASCONNSTATUS status = new RASCONNSTATUS();
+            status.dwSize = (uint)Marshal.SizeOf(status);
 
             uint result = RasGetConnectStatus(m_pRasSession, ref status);
 

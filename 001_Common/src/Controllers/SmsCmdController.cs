@@ -35,9 +35,9 @@ namespace Common.Controllers
         public SmsCmdController(AppSession appSession)
         {
             AppSession = appSession;
-            // NotifyAndDelete keeps every intercepted SMS out of the inbox, whether or not its
-            // sender is allowed.
-            MessageInterceptor = new MessageInterceptor(InterceptionAction.NotifyAndDelete, false);
+            // Notify leaves every SMS in the inbox: the interceptor has no condition, so deleting
+            // would also take the user's ordinary messages.
+            MessageInterceptor = new MessageInterceptor(InterceptionAction.Notify, false);
             MessageInterceptor.MessageReceived += MessageInterceptor_MessageReceived;
         }
 

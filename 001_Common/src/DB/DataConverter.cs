@@ -101,8 +101,7 @@ namespace Common.DB
         //docDetail
         public static DocDetailDto DocDetailRowToDto(DataRow row)
         {
-            // Id is read as nullable, although SetDocDetailRowData writes it back without
-            // converting null to DBNull.
+            // Id is read as nullable; SetDocDetailRowData writes a null back as DBNull.
             var item = new DocDetailDto
             {
                 Id = row["id"] as Guid?,
@@ -192,7 +191,7 @@ namespace Common.DB
         /// </summary>
         public static void SetDocDetailRowData(DocDetailDto item, DataRow row)
         {
-            row["id"] = item.Id;
+            row["id"] = ToDbNull(item.Id);
             row["ord_id"] = item.DocId;
             row["prod_id"] = item.ProdId;
             row["cnt"] = item.Count;
@@ -234,7 +233,7 @@ namespace Common.DB
         public static void SetPaymentRowData(PaymentDto item, DataRow row)
         {
             row["id"] = item.Id;
-            row["cust_id"] = item.CustomerId;
+            row["cust_id"] = ToDbNull(item.CustomerId);
             row["dt_pay"] = item.DocDate;
             row["num"] = item.Number;
             row["type_id"] = item.TypeId;

@@ -15,9 +15,8 @@ namespace Common.DB
 
 		public int GetHashCode(DatesDto obj)
 		{
-			// Items that are equal must produce the same hash, so this relies on ToString giving
-			// equal text for equal dates.
-			return obj.ToString().ToLower().GetHashCode();
+			// Items that are equal must produce the same hash, so it is the date's.
+			return obj.Date.GetHashCode();
 		}
 	}
 }

@@ -981,6 +981,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                             try
                             {
                                 var tr = DbProvider.BeginTransaction();
+                                var committed = false;
 
                                 try
                                 {
@@ -1043,6 +1044,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                     // by a listener lands in the catch below after the commit has
                                     // already happened.
                                     tr.Commit();
+                                    committed = true;
                                     var updMode = UpdatableDataEntity.None;
 
                                     switch (header.DocType)
@@ -1064,7 +1066,8 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                 }
                                 catch (Exception exception)
                                 {
-                                    tr.Rollback();
+                                    // Nothing to roll back once committed.
+                                    if (!committed) tr.Rollback();
                                     MessageBox.Show(exception.Message);
                                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
                                     return false;
@@ -1079,12 +1082,18 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                 base.DbProvider.CloseConnection();
                             }
                         }
+                        else
+                        {
+                            // a database that cannot be opened saves nothing
+                            return false;
+                        }
                     }
                 }
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    return false;
                 }
                 return true;
             }
@@ -1213,6 +1222,7 @@ from pay_hd
                                 try
                                 {
                                     var tr = DbProvider.BeginTransaction();
+                                    var committed = false;
                                     try
                                     {
                                         payment.CustomerName = GetCustomerName(payment.CustomerId);
@@ -1222,6 +1232,7 @@ from pay_hd
                                         DbProvider.UpdateItem(@"select * from pay_hd where id = @id", payment.Id, payment, DataConverter.SetPaymentRowData);
                                         SetLastDocNumber("PAYMENT_NUM", payment.Number);
                                         tr.Commit();
+                                        committed = true;
 
                                         DoOnDataModelChanged(UpdatableDataEntity.Payment, payment, false);
 
@@ -1233,7 +1244,8 @@ from pay_hd
                                     }
                                     catch (Exception exception)
                                     {
-                                        tr.Rollback();
+                                        // Nothing to roll back once committed.
+                                        if (!committed) tr.Rollback();
                                         MessageBox.Show(exception.Message);
                                         this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
                                         return false;
@@ -1248,6 +1260,11 @@ from pay_hd
                                     base.DbProvider.CloseConnection();
                                 }
                             }
+                            else
+                            {
+                                // a database that cannot be opened saves nothing
+                                return false;
+                            }
                         }
                     }
                 }
@@ -1255,6 +1272,7 @@ from pay_hd
                 {
                     MessageBox.Show(exception.Message);
                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    return false;
                 }
                 return true;
             }
@@ -1432,6 +1450,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                             try
                             {
                                 var tr = DbProvider.BeginTransaction();
+                                var committed = false;
                                 try
                                 {
                                     header.CurrencyName = GetCurrencyName(header.CurrencyId);
@@ -1441,11 +1460,13 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                                     // same transaction as the header.
                                     base.DbProvider.UpdateItems(@"select * from coupure_det where id = @id", items, DataConverter.SetCoupureDetailRowData);
                                     tr.Commit();
+                                    committed = true;
                                     DoOnDataModelChanged(UpdatableDataEntity.Coupure, header, false);
                                 }
                                 catch (Exception exception)
                                 {
-                                    tr.Rollback();
+                                    // Nothing to roll back once committed.
+                                    if (!committed) tr.Rollback();
                                     MessageBox.Show(exception.Message);
                                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
                                     return false;
@@ -1460,12 +1481,18 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                                 base.DbProvider.CloseConnection();
                             }
                         }
+                        else
+                        {
+                            // a database that cannot be opened saves nothing
+                            return false;
+                        }
                     }
                 }
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
                     this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    return false;
                 }
                 return true;
             }

@@ -23,7 +23,8 @@ namespace ValidatingTextFields
         {
             RegisteredControls.Add(controlForValidating);
             
-            // Registering adds another handler every time; UnRegister does not remove it.
+            // One handler per control, however often it is registered; UnRegister removes it.
+            controlForValidating.Key.Validating -= Control_Validating;
             controlForValidating.Key.Validating +=     new System.ComponentModel.CancelEventHandler(Control_Validating);
         }
 
@@ -35,9 +36,9 @@ namespace ValidatingTextFields
                 return;
             }
 
-            // Controls are matched by Name, so two controls with the same name share the first
-            // registration.
-            var result = RegisteredControls.Find(cfv => cfv.Key.Name == ctl.Name);
+            // Controls are matched by reference, so two controls with the same name keep their
+            // own registrations.
+            var result = RegisteredControls.Find(cfv => cfv.Key == ctl);
 
             // Find returns the default pair (null, null) when nothing matches.
             if(result.Equals(new KeyValuePair<Control, List<IValidator>>(null, null)))
@@ -82,9 +83,9 @@ namespace ValidatingTextFields
 
         public void UnRegister(Control ctl)
         {
-            // Removes only the first pair with this name and leaves the Validating handler
-            // attached.
-            var result = RegisteredControls.Find(cfv => cfv.Key.Name == ctl.Name);
+            // Removes only the first pair of this control, and its Validating handler.
+            ctl.Validating -= Control_Validating;
+            var result = RegisteredControls.Find(cfv => cfv.Key == ctl);
             if (!result.Equals(new KeyValuePair<Control, List<IValidator>>(null, null)))
             {
                 RegisteredControls.Remove(result);

@@ -171,7 +171,7 @@ namespace Microsoft.WindowsMobile.Samples.Location
         /// <returns>String representation of the degrees, minutes and seconds</returns>
         public override string ToString()
         {
-            return this.degrees + "d " + this.minutes + "' " + this.seconds + "\"";
+            return (this.isPositive ? "" : "-") + this.degrees + "d " + this.minutes + "' " + this.seconds + "\"";
         }
     
     }
