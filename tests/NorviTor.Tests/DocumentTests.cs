@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Common.Classes;
 using Common.Controllers;
 using Common.DB;
+using Common.GPS;
 using NorviTor.Controls;
 using Xunit;
 using static NorviTor.Tests.DocumentSession;
@@ -152,6 +153,19 @@ namespace NorviTor.Tests
         }
 
         [Fact]
+        public void TheDocumentOfADebtOpensOnlyWithTheEditRight()
+        {
+            using (var s = new DocumentSession(d =>
+            {
+                d.Execute("update ord_hd set deb_id = @d where id = @id", "@d", TestDatabase.DebetId, "@id", TestDatabase.RequestId);
+                d.Execute("insert into conf (sect, name, value) values ('ADMIN', 'REQUESTEDIT', '0')");
+            }))
+            {
+                Dialogs(() => s.Commands.ShowByDebetDoc(TestDatabase.DebetId), Answer(AdminHelper.AccessDenied, DialogResult.OK));
+            }
+        }
+
+        [Fact]
         public void SaleFromARequestTakesItsCustomerAndLinesAndTheAgentsStorage()
         {
             using (var s = new DocumentSession())
@@ -281,6 +295,22 @@ namespace NorviTor.Tests
                 Dialogs(() => s.Commands.ShowSaleHistory("Молоко", TestDatabase.MilkId, "Иванов", TestDatabase.CustomerId), history =>
                 {
                     Field<TabControl>(history, "tcMain").SelectedIndex = 2;
+                    ScrollDown(Field<UpDownScroller>(history, "_upDown"));
+                    Assert.Equal(1, Field<DataGrid>(history, "_grAddInfo").CurrentRowIndex);
+                    Menu(history, "Закрыть");
+                });
+            }
+        }
+
+        [Fact]
+        public void StockHistoryWithoutACustomerScrollsTheGridOfTheShownTab()
+        {
+            using (var s = new DocumentSession())
+            {
+                // From the stock list: no customer, so the sales tab is gone.
+                Dialogs(() => s.Commands.ShowSaleHistory("Молоко", TestDatabase.MilkId, string.Empty, 0), history =>
+                {
+                    Field<TabControl>(history, "tcMain").SelectedIndex = 1;
                     ScrollDown(Field<UpDownScroller>(history, "_upDown"));
                     Assert.Equal(1, Field<DataGrid>(history, "_grAddInfo").CurrentRowIndex);
                     Menu(history, "Закрыть");
@@ -452,6 +482,26 @@ namespace NorviTor.Tests
 
                 Assert.Equal(TestDatabase.CustomerId, s.Scalar("select cust_id from ord_hd where type_id = 4"));
                 Assert.Equal(3m, s.Scalar("select det.cnt from ord_det det join ord_hd d on d.id = det.ord_id where d.type_id = 4 and det.prod_id = @p", "@p", TestDatabase.BreadId));
+            }
+        }
+
+        [Fact]
+        public void DocumentsClosedWithoutSavingPutGpsBackOnItsTimetable()
+        {
+            using (var s = new DocumentSession())
+            {
+                var gps = s.Session.GpsManager;
+                Dialogs(() => s.Controller<StorCheckController>().Add_Click(null, EventArgs.Empty),
+                    form => Menu(form, "Отменить"), Answer("закрыть накладную", DialogResult.Yes));
+                Assert.Equal(GPSState.Execution, gps.GPSState);
+
+                Dialogs(() => s.Controller<GoodsBackController>().Add_Click(null, EventArgs.Empty),
+                    form => Menu(form, "Отменить"), Answer("закрыть накладную", DialogResult.Yes));
+                Assert.Equal(GPSState.Execution, gps.GPSState);
+
+                Dialogs(() => s.Commands.ShowEditRequestForm(Listed(s, DocType.Request, "41")),
+                    form => Menu(form, "Отменить"), Answer("закрыть накладную", DialogResult.Yes));
+                Assert.Equal(GPSState.Execution, gps.GPSState);
             }
         }
 

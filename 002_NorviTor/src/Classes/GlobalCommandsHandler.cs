@@ -180,10 +180,10 @@ namespace NorviTor.Classes
                 switch(dto.DocType)
                 {
                     case Common.Classes.DocType.Request:
-                        command = "REQUESTADD";
+                        command = "REQUESTEDIT";
                         break;
                     case Common.Classes.DocType.Sale:
-                        command = "SALEADD";
+                        command = "SALEEDIT";
                         break;                        
                 }
                 // The access and database checks run only after the document is found, so a

@@ -262,7 +262,7 @@ namespace NorviTor.Forms
 				_controller.EnableEvents();
 			}
 
-			// The GPS state stays StartedByUser until OK restores Execution.
+			// The GPS state stays StartedByUser while the form is open; closing it restores Execution.
 			_appSession.GpsManager.GPSState = GPSState.StartedByUser;
 			_controller.Open(DocType.GoodsBack, dto, customerId);
 			OpenForm();
@@ -281,9 +281,11 @@ namespace NorviTor.Forms
 
 			_edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeybordInDoc;
 
-			// This blocks until the form closes. The keyboard choice is then saved and the header
-			// source and controller are cleared for the next open.
+			// This blocks until the form closes. GPS goes back to Execution however it closed, the
+			// keyboard choice is saved and the header source and controller are cleared for the
+			// next open.
 			ShowDialog();
+			_appSession.GpsManager.GPSState = GPSState.Execution;
 
 			_appSession.AppSettings.ShowKeybordInDoc = _edToggleKeyboard.Checked;
 

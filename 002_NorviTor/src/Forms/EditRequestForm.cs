@@ -1226,8 +1226,9 @@ namespace NorviTor.Forms
 
                 // Blocks until the dialog closes. The combo handlers attached above are live only
                 // while the dialog is open, and they are detached in finally so a later Open does
-                // not stack a second copy.
+                // not stack a second copy. GPS goes back to Execution however the dialog closed.
                 ShowDialog();
+                _appSession.GpsManager.GPSState = GPSState.Execution;
                 // The keyboard visibility chosen here is remembered for the next document. This
                 // line is skipped if the dialog throws.
                 _appSession.AppSettings.ShowKeybordInDoc = _edToggleKeyboard.Checked;

@@ -639,8 +639,8 @@ namespace NorviTor.Forms
             {
                 _controller.EnableEvents();
             }
-            // GPS is started by the user for the time the document is open. OKClicked
-            // switches it back to Execution only after a successful save.
+            // GPS is started by the user for the time the document is open. Closing the form,
+            // saved or not, switches it back to Execution.
             _appSession.GpsManager.GPSState = GPSState.StartedByUser;
             _controller.Open(DocType.StorCheck, dto, customerId);
 
@@ -661,9 +661,10 @@ namespace NorviTor.Forms
             _edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeybordInDoc;
 
             // ShowDialog blocks until the form closes, so the lines after it run once per
-            // document. They save the keyboard setting and clear the state for the next New or
-            // Edit on this form instance.
+            // document. They put GPS back to Execution, save the keyboard setting and clear the
+            // state for the next New or Edit on this form instance.
             ShowDialog();
+            _appSession.GpsManager.GPSState = GPSState.Execution;
 
             _appSession.AppSettings.ShowKeybordInDoc = _edToggleKeyboard.Checked;
 

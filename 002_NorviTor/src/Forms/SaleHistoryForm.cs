@@ -285,8 +285,9 @@ namespace NorviTor.Forms
 
         protected override DataGrid GetActiveGrid()
         {
-            // Picks the grid by tab position and falls back to the sales list for any other index.
-            switch (tcMain.SelectedIndex)
+            // Picks the grid by tab position, counted as if the sales tab were there (with no
+            // customer it is removed), and falls back to the sales list for any other index.
+            switch (tcMain.SelectedIndex + (tcMain.TabPages.Contains(tabPage1) ? 0 : 1))
             {
                 case 0:
                     return _grList;
