@@ -155,5 +155,28 @@ namespace NorviTor.Tests
                 Assert.Equal(3, s.Scalar("select cnt from coupure_det where doc_id = @id and nom = 50", "@id", id));
             }
         }
+
+        [Fact]
+        public void CashCountOpenedAgainHasNewRowsAndASentOneKeepsItsRate()
+        {
+            using (var s = new DocumentSession(d => d.Execute("update coupure_hd set dt_doc = @dt, state = 1", "@dt", DateTime.Today)))
+            {
+                TextBox firstBox = null;
+                Dialogs(() => s.Controller<CoupureController>().Add_Click(null, EventArgs.Empty), form =>
+                {
+                    firstBox = Field<Panel>(form, "_pnContainer").Controls.Cast<CoupureNominal>().First().CountTextBox;
+                    firstBox.Focus();
+                    Menu(form, "Отменить");
+                });
+                Assert.True(firstBox.IsDisposed);
+
+                var sent = s.Controller<CoupureController>().ListSource.Cast<CoupureDto>().Single(c => c.Id == TestDatabase.CoupureId);
+                Dialogs(() => s.Commands.ShowEditCoupureForm(sent), form =>
+                {
+                    Assert.False(Field<TextBox>(form, "_edCourse").Enabled);
+                    Menu(form, "ОК");
+                });
+            }
+        }
     }
 }

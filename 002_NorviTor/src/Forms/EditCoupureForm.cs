@@ -107,7 +107,11 @@ namespace NorviTor.Forms
 				nominal.CoupureDetail = null;
 			}
 
-			_pnContainer.Controls.Clear();
+			// Disposing a row also takes it out of the container; the keypad waits for a box of
+			// the next opening to be focused.
+			for (int i = _pnContainer.Controls.Count - 1; i >= 0; i--)
+				_pnContainer.Controls[i].Dispose();
+			_activeControl = null;
 		}
 
 		private void SetReadOnlyState(bool readOnly)
@@ -115,6 +119,7 @@ namespace NorviTor.Forms
       _pnContainer.Enabled = !readOnly;
 			_edCurrency.Enabled = _pnContainer.Enabled;
 			_dtDoc.Enabled = _pnContainer.Enabled;
+			_edCourse.Enabled = _pnContainer.Enabled;
 			_keyboard.Enabled = _pnContainer.Enabled;
 		}
 
