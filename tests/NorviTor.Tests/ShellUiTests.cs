@@ -478,6 +478,26 @@ namespace NorviTor.Tests
         }
 
         [Fact]
+        public void TheDateListFitsALandscapeScreen()
+        {
+            using (var ui = new UiSession(withDatabase: true))
+            {
+                Ui.Page(ui, "Дебеторка");
+                // Wider than the height below the caption.
+                ui.Session.FormsManager.GetForm<FilterForm>().ClientSize = new System.Drawing.Size(320, 188);
+                int bottom = 0, height = 0;
+                Ui.WhenShown<FilterForm>(f =>
+                {
+                    bottom = Ui.Find<Panel>(f, "_pnDates").Bottom;
+                    height = f.ClientSize.Height;
+                    Ui.Press(f, "Отменить");
+                });
+                Ui.Tap(ui.ActiveView.DateFilter);
+                Assert.InRange(bottom, 1, height);
+            }
+        }
+
+        [Fact]
         public void DraggingAListScrollsItAndStopsAtItsEnds()
         {
             using (var ui = new UiSession(withDatabase: true))

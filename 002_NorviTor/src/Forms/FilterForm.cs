@@ -77,9 +77,9 @@ namespace NorviTor.Forms
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            // The date panel gets at least the full client width in height, even when that is
-            // taller than the space below the caption.
-            _pnDates.Height = Math.Max(ClientRectangle.Width, ClientRectangle.Height - panel1.Height);
+            // The date panel takes the space below the caption, on a portrait and a landscape
+            // screen alike (only one of the two panels is shown at a time).
+            _pnDates.Height = ClientRectangle.Height - panel1.Height;
 
             if (_appSession.AppSettings.ShowUpDown)
             {
