@@ -792,6 +792,11 @@ namespace NorviTor.Controls
                       lb.Visible = false;
                   };
 
+                grid.Disposed += delegate(object sender, EventArgs e)
+                  {
+                      graphics.Dispose();
+                  };
+
                 grid.CurrentCellChanged += delegate(object sender, EventArgs e)
                    {
                        // A row or column number of -1 means there is no current cell, so no

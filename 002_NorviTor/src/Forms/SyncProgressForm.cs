@@ -262,9 +262,11 @@ namespace NorviTor.Forms
             try
             {
                 // Synchronize is called before ShowDialog; progress raised before the dialog is
-                // shown reaches controls that are not yet visible.
+                // shown reaches controls that are not yet visible. A start that failed has already
+                // closed the form, so it is not shown.
                 this.StartSynchronization();
-                this.ShowDialog();
+                if (_result)
+                    this.ShowDialog();
                 // A non-empty LastError overrides the result even when the dialog closed through
                 // the complete event.
                 if (!String.IsNullOrEmpty(_syncManager.LastError))
@@ -276,6 +278,7 @@ namespace NorviTor.Forms
             catch(Exception e) 
             {
                 MessageBox.Show(e.Message, "NorviTor");
+                _result = false;
             }
 
             // Handlers are removed with new delegates of the same target and method, which matches
