@@ -280,6 +280,7 @@ namespace NorviTor.Classes
 			_container.Paint += OnPaint;
 			_container.MouseUp += OnMouseUp;
 			_container.MouseDown += OnMouseDown;
+			_container.Disposed += OnContainerDisposed;
 
 			// This must run after _container is set, because it reads its BackColor. It must also
 			// run before the layout is built, because CreateButtonInfo measures text with both
@@ -715,10 +716,10 @@ namespace NorviTor.Classes
 
                                     if (letter == ".")
                                     {
-                                        // The "." key is sent as the current culture's currency
+                                        // The "." key is sent as the current culture's number
                                         // decimal separator. letter[0] sends only that separator's
                                         // first char.
-                                        letter = CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+                                        letter = CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
                                     }
 
                                     OnButtonClicked(this, new ButtonClickedArgs {Letter = letter[0]});
@@ -760,6 +761,25 @@ namespace NorviTor.Classes
             // This repaints the current layout from the buffer. That wipes the press highlight and
             // echo and shows any caps or layout change made on MouseDown.
             ReDraw();
+        }
+
+        /// <summary>
+        /// The buffer, pens, brushes and fonts are released together with the container.
+        /// </summary>
+        private void OnContainerDisposed(object sender, EventArgs e)
+        {
+            _drawBuffer.Dispose();
+            _penBtnBorder.Dispose();
+            _brushBtnFill.Dispose();
+            _brushBtnFillSelect.Dispose();
+            _brushBtnLettersEnabled.Dispose();
+            _brushBtnLettersDisabled.Dispose();
+            _brushBtnLettersSelect.Dispose();
+            _brushBtnLargeLetters.Dispose();
+            _brushBtnFillLarge.Dispose();
+            _brushBackground.Dispose();
+            _letterFont.Dispose();
+            _letterLargeFont.Dispose();
         }
 
         #endregion
