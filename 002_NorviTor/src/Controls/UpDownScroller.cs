@@ -115,9 +115,8 @@ namespace NorviTor.Controls
 					OnButtonClicked(this, new UpDownButtonClickedArgs() { KeyData = _pressedButton });
 				}
 
-				// The timer starts even when the press misses both buttons, and then repeats the
-				// last key pressed.
-				_timer.Enabled = true;
+				// The timer starts only when the press hits a button, and then repeats that key.
+				_timer.Enabled = _rectUpBtn.Contains(e.X, e.Y) || _rectDownBtn.Contains(e.X, e.Y);
 			}
 		}
 
@@ -126,6 +125,19 @@ namespace NorviTor.Controls
 			base.OnMouseUp(e);
 			_timer.Enabled = false;
 			Invalidate();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				_timer.Dispose();
+				_penButton.Dispose();
+				_brushButton.Dispose();
+				_brushSelectButton.Dispose();
+				_brushArrow.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 
 		private void _timer_Tick(object sender, EventArgs e)
