@@ -64,6 +64,10 @@ namespace NorviTor.Forms
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                _bgPen.Dispose();
+            }
             base.Dispose(disposing);
         }
 
