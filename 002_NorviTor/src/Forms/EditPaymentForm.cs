@@ -145,6 +145,7 @@ namespace NorviTor.Forms
         /// <param name="baseDoc">Документ основания - Дебиторка</param>
         public void OpenByBase(DebetDto baseDoc)
         {
+            _paymentDocDto = null;
             // The form is shown only when the controller accepts the base document; otherwise the
             // controller's partial state is cleared.
             if (_controller.OpenByBase(baseDoc))
@@ -163,6 +164,7 @@ namespace NorviTor.Forms
         /// <param name="baseDoc">Документ основания - Заказом</param>
         public void OpenByBase(DocDto baseDoc)
         {
+            _paymentDocDto = null;
             if (_controller.OpenByBase(baseDoc))
             {
                 OpenForm();
