@@ -502,6 +502,9 @@ namespace NorviTor.Tests
                 Dialogs(() => s.Commands.ShowEditRequestForm(Listed(s, DocType.Request, "41")),
                     form => Menu(form, "Отменить"), Answer("закрыть накладную", DialogResult.Yes));
                 Assert.Equal(GPSState.Execution, gps.GPSState);
+
+                Dialogs(() => s.Controller<PaymentController>().Add_Click(null, EventArgs.Empty), form => Menu(form, "Отменить"));
+                Assert.Equal(GPSState.Execution, gps.GPSState);
             }
         }
 

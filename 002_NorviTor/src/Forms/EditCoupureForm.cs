@@ -176,8 +176,8 @@ namespace NorviTor.Forms
 				return;
 			}
 
-			// EndEdit pushes pending header edits such as date, currency and rate into the bound
-			// object before saving.
+			// The OK key has already handed the focused box (say the rate) to the bound header;
+			// EndEdit commits the header's pending edits before saving.
 			_headerSource.EndEdit();
 			foreach (var tab in _pnContainer.Controls)
 			{

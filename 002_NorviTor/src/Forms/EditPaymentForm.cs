@@ -131,8 +131,8 @@ namespace NorviTor.Forms
 
         private void Open(PaymentDto doc)
         {
-            // GPS tracking runs while the form is open; it goes back to the timetable only after a successful
-            // save, so OpenByBase and Cancel leave it unchanged here.
+            // GPS tracking runs while the form is open; closing the form, saved or not, puts it back
+            // on the timetable.
             _appSession.GpsManager.GPSState = GPSState.StartedByUser;
 
             _controller.Open(doc);
@@ -183,6 +183,7 @@ namespace NorviTor.Forms
             SetReadOnlyState();
 
             ShowDialog();
+            _appSession.GpsManager.GPSState = GPSState.Execution;
 
             // Runs after ShowDialog returns, whether the user saved or cancelled, so a reused form
             // starts empty.
