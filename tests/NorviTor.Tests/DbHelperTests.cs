@@ -161,23 +161,11 @@ namespace NorviTor.Tests
             // the rollback took the header and the number with it
             Assert.Null(helper.GetDoc(doc.Id));
             Assert.Equal("41", helper.GetConfValue("USER", "REQUEST_NUM"));
-        }
 
-        [Fact]
-        public void SavesReportFalseWhenTheDatabaseCannotBeOpened()
-        {
-            var helper = Open();
-            var doc = helper.NewDoc(DocType.Request);
-            doc.CustomerId = TestDatabase.CustomerId;
-            var payment = helper.NewPayment();
-            payment.CustomerId = TestDatabase.CustomerId;
-            payment.Summa = 10m;
-            var details = new BindingSource { DataSource = typeof(CoupureDetailDto) };
-            var coupure = helper.NewCoupure(details);
+            // a database that cannot be opened: the first open fails with a message, later ones
+            // are refused
             File.Delete(_dbPath);
-
-            bool docSaved = true, paymentSaved = true, coupureSaved = true;
-            // the first open fails with a message; later opens are refused
+            docSaved = paymentSaved = coupureSaved = true;
             Assert.Equal(1, ClosedMessageBoxes(() =>
             {
                 docSaved = helper.SetDoc(doc);
