@@ -148,16 +148,10 @@ namespace NorviTor.Tests
             var details = new BindingSource { DataSource = typeof(CoupureDetailDto) };
             var coupure = helper.NewCoupure(details);
 
-            bool docSaved = true, paymentSaved = true, coupureSaved = true;
-            Assert.Equal(3, ClosedMessageBoxes(() =>
-            {
-                docSaved = helper.SetDoc(doc);
-                paymentSaved = helper.SetPayment(payment);
-                coupureSaved = helper.SetCoupure(coupure, details);
-            }));
-            Assert.False(docSaved);
-            Assert.False(paymentSaved);
-            Assert.False(coupureSaved);
+            var saved = new bool[3];
+            Action saveAll = () => saved = new[] { helper.SetDoc(doc), helper.SetPayment(payment), helper.SetCoupure(coupure, details) };
+            Assert.Equal(3, ClosedMessageBoxes(saveAll));
+            Assert.Equal(new[] { false, false, false }, saved);
             // the rollback took the header and the number with it
             Assert.Null(helper.GetDoc(doc.Id));
             Assert.Equal("41", helper.GetConfValue("USER", "REQUEST_NUM"));
@@ -165,16 +159,8 @@ namespace NorviTor.Tests
             // a database that cannot be opened: the first open fails with a message, later ones
             // are refused
             File.Delete(_dbPath);
-            docSaved = paymentSaved = coupureSaved = true;
-            Assert.Equal(1, ClosedMessageBoxes(() =>
-            {
-                docSaved = helper.SetDoc(doc);
-                paymentSaved = helper.SetPayment(payment);
-                coupureSaved = helper.SetCoupure(coupure, details);
-            }));
-            Assert.False(docSaved);
-            Assert.False(paymentSaved);
-            Assert.False(coupureSaved);
+            Assert.Equal(1, ClosedMessageBoxes(saveAll));
+            Assert.Equal(new[] { false, false, false }, saved);
         }
 
         [Fact]
