@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Common.Classes;
 using Common.Controllers;
@@ -78,7 +79,7 @@ namespace NorviTor.Tests
                 new DatesDto { Date = DateTime.Today },
             };
 
-            Assert.Single(System.Linq.Enumerable.Distinct(dates, new DateComparer()));
+            Assert.Single(dates.Distinct(new DateComparer()));
         }
     }
 }

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Common.Classes;
@@ -214,12 +216,12 @@ namespace NorviTor.Tests
         public void DialUpParametersHoldEachTextInItsWideField()
         {
             var dialParams = new RASManager.RASDIALPARAMS { entryName = "GPRS", password = "pass" };
-            dialParams.size = System.Runtime.InteropServices.Marshal.SizeOf(dialParams);
+            dialParams.size = Marshal.SizeOf(dialParams);
 
             var bytes = RASManager.RASDIALPARAMS.ToBytes(dialParams);
 
-            var at = (int)System.Runtime.InteropServices.Marshal.OffsetOf(typeof(RASManager.RASDIALPARAMS), "password");
-            Assert.Equal("pass", System.Text.Encoding.Unicode.GetString(bytes, at, 8));
+            var at = (int)Marshal.OffsetOf(typeof(RASManager.RASDIALPARAMS), "password");
+            Assert.Equal("pass", Encoding.Unicode.GetString(bytes, at, 8));
         }
     }
 }
