@@ -387,14 +387,15 @@ namespace Common.Classes
             {
                 return false;
             }
-            RegistryKey _conn = null, tempConn = null;
+            RegistryKey _conn = null, tempConn = null, providerKey = null, connectionsKey = null;
             _conn = Registry.LocalMachine;
             // The entry goes under the Connections key of this Connection Manager provider, in a
             // subkey named after the entry.
-            _conn = _conn.CreateSubKey(@"Comm\ConnMgr\Providers\{7C4B7A38-5FF7-4bc1-80F6-5DA7870BB1AA}");
-            _conn = _conn.CreateSubKey("Connections");
+            providerKey = _conn = _conn.CreateSubKey(@"Comm\ConnMgr\Providers\{7C4B7A38-5FF7-4bc1-80F6-5DA7870BB1AA}");
+            connectionsKey = _conn = _conn.CreateSubKey("Connections");
             tempConn = _conn.CreateSubKey(entryName);
             _conn = _conn.CreateSubKey(entryName);
+            tempConn.Close();
             _conn.SetValue("EntryType", 2, RegistryValueKind.DWord);
             _conn.SetValue("Enabled", 1, RegistryValueKind.DWord);
             _conn.SetValue("RequirePW", 0, RegistryValueKind.DWord);
@@ -402,6 +403,8 @@ namespace Common.Classes
             // NewGUID returns an empty string if CoCreateGuid fails.
             _conn.SetValue("ConnectionGUID", NewGUID(), RegistryValueKind.String);
             _conn.Close();
+            connectionsKey.Close();
+            providerKey.Close();
             return true;
         }
 
