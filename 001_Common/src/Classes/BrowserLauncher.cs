@@ -68,9 +68,7 @@ namespace Common.Classes
         {
             var settPath = Path.Combine(appSession.AppPath, SETT_FOLDER);
 
-            var path = Path.Combine(settPath, string.Format("{0}.html", reportFormName));
-
-            return path;
+            return Path.Combine(settPath, string.Format("{0}.html", reportFormName));
         }
 
         private const string HELP_FOLDER = "HTML";
@@ -79,9 +77,7 @@ namespace Common.Classes
         {
             var settPath = Path.Combine(appSession.AppPath, HELP_FOLDER);
 
-            string path = Path.Combine(settPath, string.Format("{0}.html", helpFileName));
-            
-            return path;
+            return Path.Combine(settPath, string.Format("{0}.html", helpFileName));
         }
         
         private static void BrowserStart(string path)

@@ -25,8 +25,7 @@ namespace Common.Classes
             {
                 return null;
             }
-            T result = (T)Controllers[type];
-            return result;
+            return (T)Controllers[type];
         }
         public Dictionary<Type, BaseController> Controllers { get; private set; }
         public void Add(BaseController controller)
