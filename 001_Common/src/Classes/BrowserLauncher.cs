@@ -39,7 +39,7 @@ namespace Common.Classes
 
         #region Private methods
 
-        private const string SETT_FOLDER = "Reports";
+        private const string REPORTS_FOLDER = "Reports";
 
         /// <summary>
         /// Returns false only when the write fails; an error while opening the file is not caught
@@ -66,18 +66,18 @@ namespace Common.Classes
 
         private static string GetReportPath(string reportFormName, AppSession appSession)
         {
-            var settPath = Path.Combine(appSession.AppPath, SETT_FOLDER);
+            var reportsPath = Path.Combine(appSession.AppPath, REPORTS_FOLDER);
 
-            return Path.Combine(settPath, string.Format("{0}.html", reportFormName));
+            return Path.Combine(reportsPath, string.Format("{0}.html", reportFormName));
         }
 
         private const string HELP_FOLDER = "HTML";
 
         private static string GetHelpPath(string helpFileName, AppSession appSession)
         {
-            var settPath = Path.Combine(appSession.AppPath, HELP_FOLDER);
+            var helpPath = Path.Combine(appSession.AppPath, HELP_FOLDER);
 
-            return Path.Combine(settPath, string.Format("{0}.html", helpFileName));
+            return Path.Combine(helpPath, string.Format("{0}.html", helpFileName));
         }
         
         private static void BrowserStart(string path)
