@@ -166,9 +166,8 @@ namespace Common.Classes
             this.EventAggregator.Listen(this.SyncManager);
             this.EventAggregator.Listen(this);
 
-            // Despite its name, this runs synchronously, so the controllers are created after
-            // DbHelper.Init returns.
-            AsyncInitDb();
+            // This runs synchronously, so the controllers are created after DbHelper.Init returns.
+            InitDb();
 
             this.InitControllers();
         }
@@ -201,7 +200,7 @@ namespace Common.Classes
             this.ControllerManager.Add(new SearchCustomerController(this));
         }
 
-        private void AsyncInitDb()
+        private void InitDb()
         {
             DbHelper.Init();
         }
