@@ -270,12 +270,12 @@ namespace Common.Classes
                 // unparsable is queried again on every read.
                 if ((this.DbHelper != null) && (this._defaultStorageId == 0))
                 {
-                    string comm = this.DbHelper.GetConfValue("USER", "DEP");
+                    string storageId = this.DbHelper.GetConfValue("USER", "DEP");
                     try
                     {
                         // Convert.ToInt32 returns 0 for a null string instead of throwing, so a
                         // missing value also leaves the marker at 0.
-                        this._defaultStorageId = Convert.ToInt32(comm);
+                        this._defaultStorageId = Convert.ToInt32(storageId);
                     }
                     catch
                     {
@@ -314,10 +314,10 @@ namespace Common.Classes
             {
                 if ((this.DbHelper != null) && (!this._defaultFirmId.HasValue))
                 {
-                    string comm = this.DbHelper.GetConfValue("USER", "FIRM");
+                    string firmId = this.DbHelper.GetConfValue("USER", "FIRM");
                     try
                     {
-                        this._defaultFirmId = Convert.ToInt32(comm);
+                        this._defaultFirmId = Convert.ToInt32(firmId);
                     }
                     catch
                     {
@@ -334,10 +334,10 @@ namespace Common.Classes
             {
                 if ((this.DbHelper != null) && (!this._maxDocPos.HasValue))
                 {
-                    string comm = this.DbHelper.GetConfValue("USER", "MAX_DOC_ITEMS_COUNT");
+                    string maxDocItems = this.DbHelper.GetConfValue("USER", "MAX_DOC_ITEMS_COUNT");
                     try
                     {
-                        this._maxDocPos = Convert.ToInt32(comm);
+                        this._maxDocPos = Convert.ToInt32(maxDocItems);
                     }
                     catch
                     {
