@@ -25,8 +25,8 @@ namespace Common.Classes
             Rectangle rect = new Rectangle(0, 0, 240, 240);
             Bitmap bmp = new Bitmap(rect.Width, rect.Height);
             Graphics g = Graphics.FromImage(bmp);
-            IntPtr hdc = WndApiHelper.GetDesktopWindow();
-            IntPtr sourceDc = WndApiHelper.GetDC(hdc);
+            IntPtr desktopWindow = WndApiHelper.GetDesktopWindow();
+            IntPtr sourceDc = WndApiHelper.GetDC(desktopWindow);
 
             WndApiHelper.BitBlt(
                g.GetHdc(),
@@ -53,7 +53,7 @@ namespace Common.Classes
             string fileName = Path.Combine(exceptionsPath, string.Format("{0}_{1}", "SomeName", DateTime.Now.Second));
 
             // The screen DC must be released to the desktop window it was taken from.
-            WndApiHelper.ReleaseDC(hdc, sourceDc);
+            WndApiHelper.ReleaseDC(desktopWindow, sourceDc);
             g.ReleaseHdc();
             bmp.Save(fileName + ".png", System.Drawing.Imaging.ImageFormat.Png);
             bmp.Dispose();
