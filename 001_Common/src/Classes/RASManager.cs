@@ -603,9 +603,9 @@ namespace Common.Classes
             dialParams.size = Marshal.SizeOf(dialParams);
             dialParams.entryName = pEntryName;
             dialParams.password = pPassword;
-            byte[] tmps = RASDIALPARAMS.ToBytes(dialParams);
+            byte[] dialParamsBytes = RASDIALPARAMS.ToBytes(dialParams);
             // On success the new session handle is stored in m_pRasSession.
-            int result = RasDial(IntPtr.Zero, IntPtr.Zero, tmps, uint.MaxValue, IntPtr.Zero, ref m_pRasSession);
+            int result = RasDial(IntPtr.Zero, IntPtr.Zero, dialParamsBytes, uint.MaxValue, IntPtr.Zero, ref m_pRasSession);
 
             if (result != (int)RasError.ERROR_SUCCESS)
             {
@@ -669,8 +669,8 @@ namespace Common.Classes
             for (int i = 0; i < count; i++)
             {
                 // Uses 64-bit arithmetic so the address does not overflow int.
-                IntPtr currentProc = new IntPtr(ptr.ToInt64() + (i * size));
-                arr[i] = (T)Marshal.PtrToStructure(currentProc, typeof(T));
+                IntPtr itemPtr = new IntPtr(ptr.ToInt64() + (i * size));
+                arr[i] = (T)Marshal.PtrToStructure(itemPtr, typeof(T));
             }
             return arr;
         }
