@@ -34,7 +34,7 @@ namespace Common.Classes
         /// <summary>
         /// Day names indexed by (int)DayOfWeek, Sunday first.
         /// </summary>
-        public static readonly string[] DAY_NAMES1 = { "Вс", "Пн", "Вт", "Ср", "Чт", "Пт", "Сб" };
+        public static readonly string[] DAY_NAMES_BY_DAY_OF_WEEK = { "Вс", "Пн", "Вт", "Ср", "Чт", "Пт", "Сб" };
 
         /// <summary>
         /// Banknote values; a new cash count gets one zero line for each.

@@ -2086,7 +2086,7 @@ where price_type = @price_type and price_id = @price_id
                                     // The day name is indexed by DayOfWeek, Sunday = 0.
                                     var paymentDate = (DateTime)row["dt_value"];
                                     var dow = paymentDate.DayOfWeek;
-                                    var dayName = Constants.DAY_NAMES1[(int)dow];
+                                    var dayName = Constants.DAY_NAMES_BY_DAY_OF_WEEK[(int)dow];
                                     var dto = new DatesDto() { Date = paymentDate.Date, DateType = DatesType.ByDate, Description = string.Format("{0:dd.MM} {1}", paymentDate, dayName) };
                                     source.Add(dto);
                                     // Today's entry becomes current if it is present. Otherwise
