@@ -2,7 +2,7 @@ namespace Common.Classes
 {
     /// <summary>
     /// A wave file played on the device's speaker. This machine has no audio device, so Play
-    /// stands in for the device call and plays nothing.
+    /// plays nothing.
     /// </summary>
     public class Sound
     {
