@@ -383,7 +383,7 @@ namespace Common.Classes
             rasinfo[348] = 1;
 
             result = RasSetEntryProperties(null, entryName, ref rasEntry, rasEntry.dwSize, rasinfo, bufSize);
-            if (result != 0)
+            if (result != (int)RasError.ERROR_SUCCESS)
             {
                 return false;
             }
