@@ -10,9 +10,9 @@ using System.Text.RegularExpressions;
 namespace ValidatingTextFields
 {
     /// <summary>
-    /// RegularExpressinoValidator - Создаем обработчики регулярных выражений.
+    /// RegularExpressionValidator - Создаем обработчики регулярных выражений.
     /// </summary>
-    public class RegularExpressinoValidator : IValidator
+    public class RegularExpressionValidator : IValidator
     {
         #region Fields
         
@@ -49,7 +49,7 @@ namespace ValidatingTextFields
         /// </summary>
         /// <param name="regex">Регулярное выражение</param>
         /// <param name="errorMessage">Текст ошибки</param>
-        public RegularExpressinoValidator(Regex regex, String errorMessage)
+        public RegularExpressionValidator(Regex regex, String errorMessage)
         {
             // An empty field passes only if the pattern can match an empty string.
             Regex = regex;
