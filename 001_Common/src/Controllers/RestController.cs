@@ -71,14 +71,14 @@ namespace Common.Controllers
             }
             
             var items = _internalList.List as BindingList<ProdRestDto>;
-            IEnumerable<ProdRestDto> sortedItems = items;
+            IEnumerable<ProdRestDto> filteredItems = items;
 
             var filter = _view.GetFilter();
 
             if (filter != null)
             {
                 if (filter.ProductGroup != null)
-                    sortedItems = sortedItems.Where(d => d.GroupId == filter.ProductGroup.Id);
+                    filteredItems = filteredItems.Where(d => d.GroupId == filter.ProductGroup.Id);
 
                 if (!string.IsNullOrEmpty(filter.FreeText))
                 {
@@ -89,13 +89,13 @@ namespace Common.Controllers
                     var search = new[] { src, _translitConverter.CyrToTranslit(src), _translitConverter.TranslitToCyr(src), _translitConverter.DecodeCyr(src), _translitConverter.DecodeLatin(src) };
                     // A product matches when any variant occurs in its name or code, compared in
                     // lower case.
-                    sortedItems = sortedItems.Where(d => search.Any(s => d.ProdName.ToLower().Contains(s) || d.ProdCode.ToLower().Contains(s)));
+                    filteredItems = filteredItems.Where(d => search.Any(s => d.ProdName.ToLower().Contains(s) || d.ProdCode.ToLower().Contains(s)));
                 }
             }
 
             // The filtered sequence is evaluated here; the Where clauses stay lazy until this
             // point.
-            ListSource.LoadFromList(sortedItems, false);
+            ListSource.LoadFromList(filteredItems, false);
 
             // Changing the list may move the current product, so the stock grid is rescheduled
             // after every reload.
