@@ -93,10 +93,7 @@ namespace Common.Controllers
             {
                 // Sums other payments of this order with state below 3, each converted by its rate
                 // (rate 1 when none is stored).
-                const string query =
-                    "select sum(amount*coalesce(course, 1)) amount from pay_hd where coalesce(state, 0) < 3 and ord_id = @doc_id and id <> @id";
-
-                _payedAmount = _appSession.DbHelper.GetPayedAmount(baseDoc.Id, Guid.Empty, query);
+                _payedAmount = _appSession.DbHelper.GetPayedAmount(baseDoc.Id, Guid.Empty, DbConstants.GetDocPayedAmount);
                 
                 // Example: order total 1000, already paid 400, so 600 is proposed.
                 DocHeader.Summa = docTotal - _payedAmount;
