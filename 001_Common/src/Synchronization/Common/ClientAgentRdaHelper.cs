@@ -17,7 +17,7 @@ namespace Common.Synchronization.Common
         public ClientAgentRdaHelper(string rdaUrl, string localConnStr, SyncProxySettings proxySettings)
         {
             _syncTables = new System.Collections.Generic.List<SyncInfoItem>();
-            _dbHelper = new DbHelper(localConnStr);
+            _dbHelper = new SyncDbHelper(localConnStr);
             _rdaUrl = rdaUrl;
             _localConnStr = localConnStr;
             _proxySettings = proxySettings;
@@ -270,7 +270,7 @@ namespace Common.Synchronization.Common
         private readonly SyncProxySettings _proxySettings;
 
         private readonly System.Collections.Generic.List<SyncInfoItem> _syncTables;
-        private readonly DbHelper _dbHelper;
+        private readonly SyncDbHelper _dbHelper;
 
         #endregion
     }

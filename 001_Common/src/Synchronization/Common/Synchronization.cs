@@ -85,10 +85,10 @@ namespace Common.Synchronization.Common
 
     }
 
-    public class DbHelper
+    public class SyncDbHelper
     {
         private readonly string _connStr;
-        public DbHelper(string connStr)
+        public SyncDbHelper(string connStr)
         {
             _connStr = connStr;
         }
