@@ -1,6 +1,6 @@
 // Stand-in for the office server's SOAP layer (an ASMX sync web service): reads the zipped
 // document/literal calls the handheld's WebServiceProxy sends and writes zipped answers and faults
-// in the shapes that proxy reads (GzipSoapExtensions.cs: a ZIP archive with one entry).
+// in the shapes that proxy reads (CompressionSoapExtension.cs: a ZIP archive with one entry).
 using System;
 using System.Collections.Generic;
 using System.Data;
