@@ -36,7 +36,7 @@ namespace Common.Synchronization
         private bool _isInitialized = false;
 
 
-        readonly Dictionary<string, SyncGroup> _listGrops=new Dictionary<string, SyncGroup>();
+        readonly Dictionary<string, SyncGroup> _syncGroups=new Dictionary<string, SyncGroup>();
 
         public ClientAgent(AppSession appSession)
         {
@@ -289,8 +289,8 @@ namespace Common.Synchronization
 
         private SyncGroup GetGroup(string groupName)
         {
-            if (!_listGrops.ContainsKey(groupName)) _listGrops.Add(groupName, new SyncGroup(groupName));
-            return _listGrops[groupName];
+            if (!_syncGroups.ContainsKey(groupName)) _syncGroups.Add(groupName, new SyncGroup(groupName));
+            return _syncGroups[groupName];
         }
     }
 }

@@ -54,11 +54,11 @@ namespace Common.Synchronization.Common
         /// Stays null until assigned, so check before iterating. The setter keeps the caller's
         /// collection itself, so later changes to it show through here.
         /// </summary>
-        private System.Collections.ObjectModel.Collection<string> dDL;
+        private System.Collections.ObjectModel.Collection<string> ddl;
         public System.Collections.ObjectModel.Collection<string> DDL
         {
-            get { return dDL; }
-            set { dDL = value; }
+            get { return ddl; }
+            set { ddl = value; }
         }
     }
 }
