@@ -144,8 +144,7 @@ namespace Common.Synchronization
             set
             {
                 _hostName = value;
-                var serviceProxy = (ServiceProxy) RemoteProvider;
-                serviceProxy.SetUrl(GetSyncUrl());
+                ((ServiceProxy) RemoteProvider).SetUrl(GetSyncUrl());
                 _rdaHelper.SetUrl(GetRdaUrl());
             }
         }
@@ -153,15 +152,13 @@ namespace Common.Synchronization
         private SyncProvider GetProxy()
         {
            var wsProxy = new global::Common.Synchronization.WebServiceProxy(GetSyncUrl());
-           var authHeader = new AuthHeader {Username = UserName, Password = Password};
-           wsProxy.AuthHeaderValue = authHeader;
+           wsProxy.AuthHeaderValue = new AuthHeader {Username = UserName, Password = Password};
            return new ServiceProxy(wsProxy);
         }
 
          public void ResetError()
         {
-            var serviceProxy = (ServiceProxy) RemoteProvider;
-            serviceProxy.Error = null;
+            ((ServiceProxy) RemoteProvider).Error = null;
         }
 
         private void ResetConfParam(string name, string value)
@@ -185,14 +182,12 @@ namespace Common.Synchronization
 
         private bool IsErrorExists()
         {
-            var serviceProxy = (ServiceProxy) RemoteProvider;
-            return serviceProxy.Error != null;
+            return ((ServiceProxy) RemoteProvider).Error != null;
         }
 
         private SyncInfo GetSyncInfo(SyncSession syncSession)
         {
-            var serviceProxy= (ServiceProxy) RemoteProvider;
-            return serviceProxy.GetSyncInfo(syncSession);
+            return ((ServiceProxy) RemoteProvider).GetSyncInfo(syncSession);
         }
 
         private SyncInfoItem GetSyncItem(string itemName)

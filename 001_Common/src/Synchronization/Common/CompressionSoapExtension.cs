@@ -112,14 +112,12 @@ namespace Common.Synchronization.Common
                 case SoapMessageStage.AfterSerialize:
                     // Rewinds the serialized message so it is compressed from the start.
                     _newStream.Seek(0, SeekOrigin.Begin);
-                    var pStream0 = new ProgressStream(_oldStream);
-                    SZip(_newStream, pStream0);
+                    SZip(_newStream, new ProgressStream(_oldStream));
                     break;
 
                 //перед десериализацией
                 case SoapMessageStage.BeforeDeserialize:
-                    var pStream1 = new ProgressStream(_oldStream);
-                    UnSZip(pStream1, _newStream);
+                    UnSZip(new ProgressStream(_oldStream), _newStream);
                     // Rewinds the decompressed message so deserialization reads it from the start.
                     _newStream.Seek(0, SeekOrigin.Begin);
                     break;

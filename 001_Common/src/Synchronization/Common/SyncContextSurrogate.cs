@@ -34,7 +34,7 @@ namespace Common.Synchronization.Common
 
           public SyncContext GetContext()
           {
-              SyncContext context = new SyncContext
+              return new SyncContext
               {
                   BatchCount = this.BatchCount,
                   GroupProgress = this.GroupProgress,
@@ -42,8 +42,6 @@ namespace Common.Synchronization.Common
                   NewAnchor = this.NewAnchor,
                   OriginatorId = this.OriginatorId
               };
-
-              return context;
           }
     }
 }
