@@ -208,7 +208,7 @@ namespace Common.DB
                     // The message is shortened to 50 characters for the small screen, while the
                     // full exception goes to the log.
                     MessageBox.Show(exception.Message.CutString(50));
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
             }
         }
@@ -525,7 +525,7 @@ group by d.dep_id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
             }
         }
@@ -565,7 +565,7 @@ group by d.dep_id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
             }
         }
@@ -691,7 +691,7 @@ group by d.dep_id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
 
                 return res;
@@ -747,7 +747,7 @@ join cust_plan r on r.cust_id = c.id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 finally
                 {
@@ -835,7 +835,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                     catch (Exception exception)
                     {
                         MessageBox.Show(exception.Message);
-                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                     }
                     finally
                     {
@@ -886,7 +886,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 return null;
             }
@@ -962,7 +962,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 return result;
             }
@@ -1069,7 +1069,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                     // Nothing to roll back once committed.
                                     if (!committed) tr.Rollback();
                                     MessageBox.Show(exception.Message);
-                                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                                     return false;
                                 }
                                 finally
@@ -1092,7 +1092,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                     return false;
                 }
                 return true;
@@ -1160,7 +1160,7 @@ from pay_hd
                     catch (Exception exception)
                     {
                         MessageBox.Show(exception.Message);
-                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                     }
                     finally
                     {
@@ -1201,7 +1201,7 @@ from pay_hd
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 return result;
             }
@@ -1247,7 +1247,7 @@ from pay_hd
                                         // Nothing to roll back once committed.
                                         if (!committed) tr.Rollback();
                                         MessageBox.Show(exception.Message);
-                                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                                         return false;
                                     }
                                     finally
@@ -1271,7 +1271,7 @@ from pay_hd
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                     return false;
                 }
                 return true;
@@ -1310,7 +1310,7 @@ from pay_hd
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 return 0;
             }
@@ -1389,7 +1389,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                     catch (Exception exception)
                     {
                         MessageBox.Show(exception.Message);
-                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                        this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                     }
                     finally
                     {
@@ -1431,7 +1431,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 return result;
             }
@@ -1468,7 +1468,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                                     // Nothing to roll back once committed.
                                     if (!committed) tr.Rollback();
                                     MessageBox.Show(exception.Message);
-                                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                                     return false;
                                 }
                                 finally
@@ -1491,7 +1491,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                     return false;
                 }
                 return true;
@@ -1565,7 +1565,7 @@ group by det.prod_id, prod.name
                 }
                 catch (Exception exception)
                 {
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
             }
         }
@@ -2003,7 +2003,7 @@ where price_type = @price_type and price_id = @price_id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
             }
         }
@@ -2037,7 +2037,7 @@ where price_type = @price_type and price_id = @price_id
                             {
                                 tr.Rollback();
                                 MessageBox.Show(exception.Message);
-                                this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                                this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                             }
                             finally
                             {
@@ -2053,7 +2053,7 @@ where price_type = @price_type and price_id = @price_id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 return true;
             }
@@ -2108,7 +2108,7 @@ where price_type = @price_type and price_id = @price_id
                 catch (Exception exception)
                 {
                     MessageBox.Show(exception.Message);
-                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), "1");
+                    this.WriteLog(string.Format("({0}) {1}", System.Reflection.MethodInfo.GetCurrentMethod().Name, exception), DbConstants.LogTypeError);
                 }
                 finally
                 {
@@ -2150,12 +2150,12 @@ where price_type = @price_type and price_id = @price_id
 
         public void WriteProblems(string error)
         {
-            WriteLog(error, "2");
+            WriteLog(error, DbConstants.LogTypeProblem);
         }
 
         public void WriteLog(string error)
         {
-            WriteLog(error, "1");
+            WriteLog(error, DbConstants.LogTypeError);
         }
 
         public void WriteLog(string message, string type)
