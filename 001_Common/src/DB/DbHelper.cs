@@ -2084,10 +2084,10 @@ where price_type = @price_type and price_id = @price_id
                                     // Each value is the document date cut to its day by the
                                     // convert style 20 text, so every calendar day appears once.
                                     // The day name is indexed by DayOfWeek, Sunday = 0.
-                                    var paymentDate = (DateTime)row["dt_value"];
-                                    var dow = paymentDate.DayOfWeek;
+                                    var dateValue = (DateTime)row["dt_value"];
+                                    var dow = dateValue.DayOfWeek;
                                     var dayName = Constants.DAY_NAMES_BY_DAY_OF_WEEK[(int)dow];
-                                    var dto = new DatesDto() { Date = paymentDate.Date, DateType = DatesType.ByDate, Description = string.Format("{0:dd.MM} {1}", paymentDate, dayName) };
+                                    var dto = new DatesDto() { Date = dateValue.Date, DateType = DatesType.ByDate, Description = string.Format("{0:dd.MM} {1}", dateValue, dayName) };
                                     source.Add(dto);
                                     // Today's entry becomes current if it is present. Otherwise
                                     // the position stays on "all", which is always added first
