@@ -24,7 +24,7 @@ namespace Common.DB
 		/// Returns null when Description is null or not a whole number, because the parse error is
 		/// swallowed.
 		/// </summary>
-		public int? DescriprionAsInt
+		public int? DescriptionAsInt
 		{
 			get
 			{
