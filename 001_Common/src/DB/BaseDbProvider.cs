@@ -183,7 +183,7 @@ namespace Common.DB {
                     }
                 }
             } finally {
-                if (command != null) ((IDisposable)command).Dispose();
+                if (command != null) command.Dispose();
             }
             return tbl;
         }

@@ -57,7 +57,7 @@ namespace Common.DB
         /// </summary>
         public object Clone()
         {
-            return this.MemberwiseClone() as CoupureDto;
+            return this.MemberwiseClone();
         }
 
         #endregion

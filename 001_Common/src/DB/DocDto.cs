@@ -69,7 +69,7 @@ namespace Common.DB
 		/// </summary>
 		public object Clone()
 		{
-			return base.MemberwiseClone() as DocDto;
+			return base.MemberwiseClone();
 		}
 
 		#endregion

@@ -106,7 +106,7 @@ namespace Common.DB {
         public object Clone() {
             // MemberwiseClone makes a shallow copy, so the clone shares its BaseDebet and BaseDoc
             // instances with the original.
-            return this.MemberwiseClone() as PaymentDto;
+            return this.MemberwiseClone();
         }
 
         #endregion ICloneable Members
