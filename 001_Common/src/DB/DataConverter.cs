@@ -26,7 +26,7 @@ namespace Common.DB
             // A direct cast such as (short) throws if the column is DBNull or holds another type.
             // "as" casts return null in both cases, so only the nullable members tolerate empty
             // columns.
-            var item = new ShortSimpleDictionaryDto
+            return new ShortSimpleDictionaryDto
             {
                 Id = (short)row["id"],
                 Name = row["name"] as string,
@@ -34,13 +34,12 @@ namespace Common.DB
                 Default = row["def"] as bool?,
                 Ident = row["ident"] as string
             };
-            return item;
         }
 
         //intSimpleDict
         public static IntSimpleDictionaryDto IntSimpleDictionaryRowToDto(DataRow row)
         {
-            var item = new IntSimpleDictionaryDto
+            return new IntSimpleDictionaryDto
             {
                 Id = (int)row["id"],
                 Name = row["name"] as string,
@@ -48,14 +47,13 @@ namespace Common.DB
                 Default = row["def"] as bool?,
                 Ident = row["ident"] as string
             };
-            return item;
         }
 
         //route
         public static RouteDto RouteRowToDto(DataRow row)
         {
             // dt_plan is read as a short, not as a date, so the column must hold a small integer.
-            var item = new RouteDto
+            return new RouteDto
             {
                 CustomerId = (int)row["cust_id"],
                 CustomerName = row["cust_name"] as string,
@@ -64,7 +62,6 @@ namespace Common.DB
                 CustomerPhone = row["phone"] as string,
                 LicenceExpiry = row["dt_lic"] as DateTime?
             };
-            return item;
         }
 
         //doc
@@ -72,7 +69,7 @@ namespace Common.DB
         {
             // Id, type_id, dt_doc, cust_id, pay_type and tax_type must never be DBNull, because
             // their direct casts throw.
-            var item = new DocDto
+            return new DocDto
             {
                 Id = (Guid)row["id"],
                 ParentId = row["parent_id"] as Guid?,
@@ -95,14 +92,13 @@ namespace Common.DB
                 DebetId = row["deb_id"] as int?,
                 Discount = row["disc"] as short?
             };
-            return item;
         }
 
         //docDetail
         public static DocDetailDto DocDetailRowToDto(DataRow row)
         {
             // Id is read as nullable; SetDocDetailRowData writes a null back as DBNull.
-            var item = new DocDetailDto
+            return new DocDetailDto
             {
                 Id = row["id"] as Guid?,
                 ProdId = (int)row["prod_id"],
@@ -117,30 +113,27 @@ namespace Common.DB
                 OldUnitType = row["old_un"] as short?,
                 Notes = row["notes"] as string
             };
-            return item;
         }
         //total
         public static TotalDto DocTotalRowToDto(DataRow row)
         {
             // DocTotalRowToDto and DocIntTotalRowToDto differ only in the type expected in
             // "total". Using the wrong one gives a null Total rather than an error.
-            var item = new TotalDto
+            return new TotalDto
             {
                 Id = (Guid)row["id"],
                 Total = row["total"] as decimal?
 
             };
-            return item;
         }
         public static TotalDto DocIntTotalRowToDto(DataRow row)
         {
-            var item = new TotalDto
+            return new TotalDto
             {
                 Id = (Guid)row["id"],
                 Total = row["total"] as int?
 
             };
-            return item;
         }
 
         /// <summary>
@@ -148,13 +141,12 @@ namespace Common.DB
         /// </summary>
         public static TotalDto TodaySaleRowToDto(DataRow row)
         {
-            var item = new TotalDto
+            return new TotalDto
             {
                 IntId = row["id"] as int?,
                 Total = row["total"] as decimal?
 
             };
-            return item;
         }
 
         /// <summary>
@@ -208,7 +200,7 @@ namespace Common.DB
         //payment
         public static PaymentDto PaymentRowToDto(DataRow row)
         {
-            var item = new PaymentDto
+            return new PaymentDto
             {
                 Id = (Guid)row["id"],
                 DocDate = (DateTime)row["dt_pay"],
@@ -224,7 +216,6 @@ namespace Common.DB
                 State = row["state"] as short?
 
             };
-            return item;
         }
         /// <summary>
         /// cust_id is assigned twice. The second assignment, through ToDbNull, is the one that
@@ -249,7 +240,7 @@ namespace Common.DB
         //debet
         public static DebetDto DebetRowToDto(DataRow row)
         {
-            var item = new DebetDto
+            return new DebetDto
             {
                 Id = (int)row["id"],
                 DocDate = (DateTime)row["dt_doc"],
@@ -262,22 +253,20 @@ namespace Common.DB
                 CurrencyId = row["curr_id"] as short?,
                 PaymentType = row["type_id"] as short?
             };
-            return item;
         }
         //debetПолучено
         public static DebetPayed DebetPayedRowToDto(DataRow row)
         {
-            var item = new DebetPayed
+            return new DebetPayed
             {
                 Id = (int)row["id"],
                 Total = row["total"] as decimal?
             };
-            return item;
         }
         //customer
         public static CustomerDto CustomerRowToDto(DataRow row)
         {
-            var item = new CustomerDto
+            return new CustomerDto
             {
                 Id = (int)row["id"],
                 Name = row["name"] as string,
@@ -300,13 +289,12 @@ namespace Common.DB
                 PriceId = row["price_id"] as string,
                 Discount = row["disc"] as short?
             };
-            return item;
         }
 
         //coupure
         public static CoupureDto CoupureRowToDto(DataRow row)
         {
-            var item = new CoupureDto
+            return new CoupureDto
             {
                 Id = (Guid)row["id"],
                 DocDate = (DateTime)row["dt_doc"],
@@ -314,19 +302,17 @@ namespace Common.DB
                 CurrencyId = row["curr_id"] as short?,
                 Course = row["course"] as decimal?
             };
-            return item;
         }
         //coupureDetail
         public static CoupureDetailDto CoupureDetailRowToDto(DataRow row)
         {
-            var item = new CoupureDetailDto
+            return new CoupureDetailDto
             {
                 Id = (Guid)row["id"],
                 CoupureId = (Guid)row["doc_id"],
                 Nominal = (int)row["nom"],
                 Count = (int)row["cnt"]
             };
-            return item;
         }
         //coupure
         public static void SetCoupureRowData(CoupureDto item, DataRow row)
@@ -348,7 +334,7 @@ namespace Common.DB
         //prodRest
         public static ProdRestDto ProdRestRowToDto(DataRow row)
         {
-            var item = new ProdRestDto
+            return new ProdRestDto
             {
                 GroupId = row["group_id"] as int?,
                 ProdId = (int)row["id"],
@@ -368,34 +354,31 @@ namespace Common.DB
                 Quantity3 = row["qty3"] as int?,
                 Quantity4 = row["qty4"] as int?
             };
-            return item;
         }
         //rest
         public static RestDto RestRowToDto(DataRow row)
         {
-            var item = new RestDto
+            return new RestDto
             {
                 Id = (int)row["id"],
                 StorageId = (int)row["dep_id"],
                 ProdId = (int)row["prod_id"],
                 RestCount = row["rest"] as decimal?
             };
-            return item;
         }
         //rest Simple
         public static RestDto RestRowToDtoSimple(DataRow row)
         {
-            var item = new RestDto
+            return new RestDto
             {
                 ProdId = (int)row["prod_id"],
                 RestCount = row["rest"] as decimal?
             };
-            return item;
         }
         //prodPrice
         public static ProdPriceDto ProdPriceRowToDto(DataRow row)
         {
-            var item = new ProdPriceDto
+            return new ProdPriceDto
             {
                 Id = (int)row["id"],
                 ProdId = (int)row["prod_id"],
@@ -403,18 +386,16 @@ namespace Common.DB
                 PriceBnal = row["price_bn"] as decimal?,
                 Specification = row["spec"] as short?
             };
-            return item;
         }
         //prodGroup
         public static ProductGroupDto ProdGroupRowToDto(DataRow row)
         {
-            var item = new ProductGroupDto
+            return new ProductGroupDto
             {
                 Id = (int)row["id"],
                 Name = row["name"] as string,
                 ParentId = row["parent"] as int?
             };
-            return item;
         }
         //gps
         public static void SetGpsRowData(GpsDto item, DataRow row)
@@ -435,7 +416,7 @@ namespace Common.DB
         //saleHistory
         public static SaleHistoryDto SaleHistoryRowToDto(DataRow row)
         {
-            var item = new SaleHistoryDto
+            return new SaleHistoryDto
             {
                 DocDate = (DateTime)row["dt_doc"],
                 Count = (decimal)row["cnt"],
@@ -445,12 +426,11 @@ namespace Common.DB
                 OldCount = row["old_cnt"] == DBNull.Value ? 0 : (decimal)row["old_cnt"],
                 OldUnitTypeName = row["old_un"] as string
             };
-            return item;
         }
         //historyByCustomer
         public static HistoryByCustomerDto HistoryByCustomerRowToDto(DataRow row)
         {
-            var item = new HistoryByCustomerDto
+            return new HistoryByCustomerDto
             {
                 ProductName = row["prod_name"] as string,
                 DocDate = (DateTime)row["dt_doc"],
@@ -459,19 +439,17 @@ namespace Common.DB
                 Price = (decimal)row["price"],
                 Summa = (decimal)row["amount"]
             };
-            return item;
         }
         //historyByCustomerGrouped
         public static HistoryByCustomerGroupedDto HistoryByCustomerGroupedRowToDto(DataRow row)
         {
-            var item = new HistoryByCustomerGroupedDto
+            return new HistoryByCustomerGroupedDto
             {
                 ProductName = row["prod_name"] as string,
                 AvgPrice = (decimal)row["price"],
                 Count = (decimal)row["cnt"],
                 Summa = (decimal)row["amount"]
             };
-            return item;
         }
     }
 }
