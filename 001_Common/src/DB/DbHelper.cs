@@ -709,7 +709,6 @@ join cust_plan r on r.cust_id = c.id
 ", null, DataConverter.RouteRowToDto, t => t.CustomerName);
                 // The list is rebuilt and sorted by customer name, and each route row takes the
                 // customer's debt sum from the cache.
-                var persons = source.List as BindingList<RouteDto>;
                 for (int i = 0; i < source.Count; i++)
                 {
                     var item = source[i] as RouteDto;
@@ -1415,17 +1414,15 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                     }
                     // One detail row is made per nominal with a count of 0. All of them are saved
                     // by SetCoupure, including zeros.
-                    var nominals = Constants.COUPURE_NOMINALS;
-                    foreach (var nominal in nominals)
+                    foreach (var nominal in Constants.COUPURE_NOMINALS)
                     {
-                        var detail = new CoupureDetailDto
+                        coupureDetails.Add(new CoupureDetailDto
                         {
                             Id = Guid.NewGuid(),
                             CoupureId = id,
                             Nominal = nominal,
                             Count = 0
-                        };
-                        coupureDetails.Add(detail);
+                        });
                     }
                 }
                 catch (Exception exception)

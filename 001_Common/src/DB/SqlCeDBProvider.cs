@@ -45,8 +45,7 @@ namespace Common.DB
 
         public override void AddParameter(DbCommand command, string name, object value)
         {
-            var cmd = (SqlCeCommand)command;
-            cmd.Parameters.AddWithValue(name, value);
+            ((SqlCeCommand)command).Parameters.AddWithValue(name, value);
         }
 
         public override DbCommand GetCommand(string sql)
