@@ -49,10 +49,10 @@ namespace NorviTor.Forms
       //отправим нажатый символ в активный элемент как WM_CHAR
       if (_activeControl != null)
       {
-        // The key's character is sent as WM_CHAR (258) to the focused editor, so it is typed just
+        // The key's character is sent as WM_CHAR to the focused editor, so it is typed just
         // as a hardware key would be.
         var wp = new IntPtr((int)e.Letter);
-        WndApiHelper.SendMessage(_activeControl.Handle, 258u, wp, IntPtr.Zero);
+        WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, wp, IntPtr.Zero);
       }
     }
 

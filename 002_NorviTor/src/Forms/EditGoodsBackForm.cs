@@ -113,16 +113,16 @@ namespace NorviTor.Forms
 		protected override void OnActivated(EventArgs e)
 		{
 			base.OnActivated(e);
-			// Message 0x201 is the left-button-down on the read-only group box, so a tap opens the
+			// WM_LBUTTONDOWN is the left-button-down on the read-only group box, so a tap opens the
 			// group search. The hook is installed on every activation and removed on deactivation,
 			// so each pair must match.
-			WndProcHooker.HookWndProc(_edProdGroup, SearchProdGroup_Click, 0x201);
+			WndProcHooker.HookWndProc(_edProdGroup, SearchProdGroup_Click, WndMessages.WM_LBUTTONDOWN);
 		}
 
 		protected override void OnDeactivate(EventArgs e)
 		{
 			base.OnDeactivate(e);
-			WndProcHooker.UnhookWndProc(_edProdGroup, 0x201);
+			WndProcHooker.UnhookWndProc(_edProdGroup, WndMessages.WM_LBUTTONDOWN);
 		}
 
 		private int SearchProdGroup_Click(IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled)

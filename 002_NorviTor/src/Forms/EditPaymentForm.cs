@@ -73,9 +73,9 @@ namespace NorviTor.Forms
             // that are dropped.
             if (_activeControl != null)
             {
-                // 0x102 is WM_CHAR, so the pressed key reaches the focused field as typed input
-                // and goes through its own validation.
-                WndApiHelper.SendMessage(_activeControl.Handle, 0x102, m, IntPtr.Zero);
+                // WM_CHAR makes the pressed key reach the focused field as typed input and go
+                // through its own validation.
+                WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, m, IntPtr.Zero);
             }
         }
 

@@ -735,8 +735,6 @@ namespace NorviTor.Forms
 
         #region Fields
 
-        private const uint WM_LBUTTONDOWN = 0x0201;
-
         private Common.Classes.DocType _docType;
         private DocDto _docDto;
         private PodborController _controller;
@@ -928,13 +926,13 @@ namespace NorviTor.Forms
             base.OnActivated(e);
             // A left click on the read-only group box opens the group search. The hook is removed
             // on deactivate so it is active only while this form is in front.
-            WndProcHooker.HookWndProc(_edProdGroup, SearchProdGroup_Click, WM_LBUTTONDOWN);
+            WndProcHooker.HookWndProc(_edProdGroup, SearchProdGroup_Click, WndMessages.WM_LBUTTONDOWN);
         }
 
         protected override void OnDeactivate(EventArgs e)
         {
             base.OnDeactivate(e);
-            WndProcHooker.UnhookWndProc(_edProdGroup, WM_LBUTTONDOWN);
+            WndProcHooker.UnhookWndProc(_edProdGroup, WndMessages.WM_LBUTTONDOWN);
         }
 
         private int SearchProdGroup_Click(IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled)
