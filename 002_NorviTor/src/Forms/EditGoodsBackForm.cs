@@ -25,8 +25,8 @@ namespace NorviTor.Forms
 
 			_commands = new Dictionary<string, EventHandler>();
 			_menuItems = new OKCancelMainMenu();
-			(_mainMenu as Menu).MenuItems.Add(_menuItems.OK);
-			(_mainMenu as Menu).MenuItems.Add(_menuItems.Cancel);
+			_mainMenu.MenuItems.Add(_menuItems.OK);
+			_mainMenu.MenuItems.Add(_menuItems.Cancel);
 			_menuItems.OK.Click += OKButton_Click;
 			_menuItems.Cancel.Click += CancelButton_Click;
 			_btnBack.Click += SwitchTabs_Click;

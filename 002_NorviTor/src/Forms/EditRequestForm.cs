@@ -1290,22 +1290,22 @@ namespace NorviTor.Forms
                 {
                     if (_docType == Common.Classes.DocType.Request)
                     {
-                        _appSession.GpsManager.WriteInfoRightNow((short)10, -1);
+                        _appSession.GpsManager.WriteInfoRightNow(10, -1);
                     }
                     else if (_docType == Common.Classes.DocType.Sale)
                     {
-                        _appSession.GpsManager.WriteInfoRightNow((short)20, -1);
+                        _appSession.GpsManager.WriteInfoRightNow(20, -1);
                     }
                 }
                 else
                 {
                     if (_docType == Common.Classes.DocType.Request)
                     { 
-                        _appSession.GpsManager.WriteInfoRightNow((short)11, _docDto.CustomerId);
+                        _appSession.GpsManager.WriteInfoRightNow(11, _docDto.CustomerId);
                     }
                     else if (_docType == Common.Classes.DocType.Sale)
                     {
-                        _appSession.GpsManager.WriteInfoRightNow((short)21, _docDto.CustomerId);
+                        _appSession.GpsManager.WriteInfoRightNow(21, _docDto.CustomerId);
                     }
                 }
                 _appSession.GpsManager.GPSState = GPSState.Execution;
