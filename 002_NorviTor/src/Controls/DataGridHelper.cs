@@ -461,8 +461,7 @@ namespace NorviTor.Controls
 		{
 			foreach( DataGrid grid in _gridInfos.Keys )
 			{
-				DataGridInfo info = _gridInfos[ grid ];
-				SaveGridSettings( grid, info );
+				SaveGridSettings( grid, _gridInfos[ grid ] );
 			}
 		}
 
@@ -477,8 +476,7 @@ namespace NorviTor.Controls
 						{
 							// The popup event gives no position, so the screen position of the
 							// last message is read instead. Its low and high halves hold X and Y.
-							int messagePos = WndApiHelper.GetMessagePos();
-							IntParts msgPos = new IntParts() { Number = messagePos };
+							IntParts msgPos = new IntParts() { Number = WndApiHelper.GetMessagePos() };
 							Point pt = new Point( msgPos.Low, msgPos.High );
 							pt = grid.PointToClient( pt );
 							DataGrid.HitTestInfo hitTest = grid.HitTest( pt.X, pt.Y );

@@ -51,8 +51,7 @@ namespace NorviTor.Forms
       {
         // The key's character is sent as WM_CHAR to the focused editor, so it is typed just
         // as a hardware key would be.
-        var wp = new IntPtr((int)e.Letter);
-        WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, wp, IntPtr.Zero);
+        WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, new IntPtr((int)e.Letter), IntPtr.Zero);
       }
     }
 

@@ -164,14 +164,12 @@ namespace NorviTor.Forms
 			if (InvokeRequired)
 				return null;
 
-			var result = new ViewFilterInfo
+			return new ViewFilterInfo
 			{
 				ShowAllProd = _edShowAllProd.Checked,
 				ProductGroup = _edProdGroup.Tag as ProductGroupDto,
 				FreeText = _edFreeText.Text,
 			};
-
-			return result;
 		}
 
 		private void ClearFilter()

@@ -973,14 +973,13 @@ namespace NorviTor.Forms
                 return null;
             else
             {
-                ViewFilterInfo filter = new ViewFilterInfo
+                return new ViewFilterInfo
                 {
                     ShowAllProd = _edShowAllProd.Checked,
                     ShowBySpec = _edShowNotSpec.Checked,
                     ProductGroup = _edProdGroup.Tag as ProductGroupDto,
                     FreeText = _edFreeText.Text
                 };
-                return filter;
             }
         }
 

@@ -529,14 +529,12 @@ namespace NorviTor.Forms
             if (this.InvokeRequired)
                 return null;
 
-            ViewFilterInfo viewFilter = new ViewFilterInfo
+            return new ViewFilterInfo
                                             {
                                                 ShowAllProd = _edShowAllProd.Checked,
                                                 ProductGroup = this._edProdGroup.Tag as ProductGroupDto,
                                                 FreeText = this._edFreeText.Text
                                             };
-
-            return viewFilter;
         }
 
         private void ClearFilter()
