@@ -501,17 +501,17 @@ namespace NorviTor.Controls
             {
                 var graphics = grid.CreateGraphics();
 
-                TextBox lb = new TextBox();
-                lb.Font = grid.Font;
-                lb.Visible = false;
-                lb.Width = grid.Width;
-                lb.BackColor = SystemColors.Info;
-                lb.ReadOnly = true;
-                grid.Controls.Add(lb);
+                TextBox tooltip = new TextBox();
+                tooltip.Font = grid.Font;
+                tooltip.Visible = false;
+                tooltip.Width = grid.Width;
+                tooltip.BackColor = SystemColors.Info;
+                tooltip.ReadOnly = true;
+                grid.Controls.Add(tooltip);
 
                 grid.LostFocus += delegate(object sender, EventArgs e)
                   {
-                      lb.Visible = false;
+                      tooltip.Visible = false;
                   };
 
                 grid.Disposed += delegate(object sender, EventArgs e)
@@ -531,18 +531,18 @@ namespace NorviTor.Controls
                            {
                                if (value.GetType() == typeof(string))
                                {
-                                   lb.Multiline = false;
-                                   lb.Height = 23;
-                                   lb.Text = String.Format("{0:" + col.Format + "}", value);
-                                   SizeF textSize = graphics.MeasureString(lb.Text, lb.Font);
+                                   tooltip.Multiline = false;
+                                   tooltip.Height = 23;
+                                   tooltip.Text = String.Format("{0:" + col.Format + "}", value);
+                                   SizeF textSize = graphics.MeasureString(tooltip.Text, tooltip.Font);
                                    // Text wider than the grid gets a two-line box of double
                                    // height, 46 pixels instead of 23.
                                    if (textSize.Width > grid.Width)
                                    {
-                                       lb.Multiline = true;
-                                       lb.Height += lb.Height;
+                                       tooltip.Multiline = true;
+                                       tooltip.Height += tooltip.Height;
                                    }
-                                   lb.Visible = true;
+                                   tooltip.Visible = true;
                                }
                            }
                        }

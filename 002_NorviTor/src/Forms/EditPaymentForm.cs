@@ -68,14 +68,14 @@ namespace NorviTor.Forms
 
         private void _keyboard_OnButtonClicked(object sender, ButtonClickedArgs e)
         {
-            var m = new IntPtr(e.Letter);
+            var letter = new IntPtr(e.Letter);
             // Stays null until the amount or rate field has had focus, so keypad presses before
             // that are dropped.
             if (_activeControl != null)
             {
                 // WM_CHAR makes the pressed key reach the focused field as typed input and go
                 // through its own validation.
-                WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, m, IntPtr.Zero);
+                WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, letter, IntPtr.Zero);
             }
         }
 

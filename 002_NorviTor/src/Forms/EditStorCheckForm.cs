@@ -578,9 +578,9 @@ namespace NorviTor.Forms
         {
             // The split expects two newline-separated parts, for example "a\nb" gives a length of
             // 2.
-            string[] _paramsStr = e.CalcResult.Split('\n');
+            string[] parts = e.CalcResult.Split('\n');
 
-            if (_paramsStr.Length == 2)
+            if (parts.Length == 2)
             {
             }
         }
