@@ -14,7 +14,7 @@ namespace NorviTor.Forms
     public class GpsForm : BaseForm
     {
         /// <summary>
-        /// svc_gps.type of a customer's point, after the document codes 1x-5x (GUESS).
+        /// svc_gps.type of a customer's point, after the document codes 1x-5x.
         /// </summary>
         private const short CUSTOMER_POINT = 60;
 
