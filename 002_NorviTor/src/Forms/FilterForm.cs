@@ -36,14 +36,14 @@ namespace NorviTor.Forms
             // The hook is installed on every activation and removed on every deactivation, so a
             // double-click reaches SalectDate_Click only while this form is active. Both lists
             // share the handler, so a double-click in either one confirms the dialog.
-            WndProcHooker.HookWndProc(_edDates, SalectDate_Click, 515);//515 - двойной клик мыши
-            WndProcHooker.HookWndProc(_edCustList, SalectDate_Click, 515);//515 - двойной клик мыши
+            WndProcHooker.HookWndProc(_edDates, SalectDate_Click, WndMessages.WM_LBUTTONDBLCLK);
+            WndProcHooker.HookWndProc(_edCustList, SalectDate_Click, WndMessages.WM_LBUTTONDBLCLK);
         }
         protected override void OnDeactivate(EventArgs e)
         {
             base.OnDeactivate(e);
-            WndProcHooker.UnhookWndProc(_edDates, 515);//515 - двойной клик мыши
-            WndProcHooker.UnhookWndProc(_edCustList, 515);//515 - двойной клик мыши
+            WndProcHooker.UnhookWndProc(_edDates, WndMessages.WM_LBUTTONDBLCLK);
+            WndProcHooker.UnhookWndProc(_edCustList, WndMessages.WM_LBUTTONDBLCLK);
         }
 
 

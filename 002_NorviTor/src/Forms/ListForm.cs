@@ -11,7 +11,7 @@ namespace NorviTor.Forms
 {
     public class ListForm : BaseForm
     {
-        private const uint WM_LBUTTONDOWN = 0x0201;
+        private const uint WM_LBUTTONDOWN = WndMessages.WM_LBUTTONDOWN;
 
         private BaseUserControl _activeControl;
         private BaseUserControl _prevControl;
