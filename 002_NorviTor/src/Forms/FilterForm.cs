@@ -34,10 +34,10 @@ namespace NorviTor.Forms
         {
             base.OnActivated(e);
             // The hook is installed on every activation and removed on every deactivation, so a
-            // double-click reaches SalectDate_Click only while this form is active. Both lists
+            // double-click reaches SelectDate_Click only while this form is active. Both lists
             // share the handler, so a double-click in either one confirms the dialog.
-            WndProcHooker.HookWndProc(_edDates, SalectDate_Click, WndMessages.WM_LBUTTONDBLCLK);
-            WndProcHooker.HookWndProc(_edCustList, SalectDate_Click, WndMessages.WM_LBUTTONDBLCLK);
+            WndProcHooker.HookWndProc(_edDates, SelectDate_Click, WndMessages.WM_LBUTTONDBLCLK);
+            WndProcHooker.HookWndProc(_edCustList, SelectDate_Click, WndMessages.WM_LBUTTONDBLCLK);
         }
         protected override void OnDeactivate(EventArgs e)
         {
@@ -53,7 +53,7 @@ namespace NorviTor.Forms
             OKClicked();
         }
 
-        private int SalectDate_Click(IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled)
+        private int SelectDate_Click(IntPtr hwnd, uint msg, uint wParam, int lParam, ref bool handled)
         {
             OKClicked();
             handled = true;
@@ -70,7 +70,7 @@ namespace NorviTor.Forms
             _edCustList.SelectedIndexChanged += _edCustList_SelectedIndexChanged;
             _edCustName.TextChanged += _edCustName_TextChanged;
             _searchCustomersTimer.Tick += _searchCustomersTimer_Tick;
-            _virtualKeyboardFull.OnButtonClicked += _virtualKeyboardFull_OnButtonCkicked;
+            _virtualKeyboardFull.OnButtonClicked += _virtualKeyboardFull_OnButtonClicked;
             _btnClear.Click += _btnClear_Click;
         }
 
@@ -179,7 +179,7 @@ namespace NorviTor.Forms
             _edCustList.DataSource = null;
         }
 
-        private void _virtualKeyboardFull_OnButtonCkicked(object sender, ButtonClickedArgs e)
+        private void _virtualKeyboardFull_OnButtonClicked(object sender, ButtonClickedArgs e)
         {
             // The key is sent as WM_CHAR so the text box inserts it at the caret, and that raises
             // TextChanged like real typing.
