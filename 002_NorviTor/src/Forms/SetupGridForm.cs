@@ -322,8 +322,8 @@ namespace NorviTor.Forms
 		{
 			// The pressed key is forwarded to the list as a key-down message, so scrolling works
 			// like the hardware arrow keys.
-			IntPtr telgo = new IntPtr((int)e.KeyData);
-			Common.Classes.WndApiHelper.SendMessage(_list.Handle, WndApiHelper.WM_KEYDOWN, telgo, IntPtr.Zero);
+			IntPtr wParam = new IntPtr((int)e.KeyData);
+			Common.Classes.WndApiHelper.SendMessage(_list.Handle, WndApiHelper.WM_KEYDOWN, wParam, IntPtr.Zero);
 		}
 	}
 }

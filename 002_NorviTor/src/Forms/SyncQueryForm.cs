@@ -86,12 +86,12 @@ namespace NorviTor.Forms
 					break;
 			}
 			// ConnectionEntry
-			var s = _appSession.AppSettings.ConnGprsEntry;
+			var savedEntry = _appSession.AppSettings.ConnGprsEntry;
 			// The saved entry is restored only if it is still among the RAS entries. Otherwise the
 			// combo keeps its current text.
-			if (_edGprsConnections.Items.Contains(s))
+			if (_edGprsConnections.Items.Contains(savedEntry))
 			{
-				_edGprsConnections.Text = s;
+				_edGprsConnections.Text = savedEntry;
 			}
 
 			ShowDialog();
@@ -112,12 +112,12 @@ namespace NorviTor.Forms
 			// Any failure leaves the list empty, and the dialog still opens.
 			try
 			{
-				var re = RASManager.GetRASEntries();
-				if (re == null) return;
-				if (re.Length <= 0) return;
+				var entries = RASManager.GetRASEntries();
+				if (entries == null) return;
+				if (entries.Length <= 0) return;
 
 				// Entries whose names start with a backtick are left out of the list.
-				foreach (var name in re
+				foreach (var name in entries
 																					.Where(e => !e.szEntryName.StartsWith("`"))
 																						.Select(e => e.szEntryName))
 				{
