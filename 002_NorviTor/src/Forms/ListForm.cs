@@ -280,7 +280,6 @@ namespace NorviTor.Forms
             if (_activeControl != null)
             {
                 handled = true;
-                ViewFilterInfo filter = null;
 
                 if (_activeControl.DateFilter.Handle == hwnd)
                 {
@@ -293,8 +292,7 @@ namespace NorviTor.Forms
                     // check is repeated since the handle comparison alone does not show it.
                     if (_activeControl.SupportTextFilter)
                     {
-                        filter = _activeControl.FilterByText();
-                        ApplyTextFilter(filter);
+                        ApplyTextFilter(_activeControl.FilterByText());
                     }
                 }
             }

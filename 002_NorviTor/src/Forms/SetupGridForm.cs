@@ -204,8 +204,7 @@ namespace NorviTor.Forms
 				list.Reverse();
 				foreach (var column in list)
 				{
-					GridColumnData data = column;
-					var iCheckBox = new ItemWithCheckBox(true, data.Header, data);
+					var iCheckBox = new ItemWithCheckBox(true, column.Header, column);
 					_list.Controls.Add(iCheckBox);
 					iCheckBox.Click += IcbClick;
 				}
@@ -213,11 +212,10 @@ namespace NorviTor.Forms
 				// Columns not shown in the grid are appended unchecked, after the shown ones.
 				foreach (var column in columns)
 				{
-					GridColumnData data = column;
-					if (list.Contains(data))
+					if (list.Contains(column))
 						continue;
 
-					var iCheckBox = new ItemWithCheckBox(false, data.Header, data);
+					var iCheckBox = new ItemWithCheckBox(false, column.Header, column);
 					_list.Controls.Add(iCheckBox);
 					iCheckBox.Click += IcbClick;
 				}
@@ -262,8 +260,7 @@ namespace NorviTor.Forms
 				{
 					if (iCheckBox.Checked)
 					{
-						var data = iCheckBox.Column;
-						list.Add(data);
+						list.Add(iCheckBox.Column);
 					}
 				}
 
