@@ -25,7 +25,7 @@ namespace NorviTor.Classes
         /// </summary>
         private static int FlagFieldWidth = 10;
         private static int DateWidth = 35;
-        private static int SummaWith = 50;
+        private static int SummaWidth = 50;
         private static int NumWidth = 30;
         private static int CustomerWidth = 120;
         private static int AddressWidth = 110;
@@ -83,7 +83,7 @@ namespace NorviTor.Classes
         {
             FlagFieldWidth = g.ScaleX(FlagFieldWidth);
             DateWidth = g.ScaleX(DateWidth);
-            SummaWith = g.ScaleX(SummaWith);
+            SummaWidth = g.ScaleX(SummaWidth);
             NumWidth = g.ScaleX(NumWidth);
             CustomerWidth = g.ScaleX(CustomerWidth);
             AddressWidth = g.ScaleX(AddressWidth);
@@ -111,7 +111,7 @@ namespace NorviTor.Classes
                        {
                            new GridColumnData("С", ReadOnly, FlagFieldWidth),
                            new GridColumnData("Дата", DocDate, DateWidth, DateFormat),
-                           new GridColumnData("Сумма", Total, SummaWith, "0.00"),
+                           new GridColumnData("Сумма", Total, SummaWidth, "0.00"),
                            new GridColumnData("Валюта", CurrencyName, CurrWidth)
                        };
         }
@@ -128,9 +128,9 @@ namespace NorviTor.Classes
                            new GridColumnData("№", Number, NumWidth),
                            new GridColumnData("Дата", DocDate, DateWidth, DateFormat),
                            new GridColumnData("Клиент", CustomerName, CustomerWidth),
-                           new GridColumnData("Всего", "DocAmount", SummaWith, "0.00"), 
-                           new GridColumnData("Опл.", "PayedTotal", SummaWith, "0.00"),
-                           new GridColumnData("Долг", "DebetAmount", SummaWith, "0.00"),
+                           new GridColumnData("Всего", "DocAmount", SummaWidth, "0.00"), 
+                           new GridColumnData("Опл.", "PayedTotal", SummaWidth, "0.00"),
+                           new GridColumnData("Долг", "DebetAmount", SummaWidth, "0.00"),
                            new GridColumnData("Валюта", CurrencyName, CurrWidth)
                        };
         }
@@ -147,7 +147,7 @@ namespace NorviTor.Classes
                            new GridColumnData("№", Number, NumWidth),
                            new GridColumnData("Дата", DocDate, DateWidth, DateFormat),
                            new GridColumnData("Клиент", CustomerName, CustomerWidth),
-                           new GridColumnData("Сумма", Total, SummaWith, "0.00"),
+                           new GridColumnData("Сумма", Total, SummaWidth, "0.00"),
                            new GridColumnData("Доставка", "DeliveryDate", DateWidth, DateFormat)
                        };
         }
@@ -160,7 +160,7 @@ namespace NorviTor.Classes
                            new GridColumnData("№", Number, NumWidth),
                            new GridColumnData("Дата", DocDate, DateWidth, DateFormat),
                            new GridColumnData("Клиент", CustomerName, CustomerWidth),
-                           new GridColumnData("Сумма", Total, SummaWith, "0.00")
+                           new GridColumnData("Сумма", Total, SummaWidth, "0.00")
                        };
         }
 
@@ -176,7 +176,7 @@ namespace NorviTor.Classes
                            new GridColumnData("Клиент", CustomerName, CustomerWidth),
                            new GridColumnData("Адрес", "CustomerAddress1", AddressWidth),
                            new GridColumnData("Телефоны", "CustomerPhone", PhoneWidth),
-                           new GridColumnData("Долг", "Debet", SummaWith, "0.00")
+                           new GridColumnData("Долг", "Debet", SummaWidth, "0.00")
                        };
         }
 
@@ -191,7 +191,7 @@ namespace NorviTor.Classes
                            new GridColumnData("№", Number, NumWidth),
                            new GridColumnData("Дата", DocDate, DateWidth, DateFormat),
                            new GridColumnData("Клиент", CustomerName, CustomerWidth),
-                           new GridColumnData("Сумма", Summa, SummaWith, "0.00"),
+                           new GridColumnData("Сумма", Summa, SummaWidth, "0.00"),
                            new GridColumnData("Валюта", CurrencyName, CurrWidth)
                        };
         }
@@ -256,7 +256,7 @@ namespace NorviTor.Classes
                            new GridColumnData("Наименование", "Name", CustomerWidth),
                            new GridColumnData("Адрес", "Address1", AddressWidth),
                            new GridColumnData("Телефоны", "Phone", PhoneWidth),
-                           new GridColumnData("Долг", "Debet", SummaWith, "0.00")
+                           new GridColumnData("Долг", "Debet", SummaWidth, "0.00")
                        };
         }
 
@@ -272,7 +272,7 @@ namespace NorviTor.Classes
                            new GridColumnData("Кол.", Count, CountWidth),
                            new GridColumnData("ЕИ", UnitTypeName, UnitTypeWidth),
                            new GridColumnData("Цена", Price, PriceWidth, "0.00"),
-                           new GridColumnData("Сумма", Summa, SummaWith, "0.00"),
+                           new GridColumnData("Сумма", Summa, SummaWidth, "0.00"),
                            new GridColumnData("Ост.", OldCount, CountWidth, false),
                            new GridColumnData("ЕИ", OldUnitTypeName, UnitTypeWidth, false)
                        };
@@ -287,7 +287,7 @@ namespace NorviTor.Classes
                            new GridColumnData("№", Number, NumWidth),
                            new GridColumnData("Кол.", Count, CountWidth),
                            new GridColumnData("Цена", Price, PriceWidth, "0.00"),
-                           new GridColumnData("Сумма", Summa, SummaWith, "0.00")
+                           new GridColumnData("Сумма", Summa, SummaWidth, "0.00")
                        };
         }
 
@@ -302,7 +302,7 @@ namespace NorviTor.Classes
                            new GridColumnData("Товар", ProductName, ProdNameWidth),
                            new GridColumnData("Ц.cр.", AvgPrice, PriceWidth, "0.00"),
                            new GridColumnData("Кол.", Count, CountWidth),
-                           new GridColumnData("Сумма", Summa, SummaWith, "0.00")
+                           new GridColumnData("Сумма", Summa, SummaWidth, "0.00")
                        };
         }
 
