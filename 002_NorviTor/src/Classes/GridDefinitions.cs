@@ -66,11 +66,7 @@ namespace NorviTor.Classes
         /// pairs with FlagFieldWidth.
         /// </summary>
         private const string ReadOnly = "ReadOnly";
-        /// <summary>
-        /// The constant name differs from the field it binds. The grids read "DocNotes", not
-        /// "Notes".
-        /// </summary>
-        private const string Notes = "DocNotes";
+        private const string DocNotes = "DocNotes";
 
         #endregion
 
@@ -234,7 +230,7 @@ namespace NorviTor.Classes
                            new GridColumnData("Заказ", "DocCount", CountWidth, "0.00"),
                            new GridColumnData("Остаток", "RestCount", CountWidth, "0.00"),
                            new GridColumnData("Код", "ProdCode", ProdCodeWidth),
-                           new GridColumnData("Примечания", Notes, NotesWidth, false),
+                           new GridColumnData("Примечания", DocNotes, NotesWidth, false),
                            new GridColumnData("Текущ.ост.", "CurrentRest", CountWidth, false),
                            new GridColumnData("Текущ.ост.ЕИ", "CurrentRestUnitTypeName", UnitTypeWidth, false),
                            new GridColumnData("Пред.заказ", "LastOrderCnt", CountWidth, false),
@@ -354,7 +350,7 @@ namespace NorviTor.Classes
                            new GridColumnData("Кол-во", "DocCount", CountWidth, "0.00"),
                            new GridColumnData("Остаток", "RestCount", CountWidth, "0.00"),
                            new GridColumnData("Код", "ProdCode", ProdCodeWidth),
-                           new GridColumnData("Примечания", Notes, NotesWidth, false),
+                           new GridColumnData("Примечания", DocNotes, NotesWidth, false),
                            new GridColumnData("Кол-во посл. пост.", "DocOldCount", CountWidth, "0.00", false),
                            new GridColumnData("ЕИ посл. пост.", "DocOldUnitTypeName", UnitTypeWidth, false),
                            new GridColumnData("Дата посл. пост.", "DocOldCountDate", DateWidth, DateFormat, false)
@@ -373,7 +369,7 @@ namespace NorviTor.Classes
                            new GridColumnData("ЕИ", "DocUnitTypeName", UnitTypeWidth),
                            new GridColumnData("Кол-во", "DocCount", CountWidth, "0.00"),
                            new GridColumnData("Код", "ProdCode", ProdCodeWidth),
-                           new GridColumnData("Примечания", Notes, NotesWidth, false)
+                           new GridColumnData("Примечания", DocNotes, NotesWidth, false)
                        };
         }
         #endregion
