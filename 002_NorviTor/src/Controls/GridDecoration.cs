@@ -45,7 +45,7 @@ namespace NorviTor.Controls
             if (e.Source != null)
             {
                 // Records whether any member decoration targets this column.
-                bool fl = false;
+                bool columnDecorated = false;
                 List<string> appliedMembers = new List<string>();
                 // Entries are checked in list order. Once one entry's predicate is true for a
                 // mapping name, later entries with that name are skipped, so the first true one
@@ -58,7 +58,7 @@ namespace NorviTor.Controls
                     }
                     if (e.MappingName == decor.MappingName)
                     {
-                        fl = true;
+                        columnDecorated = true;
                         // This is a direct cast, so a row item that is not a T throws here.
                         T obj = (T)e.Source.List[e.RowNum];
                         if (decor.Predicate(obj))
@@ -82,7 +82,7 @@ namespace NorviTor.Controls
                 }
                 appliedMembers.Clear();
 
-                if (!fl)
+                if (!columnDecorated)
                 {
                     // The active row takes priority over the even and odd stripes.
                     if (e.RowNum == e.Source.Position)
