@@ -213,7 +213,7 @@ namespace NorviTor.Controls
             IntPtr wParam = new IntPtr((int)e.KeyData);
             // Passes the scroller's key to the grid's window as a key message, so the grid moves
             // its current row the same way a hardware key would.
-            WndApiHelper.SendMessage(_grList.Handle, 256u, wParam, IntPtr.Zero);
+            WndApiHelper.SendMessage(_grList.Handle, WndMessages.WM_KEYDOWN, wParam, IntPtr.Zero);
         }
     }
 }
