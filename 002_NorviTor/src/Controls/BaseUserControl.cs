@@ -122,8 +122,7 @@ namespace NorviTor.Controls
                 return null;
             // Placeholder text means no customer filter, so an empty name is returned. A real
             // value equal to the placeholder would also count as empty.
-            ViewFilterInfo fi = new ViewFilterInfo { CustomerName = _edText.Text == _emptyTextFilterMessage ? String.Empty : _edText.Text};
-            return fi;
+            return new ViewFilterInfo { CustomerName = _edText.Text == _emptyTextFilterMessage ? String.Empty : _edText.Text};
         }
 
         protected void ShowGridProps_Click(object sender, EventArgs e)

@@ -121,13 +121,11 @@ namespace NorviTor.Controls
                 
             // Despite its name, _edDates holds the chosen product group in Tag. The group is null
             // when none has been picked.
-            var filter = new ViewFilterInfo()
+            return new ViewFilterInfo()
             {
                 ProductGroup = _edDates.Tag as ProductGroupDto,
                 FreeText = _edText.Text
             };
-
-            return filter;
         }
 
         public override ViewFilterInfo FilterByDate()
