@@ -11,8 +11,6 @@ namespace NorviTor.Forms
 {
     public class ListForm : BaseForm
     {
-        private const uint WM_LBUTTONDOWN = WndMessages.WM_LBUTTONDOWN;
-
         private BaseUserControl _activeControl;
         private BaseUserControl _prevControl;
         private readonly Dictionary<Windows, BaseUserControl> _controls;
@@ -227,10 +225,10 @@ namespace NorviTor.Forms
             {
                 if (prevControl.SupportTextFilter)
                 {
-                    WndProcHooker.UnhookWndProc(prevControl.TextFilter, WM_LBUTTONDOWN);
+                    WndProcHooker.UnhookWndProc(prevControl.TextFilter, WndMessages.WM_LBUTTONDOWN);
                 }
 
-                WndProcHooker.UnhookWndProc(prevControl.DateFilter, WM_LBUTTONDOWN);
+                WndProcHooker.UnhookWndProc(prevControl.DateFilter, WndMessages.WM_LBUTTONDOWN);
 
                 prevControl._btnClearDates.Click -= _btnClearDates_Click;
                 prevControl._btnClearText.Click -= _btnClearText_Click;
@@ -239,10 +237,10 @@ namespace NorviTor.Forms
             // Фильтры
             if (activeControl.SupportTextFilter)
             {
-                WndProcHooker.HookWndProc(activeControl.TextFilter, SetFilter_Click, WM_LBUTTONDOWN);
+                WndProcHooker.HookWndProc(activeControl.TextFilter, SetFilter_Click, WndMessages.WM_LBUTTONDOWN);
             }
 
-            WndProcHooker.HookWndProc(activeControl.DateFilter, SetFilter_Click, WM_LBUTTONDOWN);
+            WndProcHooker.HookWndProc(activeControl.DateFilter, SetFilter_Click, WndMessages.WM_LBUTTONDOWN);
 
             activeControl._btnClearDates.Click += _btnClearDates_Click;
             activeControl._btnClearText.Click += _btnClearText_Click;
