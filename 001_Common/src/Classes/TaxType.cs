@@ -1,8 +1,7 @@
 namespace Common.Classes
 {
     /// <summary>
-    /// Stored as short. Here, unlike the other short enums, Unknown is 0, so a default value reads
-    /// as Unknown.
+    /// Stored as short. Unknown is 0, so a default value reads as Unknown.
     /// </summary>
     public enum TaxType : short
     {

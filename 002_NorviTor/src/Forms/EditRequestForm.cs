@@ -1177,7 +1177,7 @@ namespace NorviTor.Forms
             _controller.DisableEvents();
             try
             {
-                // A document in state None shows all products. Any other state shows the filtered
+                // A document in state New shows all products. Any other state shows the filtered
                 // list.
                 if (dto != null)
                     _edShowAllProd.Checked = dto.State == DocState.New;

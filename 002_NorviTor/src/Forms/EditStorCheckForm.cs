@@ -682,7 +682,7 @@ namespace NorviTor.Forms
         {
             _pnSaleCont.Enabled = !readOnly;
             _docDetails.ReadOnly = readOnly;
-            // OK follows the header panel, so a read-only document can only be closed with OK,
+            // OK follows the header panel, so a read-only document can only be closed with Cancel,
             // never saved.
             _menuItems.OK.Enabled = _pnSaleCont.Enabled;
         }
