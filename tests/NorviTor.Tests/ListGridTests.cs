@@ -89,7 +89,7 @@ namespace NorviTor.Tests
                 Ui.Tap(grid, first.X + 5, first.Y - 5);
                 // A row chosen by its header, then Delete as the message loop hands it on.
                 Ui.Tap(grid, 3, first.Y + 5);
-                var delete = Message.Create(grid.Handle, (int)WndApiHelper.WM_KEYDOWN, new IntPtr((int)Keys.Delete), IntPtr.Zero);
+                var delete = Message.Create(grid.Handle, (int)WndMessages.WM_KEYDOWN, new IntPtr((int)Keys.Delete), IntPtr.Zero);
                 grid.PreProcessControlMessage(ref delete);
                 Application.DoEvents();
 

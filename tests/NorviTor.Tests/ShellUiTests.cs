@@ -287,12 +287,12 @@ namespace NorviTor.Tests
                 foreach (var step in ViewOrder)
                 {
                     // A key pressed while the list has the focus: the grid would take the arrows.
-                    WndApiHelper.SendMessage(ui.ActiveView.List.Handle, WndApiHelper.WM_KEYDOWN, new IntPtr((int)Keys.Right), IntPtr.Zero);
+                    WndApiHelper.SendMessage(ui.ActiveView.List.Handle, WndMessages.WM_KEYDOWN, new IntPtr((int)Keys.Right), IntPtr.Zero);
                     captions.Add(ui.Main.Text);
                 }
                 Assert.Equal(ViewOrder.Skip(1).Concat(ViewOrder.Take(1)), captions);
 
-                WndApiHelper.SendMessage(ui.ActiveView.List.Handle, WndApiHelper.WM_KEYDOWN, new IntPtr((int)Keys.Left), IntPtr.Zero);
+                WndApiHelper.SendMessage(ui.ActiveView.List.Handle, WndMessages.WM_KEYDOWN, new IntPtr((int)Keys.Left), IntPtr.Zero);
                 Assert.Equal("Остатки", ui.Main.Text);
                 ui.ActiveView._btnNext.PerformClick();
                 ui.ActiveView._btnNext.PerformClick();

@@ -26,8 +26,8 @@ namespace NorviTor.Tests
                 int changes = 0;
                 box.TextChanged += (s, e) => changes++;
 
-                WndApiHelper.SendMessage(box.Handle, (uint)Msgs.WM_CHAR, new IntPtr('н'), IntPtr.Zero);
-                WndApiHelper.SendMessage(box.Handle, (uint)WndApiHelper.Messages.WM_CHAR, new IntPtr('x'), IntPtr.Zero);
+                WndApiHelper.SendMessage(box.Handle, WndMessages.WM_CHAR, new IntPtr('н'), IntPtr.Zero);
+                WndApiHelper.SendMessage(box.Handle, WndMessages.WM_CHAR, new IntPtr('x'), IntPtr.Zero);
                 // The keyboard's backspace key sends '\b'.
                 WndApiHelper.SendMessage(box.Handle, 0x102, new IntPtr('\b'), IntPtr.Zero);
 
@@ -47,7 +47,7 @@ namespace NorviTor.Tests
                 grid.DataSource = new BindingList<Row> { new Row { Name = "a" }, new Row { Name = "b" }, new Row { Name = "c" } };
                 Application.DoEvents();
 
-                WndApiHelper.SendMessage(grid.Handle, WndApiHelper.WM_KEYDOWN, new IntPtr((int)Keys.Down), IntPtr.Zero);
+                WndApiHelper.SendMessage(grid.Handle, WndMessages.WM_KEYDOWN, new IntPtr((int)Keys.Down), IntPtr.Zero);
                 WndApiHelper.SendMessage(grid.Handle, WndMessages.WM_KEYDOWN, new IntPtr((int)Keys.Down), IntPtr.Zero);
                 Assert.Equal(2, grid.CurrentRowIndex);
 

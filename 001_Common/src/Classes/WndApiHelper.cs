@@ -13,14 +13,6 @@ namespace Common.Classes
     /// </summary>
     public static class WndApiHelper
     {
-        public const uint WM_KEYDOWN = WndMessages.WM_KEYDOWN;
-
-        public enum Messages : uint
-        {
-            WM_KEYDOWN = WndMessages.WM_KEYDOWN,
-            WM_CHAR = WndMessages.WM_CHAR
-        }
-
         static readonly MethodInfo _wndProc = typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance);
 
         public static IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
@@ -90,7 +82,7 @@ namespace Common.Classes
     }
 
     /// <summary>
-    /// Window message numbers; the other holders below take their values from here.
+    /// Window message numbers.
     /// </summary>
     public static class WndMessages
     {
@@ -98,16 +90,5 @@ namespace Common.Classes
         public const uint WM_CHAR = 0x102;
         public const uint WM_LBUTTONDOWN = 0x201;
         public const uint WM_LBUTTONDBLCLK = 0x203;
-    }
-
-    public enum Msgs : uint
-    {
-        WM_KEYDOWN = WndMessages.WM_KEYDOWN,
-        WM_CHAR = WndMessages.WM_CHAR
-    }
-
-    public static class NativeConst
-    {
-        public const uint WM_LBUTTONDOWN = WndMessages.WM_LBUTTONDOWN;
     }
 }

@@ -30,7 +30,7 @@ namespace NorviTor.Controls
 			// Up/down presses are sent to the grid as WM_KEYDOWN, so it moves its selection as if
 			// a hardware key were pressed.
 			IntPtr keyData = new IntPtr((int)e.KeyData);
-			WndApiHelper.SendMessage(_grList.Handle, (uint)WndApiHelper.Messages.WM_KEYDOWN, keyData, IntPtr.Zero);
+			WndApiHelper.SendMessage(_grList.Handle, WndMessages.WM_KEYDOWN, keyData, IntPtr.Zero);
 		}
 
 		void _btnClear_Click(object sender, EventArgs e)
@@ -44,7 +44,7 @@ namespace NorviTor.Controls
 		{
 			IntPtr letter = new IntPtr((int)e.Letter);
 			// Keypad letters go only to the count box, whatever control has focus.
-			WndApiHelper.SendMessage(_edCount.Handle, (uint)WndApiHelper.Messages.WM_CHAR, letter, IntPtr.Zero);
+			WndApiHelper.SendMessage(_edCount.Handle, WndMessages.WM_CHAR, letter, IntPtr.Zero);
 		}
 
 		public DataGrid ProdList

@@ -48,7 +48,7 @@ namespace NorviTor.Forms
 			IntPtr letter = new IntPtr((int)e.Letter);
 			if (_activeControl != null)
 			{
-				WndApiHelper.SendMessage(_activeControl.Handle, (uint)WndApiHelper.Messages.WM_CHAR, letter, IntPtr.Zero);
+				WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, letter, IntPtr.Zero);
 			}
 		}
 

@@ -475,13 +475,13 @@ namespace NorviTor.Forms
             // tap on the read-only group box only opens the group search while this form is in
             // front. The two calls must stay paired, or a second hook could stack on the same
             // control.
-            WndProcHooker.HookWndProc(this._edProdGroup, new WndProcHooker.WndProcCallback(SearchProdGroup_Click), NativeConst.WM_LBUTTONDOWN);
+            WndProcHooker.HookWndProc(this._edProdGroup, new WndProcHooker.WndProcCallback(SearchProdGroup_Click), WndMessages.WM_LBUTTONDOWN);
         }
 
         protected override void OnDeactivate(EventArgs e)
         {
             base.OnDeactivate(e);
-            WndProcHooker.UnhookWndProc(this._edProdGroup, NativeConst.WM_LBUTTONDOWN);
+            WndProcHooker.UnhookWndProc(this._edProdGroup, WndMessages.WM_LBUTTONDOWN);
         }
 
         /// <summary>

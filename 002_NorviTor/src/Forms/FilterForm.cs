@@ -163,7 +163,7 @@ namespace NorviTor.Forms
                         // while focus stays in the name box. In date mode they return false and
                         // the focused date list handles them itself.
                         IntPtr wParam = new IntPtr((int)key);
-                        WndApiHelper.SendMessage(_edCustList.Handle, (uint)Msgs.WM_KEYDOWN, wParam, IntPtr.Zero);
+                        WndApiHelper.SendMessage(_edCustList.Handle, WndMessages.WM_KEYDOWN, wParam, IntPtr.Zero);
                         return true;
                     }
                     return false;
@@ -184,7 +184,7 @@ namespace NorviTor.Forms
             // The key is sent as WM_CHAR so the text box inserts it at the caret, and that raises
             // TextChanged like real typing.
             IntPtr wParam = new IntPtr((int)e.Letter);
-            WndApiHelper.SendMessage(_edCustName.Handle, (uint)Msgs.WM_CHAR, wParam, IntPtr.Zero);     
+            WndApiHelper.SendMessage(_edCustName.Handle, WndMessages.WM_CHAR, wParam, IntPtr.Zero);     
         }
         
         private void _edCustList_SelectedIndexChanged(object sender, EventArgs e)
@@ -249,13 +249,13 @@ namespace NorviTor.Forms
             // KeyData from the scroller is sent as a key code in WM_KEYDOWN, so the list box moves
             // its selection as it would for a hardware key.
             IntPtr wParam = new IntPtr((int)e.KeyData);
-            WndApiHelper.SendMessage(_edDates.Handle, (uint)Msgs.WM_KEYDOWN, wParam, IntPtr.Zero);
+            WndApiHelper.SendMessage(_edDates.Handle, WndMessages.WM_KEYDOWN, wParam, IntPtr.Zero);
         }
 
         private void _upDown_OnButtonClicked2(object sender, UpDownButtonClickedArgs e)
         {
             IntPtr wParam = new IntPtr((int)e.KeyData);
-            WndApiHelper.SendMessage(_edCustList.Handle, (uint)Msgs.WM_KEYDOWN, wParam, IntPtr.Zero);
+            WndApiHelper.SendMessage(_edCustList.Handle, WndMessages.WM_KEYDOWN, wParam, IntPtr.Zero);
         }
 
     }

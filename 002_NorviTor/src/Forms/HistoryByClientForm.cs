@@ -41,7 +41,7 @@ namespace NorviTor.Forms
     private void _upDown_OnButtonClicked(object sender, UpDownButtonClickedArgs e)
     {
       // The buttons move the row of the visible tab's grid, as the arrow keys do.
-      Common.Classes.WndApiHelper.SendMessage(GetActiveGrid().Handle, (uint)Common.Classes.WndApiHelper.Messages.WM_KEYDOWN, new System.IntPtr((int)e.KeyData), System.IntPtr.Zero);
+      Common.Classes.WndApiHelper.SendMessage(GetActiveGrid().Handle, Common.Classes.WndMessages.WM_KEYDOWN, new System.IntPtr((int)e.KeyData), System.IntPtr.Zero);
     }
 
     protected override void Init()

@@ -32,7 +32,7 @@ namespace NorviTor.Forms
         private void _upDown_OnButtonClicked(object sender, NorviTor.Controls.UpDownButtonClickedArgs e)
         {
             // The buttons move the row of the visible tab's grid, as the arrow keys do.
-            WndApiHelper.SendMessage(GetActiveGrid().Handle, (uint)WndApiHelper.Messages.WM_KEYDOWN, new System.IntPtr((int)e.KeyData), System.IntPtr.Zero);
+            WndApiHelper.SendMessage(GetActiveGrid().Handle, WndMessages.WM_KEYDOWN, new System.IntPtr((int)e.KeyData), System.IntPtr.Zero);
         }
 
         protected override void Dispose(bool disposing)

@@ -96,7 +96,7 @@ namespace NorviTor.Forms
                     // The list follows Up/Down while the focus stays in the name box.
                     if (!_grList.Focused)
                     {
-                        WndApiHelper.SendMessage(_grList.Handle, WndApiHelper.WM_KEYDOWN, new IntPtr((int)key), IntPtr.Zero);
+                        WndApiHelper.SendMessage(_grList.Handle, WndMessages.WM_KEYDOWN, new IntPtr((int)key), IntPtr.Zero);
                         return true;
                     }
                     return false;

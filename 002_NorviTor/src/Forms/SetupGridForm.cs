@@ -320,7 +320,7 @@ namespace NorviTor.Forms
 			// The pressed key is forwarded to the list as a key-down message, so scrolling works
 			// like the hardware arrow keys.
 			IntPtr wParam = new IntPtr((int)e.KeyData);
-			Common.Classes.WndApiHelper.SendMessage(_list.Handle, WndApiHelper.WM_KEYDOWN, wParam, IntPtr.Zero);
+			Common.Classes.WndApiHelper.SendMessage(_list.Handle, WndMessages.WM_KEYDOWN, wParam, IntPtr.Zero);
 		}
 	}
 }
