@@ -80,7 +80,7 @@ namespace Common.DB
             {
                 // The database is taken as valid when the count of base tables equals
                 // ValidTablesCount from the settings.
-                this.ValidateDatabase(this._appSession.ConnectionString, "select count(*) from information_schema.tables t where t.table_type = 'TABLE'", this._appSession.AppSettings.ValidTablesCount);
+                this.ValidateDatabase(this._appSession.ConnectionString, DbConstants.ValidationQuery, this._appSession.AppSettings.ValidTablesCount);
             }
         }
 
@@ -170,7 +170,7 @@ namespace Common.DB
                     // The reference rows are sorted by id and then routed into the per-type
                     // binding sources by their ident. Rows with any other ident stay only in
                     // _refCache.
-                    GetItems(_refCache, "select code id, name, descr, def, ident from ref", null, DataConverter.ShortSimpleDictionaryRowToDto, t => t.Id);
+                    GetItems(_refCache, DbConstants.Ref, null, DataConverter.ShortSimpleDictionaryRowToDto, t => t.Id);
                     for (int i = 0; i < _refCache.Count; i++)
                     {
                         var dto = _refCache[i];
@@ -222,13 +222,13 @@ namespace Common.DB
                 {
                     try
                     {
-                        GetItems(_customerCache, "select * from cust Order By name", null, DataConverter.CustomerRowToDto);
-                        GetItems(_debetCache, "select * from deb_hd", null, DataConverter.DebetRowToDto);
+                        GetItems(_customerCache, DbConstants.Customers, null, DataConverter.CustomerRowToDto);
+                        GetItems(_debetCache, DbConstants.DebetsAll, null, DataConverter.DebetRowToDto);
                         var debetsWithPayments = new List<DebetPayed>();
                         // The paid total per debt is converted by the payment's course, with a
                         // null course taken as 1. Example: 100 at course 2.5 adds 250. Only
                         // payments whose state is below 3, or null, are counted.
-                        GetItems(debetsWithPayments, "select sum(amount*coalesce(course, 1)) total, deb_id id from pay_hd where coalesce(state, 0) < 3 and deb_id is not null group by deb_id",
+                        GetItems(debetsWithPayments, DbConstants.PayedDebets,
                             null, DataConverter.DebetPayedRowToDto);
 
                         for (int i = 0; i < this._debetCache.Count; i++)
@@ -302,7 +302,7 @@ namespace Common.DB
                     // The same rule as the full load, limited to one debt. When no payment is left
                     // (for example after a delete), no row comes back and the paid amount is reset
                     // to 0 below.
-                    GetItems(debetsWithPayments, "select sum(amount*coalesce(course, 1)) total, deb_id id from pay_hd where coalesce(state, 0) < 3 and deb_id = @id group by deb_id",
+                    GetItems(debetsWithPayments, DbConstants.PayedDebet,
                         prms, DataConverter.DebetPayedRowToDto);
                     var payDebet = debetsWithPayments.SingleOrDefault(i => i.Id == payment.DebetId.Value);
                     if (payDebet != null)
@@ -339,12 +339,7 @@ namespace Common.DB
                 {
                     try
                     {
-                        GetItems(_prodCache, @"
-select id, name, code, group_id, 
-un, un1, un2, un3, un4,
-wgt1, wgt2, wgt3, wgt4,
-qty1, qty2, qty3, qty4
-from prod order by name", null, DataConverter.ProdRestRowToDto);
+                        GetItems(_prodCache, DbConstants.Prod, null, DataConverter.ProdRestRowToDto);
                     }
                     finally
                     {
@@ -364,21 +359,7 @@ from prod order by name", null, DataConverter.ProdRestRowToDto);
                     try
                     {
                         var prms = new Dictionary<string, object>() { { "@id", prodId } };
-                        return base.DbProvider.GetItems(@"
-select p.*, gr.name group_name, 
-r.name un_name,
-r1.name un_name1,
-r2.name un_name2,
-r3.name un_name3,
-r4.name un_name4
-from prod p
-left outer join prod_gr gr on gr.id = p.group_id
-left outer join ref r on r.code = p.un and r.ident = 'PROD_UNIT'
-left outer join ref r1 on r1.code = p.un1 and r1.ident = 'PROD_UNIT'
-left outer join ref r2 on r2.code = p.un2 and r2.ident = 'PROD_UNIT'
-left outer join ref r3 on r3.code = p.un3 and r3.ident = 'PROD_UNIT'
-left outer join ref r4 on r4.code = p.un4 and r4.ident = 'PROD_UNIT'
-where p.id = @id", prms);
+                        return base.DbProvider.GetItems(DbConstants.ProdById, prms);
                     }
                     finally
                     {
@@ -396,15 +377,9 @@ where p.id = @id", prms);
                 var prms = new Dictionary<string, object>() { { "@prod_id", prodId } };
                 // Rows with a zero or null rest are skipped, so storages with no stock are never
                 // listed.
-                GetItems(source, @"select * from prod_rest where prod_id = @prod_id and coalesce(rest, 0) <> 0", prms, DataConverter.RestRowToDto);
+                GetItems(source, DbConstants.ProdRestByProd, prms, DataConverter.RestRowToDto);
                 List<TotalDto> tempTotals = new List<TotalDto>();
-                GetItems(tempTotals, @"
-select d.dep_id id, sum(det.cnt * coalesce(det.qty, 1)) total 
-from ord_det det
-join ord_hd d on d.id = det.ord_id
-where d.type_id = 2 and d.state < 3 and det.prod_id = @prod_id
-group by d.dep_id
-", prms, DataConverter.TodaySaleRowToDto);
+                GetItems(tempTotals, DbConstants.NotCompletedSalesByProd, prms, DataConverter.TodaySaleRowToDto);
                 for (int i = 0; i < source.Count; i++)
                 {
                     var item = source[i] as RestDto;
@@ -506,7 +481,7 @@ group by d.dep_id
                     {
                         try
                         {
-                            var dt = base.DbProvider.GetItems(@"select name from ref where ident = 'HOSTS' order by code", null);
+                            var dt = base.DbProvider.GetItems(DbConstants.HOSTS_LK, null);
                             if (dt != null)
                             {
                                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -543,7 +518,7 @@ group by d.dep_id
                         {
                             // Only ADMIN entries whose value is '0' are loaded, so every value
                             // stored is 0.
-                            var dt = base.DbProvider.GetItems(@"select name, value from conf where sect = 'ADMIN' and value = '0'", null);
+                            var dt = base.DbProvider.GetItems(DbConstants.AdminAccessDeniedList, null);
                             if (dt != null)
                             {
                                 for (int i = 0; i < dt.Rows.Count; i++)
@@ -595,7 +570,7 @@ group by d.dep_id
                     try
                     {
                         var prms = new Dictionary<string, object>() { { "@sect", sect }, { "@name", name } };
-                        var row = base.DbProvider.GetItem(@"select value from conf where sect = @sect and name = @name", prms);
+                        var row = base.DbProvider.GetItem(DbConstants.ConfValue, prms);
                         if (row != null)
                         {
                             return row["value"] as string;
@@ -616,7 +591,7 @@ group by d.dep_id
             {
                 // This runs on the caller's open connection and transaction. It opens and closes
                 // nothing, so it must only be called from inside SetDoc or SetPayment's try block.
-                var row = base.DbProvider.GetItem(@"select * from conf where sect = 'USER' and name = @id", docType);
+                var row = base.DbProvider.GetItem(DbConstants.GetDocNumber, docType);
                 if (row != null)
                 {
                     var num = row["value"] as string;
@@ -640,7 +615,7 @@ group by d.dep_id
                     // never lowers the counter.
                     if (newDocNum > lastDocNum)
                     {
-                        var cmd = base.DbProvider.GetCommand(@"update conf set value = @num where sect = 'USER' and name = @id");
+                        var cmd = base.DbProvider.GetCommand(DbConstants.SetDocNumber);
                         base.DbProvider.AddParameter(cmd, "@id", docType);
                         base.DbProvider.AddParameter(cmd, "@num", newNum);
                         cmd.ExecuteNonQuery();
@@ -663,7 +638,7 @@ group by d.dep_id
                             // The counter is read but not written here. Repeated calls before a
                             // save return the same number, and only SetLastDocNumber stores it.
                             // Two unsaved documents of one type can therefore get equal numbers.
-                            var row = base.DbProvider.GetItem(@"select * from conf where sect = 'USER' and name = @id", docType);
+                            var row = base.DbProvider.GetItem(DbConstants.GetDocNumber, docType);
                             if (row != null)
                             {
                                 res = row["value"] as string;
@@ -702,11 +677,7 @@ group by d.dep_id
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                GetItems(source, @"
-select c.id cust_id, c.name cust_name, c.address, c.phone, c.dt_lic, r.dt_plan
-from cust c 
-join cust_plan r on r.cust_id = c.id 
-", null, DataConverter.RouteRowToDto, t => t.CustomerName);
+                GetItems(source, DbConstants.Routes, null, DataConverter.RouteRowToDto, t => t.CustomerName);
                 // The list is rebuilt and sorted by customer name, and each route row takes the
                 // customer's debt sum from the cache.
                 for (int i = 0; i < source.Count; i++)
@@ -775,7 +746,7 @@ join cust_plan r on r.cust_id = c.id
                 // The enum is cast through short, then int, so the parameter gets the document
                 // type's numeric code.
                 var prms = new Dictionary<string, object>() { { "@type_id", (int)(short)docType } };
-                GetItems(source, @"select * from ord_hd d where d.type_id = @type_id order by dt_doc DESC", prms, DataConverter.DocRowToDto);
+                GetItems(source, DbConstants.Docs, prms, DataConverter.DocRowToDto);
                 FillDocAdditionals(source);
             }
         }
@@ -788,10 +759,7 @@ join cust_plan r on r.cust_id = c.id
                 // Convert style 20 gives "yyyy-mm-dd hh:mi:ss", and its first 10 characters are
                 // the date alone. Casting that back to datetime drops the time, so distinct
                 // returns one row per day.
-                FillDates(source, @"
-select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value 
-from ord_hd where type_id = @type_id order by dt_value desc
-", prms);
+                FillDates(source, DbConstants.DocDates, prms);
             }
         }
 
@@ -807,7 +775,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                         // Line total is price times count times qty. A null in any of them drops
                         // that line from the sum under SQL null rules, unlike the coalesce(qty, 1)
                         // used for rests.
-                        GetItems(totalList, @"select sum(d.price*d.cnt*d.qty) total, d.ord_id id from ord_det d group by d.ord_id", null, DataConverter.DocTotalRowToDto);
+                        GetItems(totalList, DbConstants.DocTotals, null, DataConverter.DocTotalRowToDto);
                         for (var i = 0; i < source.Count; i++)
                         {
                             var doc = source[i] as DocDto;
@@ -856,7 +824,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                         {
                             var prms = new Dictionary<string, object>() { { "@id", id } };
                             var list = new List<DocDto>();
-                            GetItems(list, @"select * from ord_hd d where d.id = @id", prms, DataConverter.DocRowToDto);
+                            GetItems(list, DbConstants.DocById, prms, DataConverter.DocRowToDto);
                             if (list.Count == 1)
                             {
                                 var doc = list[0];
@@ -984,7 +952,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
 
                                 try
                                 {
-                                    DbProvider.UpdateItem(@"select * from ord_hd where id = @id", header.Id, header, DataConverter.SetDocRowData);
+                                    DbProvider.UpdateItem(DbConstants.DocForUpdate, header.Id, header, DataConverter.SetDocRowData);
 
                                     var newDetails = new List<DocDetailDto>();
                                     // The document lines come from the shared product cache, not
@@ -1001,7 +969,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                         // nothing.
                                         if (newDetail.Count == 0m)
                                         {
-                                            DbProvider.DeleteItem(@"delete from ord_det where id = @id", newDetail.Id);
+                                            DbProvider.DeleteItem(DbConstants.DeleteDocDetailById, newDetail.Id);
                                         }
                                         else
                                         {
@@ -1011,7 +979,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
                                     // UpdateItem and UpdateItems take a select by id plus a row
                                     // filler. They run inside the transaction opened above, so
                                     // header, lines and number move together or not at all.
-                                    base.DbProvider.UpdateItems(@"select * from ord_det where id = @id", newDetails, DataConverter.SetDocDetailRowData);
+                                    base.DbProvider.UpdateItems(DbConstants.DocDetailForUpdate, newDetails, DataConverter.SetDocDetailRowData);
                                     
                                     // A document type outside the four listed leaves an empty key,
                                     // and SetLastDocNumber then finds no conf row and writes
@@ -1112,9 +1080,7 @@ from ord_hd where type_id = @type_id order by dt_value desc
 
         public void FillDebetDates(BindingSource source)
         {
-            FillDates(source, @"
-select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value from deb_hd
-", null);
+            FillDates(source, DbConstants.DebetsDates, null);
         }
 
         public DebetDto GetDebet(int id)
@@ -1128,17 +1094,14 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                GetItems(source, @"select * from pay_hd", null, DataConverter.PaymentRowToDto);
+                GetItems(source, DbConstants.Payments, null, DataConverter.PaymentRowToDto);
                 FillPaymentAdditionals(source);
             }
         }
 
         public void FillPaymentDates(BindingSource source)
         {
-            FillDates(source, @"
-select distinct cast(convert(nvarchar(10), dt_pay, 20) as datetime) dt_value 
-from pay_hd
-", null);
+            FillDates(source, DbConstants.PaymentsDates, null);
         }
 
         private void FillPaymentAdditionals(BindingSource source)
@@ -1228,7 +1191,7 @@ from pay_hd
                                         payment.CurrencyName = GetCurrencyName(payment.CurrencyId);
                                         // The names are set before saving, so listeners of the
                                         // change event get a payment ready to display.
-                                        DbProvider.UpdateItem(@"select * from pay_hd where id = @id", payment.Id, payment, DataConverter.SetPaymentRowData);
+                                        DbProvider.UpdateItem(DbConstants.PaymentForUpdate, payment.Id, payment, DataConverter.SetPaymentRowData);
                                         SetLastDocNumber("PAYMENT_NUM", payment.Number);
                                         tr.Commit();
                                         committed = true;
@@ -1342,16 +1305,14 @@ from pay_hd
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                GetItems(source, "select * from coupure_hd", null, DataConverter.CoupureRowToDto);
+                GetItems(source, DbConstants.Coupures, null, DataConverter.CoupureRowToDto);
                 FillCoupureAdditionals(source);
             }
         }
 
         public void FillCoupureDates(BindingSource source)
         {
-            FillDates(source, @"
-select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value from coupure_hd
-", null);
+            FillDates(source, DbConstants.CoupureDates, null);
         }
 
         public void FillCoupureDetails(Guid coupureId, BindingSource source)
@@ -1360,7 +1321,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
             {
                 var prms = new Dictionary<string, object> {{ "@doc_id", coupureId }};
                 // Details come back sorted by nominal, the last argument to GetItems.
-                GetItems(source, "select * from coupure_det where doc_id = @doc_id", prms, DataConverter.CoupureDetailRowToDto, c => c.Nominal);
+                GetItems(source, DbConstants.CoupureDetails, prms, DataConverter.CoupureDetailRowToDto, c => c.Nominal);
             }
         }
 
@@ -1373,7 +1334,7 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                     try
                     {
                         var totalList = new List<TotalDto>();
-                        GetItems(totalList, @"select sum(nom*cnt) total, doc_id id from coupure_det group by doc_id", null, DataConverter.DocIntTotalRowToDto);
+                        GetItems(totalList, DbConstants.CoupureTotals, null, DataConverter.DocIntTotalRowToDto);
                         var items = source.List as BindingList<CoupureDto>;
                         // Inner join: coupures with no detail rows keep their Total and are not
                         // given a currency name here. The total is the sum of nominal times count,
@@ -1451,11 +1412,11 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
                                 try
                                 {
                                     header.CurrencyName = GetCurrencyName(header.CurrencyId);
-                                    DbProvider.UpdateItem(@"select * from coupure_hd where id = @id", header.Id, header, DataConverter.SetCoupureRowData);
+                                    DbProvider.UpdateItem(DbConstants.CoupureForUpdate, header.Id, header, DataConverter.SetCoupureRowData);
                                     BindingList<CoupureDetailDto> items = (BindingList<CoupureDetailDto>)details.List;
                                     // All detail rows are written, whatever their count, in the
                                     // same transaction as the header.
-                                    base.DbProvider.UpdateItems(@"select * from coupure_det where id = @id", items, DataConverter.SetCoupureDetailRowData);
+                                    base.DbProvider.UpdateItems(DbConstants.CoupureDetailForUpdate, items, DataConverter.SetCoupureDetailRowData);
                                     tr.Commit();
                                     committed = true;
                                     DoOnDataModelChanged(UpdatableDataEntity.Coupure, header, false);
@@ -1500,43 +1461,20 @@ select distinct cast(convert(nvarchar(10), dt_doc, 20) as datetime) dt_value fro
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
                 var prms = new Dictionary<string, object>() { { "@prod_id", prodId }, { "@cust_id", custId } };
-                GetItems(source, @"
-select doc.dt_doc, det.cnt, '', det.price, (det.cnt * det.price * det.qty) amount, unit.name un_name, det.old_cnt, 
-old_unit.name old_un
-from ord_det det
-join ord_hd doc on det.ord_id = doc.id
-left outer join ref unit on unit.code = det.un and unit.ident = 'PROD_UNIT'
-left outer join ref old_unit on old_unit.code = det.old_un and old_unit.ident = 'PROD_UNIT'
-where det.prod_id = @prod_id and doc.cust_id = @cust_id and coalesce(doc.state, 0) > 1
-order by doc.dt_doc desc
-", prms, DataConverter.SaleHistoryRowToDto);
+                GetItems(source, DbConstants.SaleHistory, prms, DataConverter.SaleHistoryRowToDto);
             }
         }
 
         public void FillHistoryByCustomer(BindingSource source, int custId)
         {
             var prms = new Dictionary<string, object>() { { "@cust_id", custId } };
-            GetItems(source, @"
-select prod.name as prod_name, doc.dt_doc, doc.num, det.cnt, det.price, (det.cnt * det.price * det.qty) amount
-from ord_det det
-join prod on prod.id = det.prod_id
-join ord_hd doc on det.ord_id = doc.id
-where doc.cust_id = @cust_id and coalesce(doc.state, 0) > 1
-order by doc.dt_doc desc
-", prms, DataConverter.HistoryByCustomerRowToDto);
+            GetItems(source, DbConstants.HistoryByCustomer, prms, DataConverter.HistoryByCustomerRowToDto);
         }
 
         public void FillHistoryByCustomerGrouped(BindingSource source, int custId)
         {
             var prms = new Dictionary<string, object>() { { "@cust_id", custId } };
-            GetItems(source, @"
-select prod.name as prod_name, sum(det.cnt * det.qty) as cnt, avg(det.price) as price, sum(det.cnt * det.price * det.qty) as amount
-from ord_det as det 
-join prod ON prod.id = det.prod_id
-join ord_hd as doc on det.ord_id = doc.id 
-where (doc.cust_id = @cust_id) and (coalesce (doc.state, 0) > 1)
-group by det.prod_id, prod.name
-", prms, DataConverter.HistoryByCustomerGroupedRowToDto);
+            GetItems(source, DbConstants.HistoryByCustomerGrouped, prms, DataConverter.HistoryByCustomerGroupedRowToDto);
         }
 
         /// <summary>
@@ -1571,7 +1509,7 @@ group by det.prod_id, prod.name
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                DeleteItem(id, new string[] { @"delete from coupure_det where doc_id = @id", @"delete from coupure_hd where id = @id" }, UpdatableDataEntity.Coupure);
+                DeleteItem(id, new string[] { DbConstants.DeleteCoupureDetails, DbConstants.DeleteCoupure }, UpdatableDataEntity.Coupure);
             }
         }
 
@@ -1600,7 +1538,7 @@ group by det.prod_id, prod.name
                     // Statements run in this order: pay_hd rows linked by ord_id with state 0 or
                     // null, then lines, then the header, so no line is left pointing at a removed
                     // header. Payments in any other state stay in the table.
-                    DeleteItem(doc.Id, new string[] { @"delete from pay_hd where ord_id = @id and coalesce(state, 0) = 0", @"delete from ord_det where ord_id = @id", @"delete from ord_hd where id = @id" }, mode);
+                    DeleteItem(doc.Id, new string[] { DbConstants.DeletePaymentByDoc, DbConstants.DeleteDocDetails, DbConstants.DeleteDoc }, mode);
                     var paymentsController = _appSession.ControllerManager.GetController<PaymentController>();
                     // Payments held by the controller are dropped only if it has been set up.
                     // Otherwise there is nothing loaded to update.
@@ -1624,7 +1562,7 @@ group by det.prod_id, prod.name
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                DeleteItem(payment.Id, new string[] { @"delete from pay_hd where id = @id" }, UpdatableDataEntity.Payment);
+                DeleteItem(payment.Id, new string[] { DbConstants.DeletePayment }, UpdatableDataEntity.Payment);
 
                 // This runs after the delete, so the recomputed paid total no longer includes this
                 // payment.
@@ -1658,13 +1596,7 @@ group by det.prod_id, prod.name
                         // With a RestStorageId the rest comes from that one storage. Without it,
                         // the rest is summed over every storage except the default one, because
                         // storId then falls back to DefaultStorageId and the query uses "<>".
-                        query = _appSession.RestStorageId.HasValue ? @"
-select prod_id, sum(rest) rest from prod_rest 
-where dep_id = @storage_id
-group by prod_id" : @"
-select prod_id, sum(rest) rest from prod_rest 
-where dep_id <> @storage_id
-group by prod_id";
+                        query = _appSession.RestStorageId.HasValue ? DbConstants.ProdRestCurStor : DbConstants.ProdRestSumma;
                         // The value chosen here must match the query chosen above. The same
                         // @storage_id is read as "this storage" or as "all but this storage"
                         // depending on RestStorageId.
@@ -1678,19 +1610,12 @@ group by prod_id";
                         if (storageId.HasValue)
                         {
                             prms = new Dictionary<string, object> { { "@storage_id", storageId } };
-                            GetItems(rests, @"
-select * from prod_rest where dep_id = @storage_id", prms, DataConverter.RestRowToDtoSimple);
+                            GetItems(rests, DbConstants.ProdRestByStorage, prms, DataConverter.RestRowToDtoSimple);
                             if (rests != null && rests.Count > 0)
                             {
                                 // get today docs
                                 var tempTotals = new List<TotalDto>();
-                                GetItems(tempTotals, @"
-select det.prod_id id, sum(det.cnt * coalesce(det.qty, 1)) total 
-from ord_det det
-join ord_hd d on d.id = det.ord_id
-where d.type_id = 2 and d.state < 3 and d.dep_id = @storage_id
-group by det.prod_id
-", prms, DataConverter.TodaySaleRowToDto);
+                                GetItems(tempTotals, DbConstants.NotCompletedSalesByStorage, prms, DataConverter.TodaySaleRowToDto);
 
                                 if (tempTotals != null && tempTotals.Count > 0)
                                 {
@@ -1768,15 +1693,7 @@ group by det.prod_id
                 priceId = null;
                 var prms = new Dictionary<string, object> { { "@prod_id", prodId }, { "@count", count } };
                 var items = new List<ProdPriceDto>();
-                GetItems(items, @"
-select top(1) * from
-(
-select *, cast(price_id as numeric) price from prod_price 
-where price_type = 1 and prod_id = @prod_id
-) a
-where a.price <= @count
-order by a.price desc
-", prms, DataConverter.ProdPriceRowToDto);
+                GetItems(items, DbConstants.ProdPriceByCount, prms, DataConverter.ProdPriceRowToDto);
 
                 if (items != null && items.Count == 1)
                 {
@@ -1801,10 +1718,7 @@ order by a.price desc
                 {
                     var prms = new Dictionary<string, object> { { "@price_id", priceId }, { "@price_type", priceType } };
                     var items = new BindingList<ProdPriceDto>();
-                    GetItems(items, @"
-select * from prod_price
-where price_type = @price_type and price_id = @price_id
-", prms, DataConverter.ProdPriceRowToDto);
+                    GetItems(items, DbConstants.ProdPrices, prms, DataConverter.ProdPriceRowToDto);
                     if (items != null && items.Count > 0)
                     {
                         prodRests.Join(
@@ -1832,7 +1746,7 @@ where price_type = @price_type and price_id = @price_id
             {
                 var prms = new Dictionary<string, object> { { "@doc_id", docId } };
                 var docDetails = new BindingList<DocDetailDto>();
-                GetItems(docDetails, @"select * from ord_det where ord_id = @doc_id", prms, DataConverter.DocDetailRowToDto);
+                GetItems(docDetails, DbConstants.DocDetails, prms, DataConverter.DocDetailRowToDto);
                 var prodRests = this._prodCache.ToList();
                 // Every cached product is cleared first, so lines from a previously opened
                 // document cannot stay attached and be saved into this one by SetDoc.
@@ -1892,7 +1806,7 @@ where price_type = @price_type and price_id = @price_id
             {
                 prms = new Dictionary<string, object> { { "@doc_id", lastRequestId.Value } };
                 docDetails = new BindingList<DocDetailDto>();
-                GetItems(docDetails, @"select * from ord_det where ord_id = @doc_id", prms, DataConverter.DocDetailRowToDto);
+                GetItems(docDetails, DbConstants.DocDetails, prms, DataConverter.DocDetailRowToDto);
                 if (docDetails != null && docDetails.Count > 0)
                 {
                     var prodRests = this._prodCache.ToList();
@@ -1922,7 +1836,7 @@ where price_type = @price_type and price_id = @price_id
             {
                 prms = new Dictionary<string, object> { { "@doc_id", storCheckId.Value } };
                 docDetails = new BindingList<DocDetailDto>();
-                GetItems(docDetails, @"select * from ord_det where ord_id = @doc_id", prms, DataConverter.DocDetailRowToDto);
+                GetItems(docDetails, DbConstants.DocDetails, prms, DataConverter.DocDetailRowToDto);
                 if (docDetails != null && docDetails.Count > 0)
                 {
                     var prodRests = this._prodCache.ToList();
@@ -1989,7 +1903,7 @@ where price_type = @price_type and price_id = @price_id
                     {
                         try
                         {
-                            GetItems(_prodGroupCache, @"select id, name, parent from prod_gr", null, DataConverter.ProdGroupRowToDto);
+                            GetItems(_prodGroupCache, DbConstants.ProdGroups, null, DataConverter.ProdGroupRowToDto);
                         }
                         finally
                         {
@@ -2027,7 +1941,7 @@ where price_type = @price_type and price_id = @price_id
                             var tr = DbProvider.BeginTransaction();
                             try
                             {
-                                DbProvider.UpdateItem(@"select * from svc_gps where id = @id", gps.Id, gps, DataConverter.SetGpsRowData);
+                                DbProvider.UpdateItem(DbConstants.GpsForUpdate, gps.Id, gps, DataConverter.SetGpsRowData);
                                 tr.Commit();
                             }
                             catch (Exception exception)
@@ -2127,7 +2041,7 @@ where price_type = @price_type and price_id = @price_id
                 {
                     try
                     {
-                        var dt = DbProvider.GetItems("select name from ref where ident = 'BUGS' order by code", null);
+                        var dt = DbProvider.GetItems(DbConstants.AppProblems, null);
                         // dt is used without a null check, unlike FillHosts, so this relies on
                         // GetItems returning a table here.
                         foreach (DataRow row in dt.Rows)
