@@ -177,27 +177,27 @@ namespace Common.DB
 
                         switch(dto.Ident)
                         {
-                            case "DELIVER_TYPE":
+                            case DbConstants.DeliveryType_LK:
                                 this.DeliveryTypes.Add(dto);
                                 break;
 
-                            case "PAY_TYPE":
+                            case DbConstants.PayType_LK:
                                 this.PayTypes.Add(dto);
                                 break;
 
-                            case "CURR":
+                            case DbConstants.Currency_LK:
                                 this.Currencies.Add(dto);
                                 break;
 
-                            case "PROD_UNIT":
+                            case DbConstants.ProdUnit_LK:
                                 this.UnitTypes.Add(dto);
                                 break;
 
-                            case "TAX_TYPE":
+                            case DbConstants.TaxType_LK:
                                 this.TaxTypes.Add(dto);
                                 break;
 
-                            case "PRICE_CATEGOR":
+                            case DbConstants.PriceCategories_LK:
                                 this.PriceCategories.Add(dto);
                                 break;
                         }
@@ -867,16 +867,16 @@ namespace Common.DB
                 switch (docType)
                 {
                     case DocType.Request:
-                        prefix = "REQUEST_NUM";
+                        prefix = DbConstants.DocTypeRequest;
                         break;
                     case DocType.Sale:
-                        prefix = "SALE_NUM";
+                        prefix = DbConstants.DocTypeSale;
                         break;
                     case DocType.StorCheck:
-                        prefix = "STORCHECK_NUM";
+                        prefix = DbConstants.DocTypeStorCheck;
                         break;
                     case DocType.GoodsBack:
-                        prefix = "GOODBACK_NUM";
+                        prefix = DbConstants.DocTypeGoodsBack;
                         break;
                 }
                 // The delivery date defaults to one day after now, and the number comes from the
@@ -988,16 +988,16 @@ namespace Common.DB
                                     switch (header.DocType)
                                     {
                                         case DocType.Request:
-                                            prefix = "REQUEST_NUM";
+                                            prefix = DbConstants.DocTypeRequest;
                                             break;
                                         case DocType.Sale:
-                                            prefix = "SALE_NUM";
+                                            prefix = DbConstants.DocTypeSale;
                                             break;
                                         case DocType.StorCheck:
-                                            prefix = "STORCHECK_NUM";
+                                            prefix = DbConstants.DocTypeStorCheck;
                                             break;
                                         case DocType.GoodsBack:
-                                            prefix = "GOODBACK_NUM";
+                                            prefix = DbConstants.DocTypeGoodsBack;
                                             break;
                                     }
                                     // The counter is moved only forward, inside the same
@@ -1140,7 +1140,7 @@ namespace Common.DB
                 { 
                     Id = Guid.NewGuid(),
                     DocDate = DateTime.Now, 
-                    Number = GetNewDocNumber("PAYMENT_NUM"),
+                    Number = GetNewDocNumber(DbConstants.DocTypePayment),
                     TypeId = 0,
                     Course = 1
                 };
@@ -1192,7 +1192,7 @@ namespace Common.DB
                                         // The names are set before saving, so listeners of the
                                         // change event get a payment ready to display.
                                         DbProvider.UpdateItem(DbConstants.PaymentForUpdate, payment.Id, payment, DataConverter.SetPaymentRowData);
-                                        SetLastDocNumber("PAYMENT_NUM", payment.Number);
+                                        SetLastDocNumber(DbConstants.DocTypePayment, payment.Number);
                                         tr.Commit();
                                         committed = true;
 
