@@ -23,7 +23,7 @@ namespace Common.DB {
 
         public void DeleteItem(string deleteByIdSql, object id) {
             Dictionary<string, object> prms = new Dictionary<string, object>();
-            prms.Add("@id", id);
+            prms.Add(DbConstants.Prm_Id, id);
             DeleteItem(deleteByIdSql, prms);
         }
 
@@ -45,7 +45,7 @@ namespace Common.DB {
         public void UpdateItem<T>(string selectByIdSql, object id, T item, SetRowData<T> fillRowHandler) {
             using (DbDataAdapter adapter = GetDataAdapter(selectByIdSql)) {
                 using (DbCommandBuilder builder = GetCommandBuilder(adapter)) {
-                    AddParameter(adapter.SelectCommand, "@id", id);
+                    AddParameter(adapter.SelectCommand, DbConstants.Prm_Id, id);
 
                     DataTable tbl = new DataTable();
                     adapter.Fill(tbl);
@@ -87,7 +87,7 @@ namespace Common.DB {
                     #region SelectCommand - Prepare statement
                     // The parameter is created once with no value so that the generated commands
                     // and the loop can reuse the same select command.
-                    AddParameter(adapter.SelectCommand, "@id", null);
+                    AddParameter(adapter.SelectCommand, DbConstants.Prm_Id, null);
                     #endregion
 
                     builder.ConflictOption = ConflictOption.OverwriteChanges;
@@ -128,7 +128,7 @@ namespace Common.DB {
         #region DataReader
         public DataRow GetItem(string selectSql, object id) {
             Dictionary<string, object> prms = new Dictionary<string, object>();
-            prms.Add("@id", id);
+            prms.Add(DbConstants.Prm_Id, id);
             return GetItem(selectSql, prms);
         }
 

@@ -297,7 +297,7 @@ namespace Common.DB
                 if (debet != null)
                 {
                     var prms = new Dictionary<string, object>();
-                    prms.Add("@id", payment.DebetId.Value);
+                    prms.Add(DbConstants.Prm_Id, payment.DebetId.Value);
                     var debetsWithPayments = new List<DebetPayed>();
                     // The same rule as the full load, limited to one debt. When no payment is left
                     // (for example after a delete), no row comes back and the paid amount is reset
@@ -358,7 +358,7 @@ namespace Common.DB
                 {
                     try
                     {
-                        var prms = new Dictionary<string, object>() { { "@id", prodId } };
+                        var prms = new Dictionary<string, object>() { { DbConstants.Prm_Id, prodId } };
                         return base.DbProvider.GetItems(DbConstants.ProdById, prms);
                     }
                     finally
@@ -374,7 +374,7 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                var prms = new Dictionary<string, object>() { { "@prod_id", prodId } };
+                var prms = new Dictionary<string, object>() { { DbConstants.Prm_ProdId, prodId } };
                 // Rows with a zero or null rest are skipped, so storages with no stock are never
                 // listed.
                 GetItems(source, DbConstants.ProdRestByProd, prms, DataConverter.RestRowToDto);
@@ -569,7 +569,7 @@ namespace Common.DB
                 {
                     try
                     {
-                        var prms = new Dictionary<string, object>() { { "@sect", sect }, { "@name", name } };
+                        var prms = new Dictionary<string, object>() { { DbConstants.Prm_ConfSect, sect }, { DbConstants.Prm_ConfName, name } };
                         var row = base.DbProvider.GetItem(DbConstants.ConfValue, prms);
                         if (row != null)
                         {
@@ -616,8 +616,8 @@ namespace Common.DB
                     if (newDocNum > lastDocNum)
                     {
                         var cmd = base.DbProvider.GetCommand(DbConstants.SetDocNumber);
-                        base.DbProvider.AddParameter(cmd, "@id", docType);
-                        base.DbProvider.AddParameter(cmd, "@num", newNum);
+                        base.DbProvider.AddParameter(cmd, DbConstants.Prm_Id, docType);
+                        base.DbProvider.AddParameter(cmd, DbConstants.Prm_DocNumber, newNum);
                         cmd.ExecuteNonQuery();
                     }
                 }
@@ -745,7 +745,7 @@ namespace Common.DB
             {
                 // The enum is cast through short, then int, so the parameter gets the document
                 // type's numeric code.
-                var prms = new Dictionary<string, object>() { { "@type_id", (int)(short)docType } };
+                var prms = new Dictionary<string, object>() { { DbConstants.Prm_TypeId, (int)(short)docType } };
                 GetItems(source, DbConstants.Docs, prms, DataConverter.DocRowToDto);
                 FillDocAdditionals(source);
             }
@@ -755,7 +755,7 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                var prms = new Dictionary<string, object>() { { "@type_id", (int)(short)docType } };
+                var prms = new Dictionary<string, object>() { { DbConstants.Prm_TypeId, (int)(short)docType } };
                 // Convert style 20 gives "yyyy-mm-dd hh:mi:ss", and its first 10 characters are
                 // the date alone. Casting that back to datetime drops the time, so distinct
                 // returns one row per day.
@@ -822,7 +822,7 @@ namespace Common.DB
                     {
                         try
                         {
-                            var prms = new Dictionary<string, object>() { { "@id", id } };
+                            var prms = new Dictionary<string, object>() { { DbConstants.Prm_Id, id } };
                             var list = new List<DocDto>();
                             GetItems(list, DbConstants.DocById, prms, DataConverter.DocRowToDto);
                             if (list.Count == 1)
@@ -1252,7 +1252,7 @@ namespace Common.DB
                         {
                             // The caller's query can use @id for the payment and @doc_id for the
                             // document, and both are always supplied.
-                            var prms = new Dictionary<string, object>() { { "@id", paymentId }, { "@doc_id", docId } };
+                            var prms = new Dictionary<string, object>() { { DbConstants.Prm_Id, paymentId }, { DbConstants.Prm_DocId, docId } };
                             var row = base.DbProvider.GetItem(query, prms);
                             if (row != null)
                             {
@@ -1319,7 +1319,7 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                var prms = new Dictionary<string, object> {{ "@doc_id", coupureId }};
+                var prms = new Dictionary<string, object> {{ DbConstants.Prm_DocId, coupureId }};
                 // Details come back sorted by nominal, the last argument to GetItems.
                 GetItems(source, DbConstants.CoupureDetails, prms, DataConverter.CoupureDetailRowToDto, c => c.Nominal);
             }
@@ -1460,20 +1460,20 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                var prms = new Dictionary<string, object>() { { "@prod_id", prodId }, { "@cust_id", custId } };
+                var prms = new Dictionary<string, object>() { { DbConstants.Prm_ProdId, prodId }, { DbConstants.Prm_CustId, custId } };
                 GetItems(source, DbConstants.SaleHistory, prms, DataConverter.SaleHistoryRowToDto);
             }
         }
 
         public void FillHistoryByCustomer(BindingSource source, int custId)
         {
-            var prms = new Dictionary<string, object>() { { "@cust_id", custId } };
+            var prms = new Dictionary<string, object>() { { DbConstants.Prm_CustId, custId } };
             GetItems(source, DbConstants.HistoryByCustomer, prms, DataConverter.HistoryByCustomerRowToDto);
         }
 
         public void FillHistoryByCustomerGrouped(BindingSource source, int custId)
         {
-            var prms = new Dictionary<string, object>() { { "@cust_id", custId } };
+            var prms = new Dictionary<string, object>() { { DbConstants.Prm_CustId, custId } };
             GetItems(source, DbConstants.HistoryByCustomerGrouped, prms, DataConverter.HistoryByCustomerGroupedRowToDto);
         }
 
@@ -1601,7 +1601,7 @@ namespace Common.DB
                         // @storage_id is read as "this storage" or as "all but this storage"
                         // depending on RestStorageId.
                         storId = _appSession.RestStorageId.HasValue ? _appSession.RestStorageId.Value : _appSession.DefaultStorageId;
-                        prms = new Dictionary<string, object> { { "@storage_id", storId } };
+                        prms = new Dictionary<string, object> { { DbConstants.Prm_StorageId, storId } };
                         GetItems(rests, query, prms, DataConverter.RestRowToDtoSimple);
                         break;
                     case DocType.Sale:
@@ -1609,7 +1609,7 @@ namespace Common.DB
                         // already on the document.
                         if (storageId.HasValue)
                         {
-                            prms = new Dictionary<string, object> { { "@storage_id", storageId } };
+                            prms = new Dictionary<string, object> { { DbConstants.Prm_StorageId, storageId } };
                             GetItems(rests, DbConstants.ProdRestByStorage, prms, DataConverter.RestRowToDtoSimple);
                             if (rests != null && rests.Count > 0)
                             {
@@ -1691,7 +1691,7 @@ namespace Common.DB
             {
                 price = null;
                 priceId = null;
-                var prms = new Dictionary<string, object> { { "@prod_id", prodId }, { "@count", count } };
+                var prms = new Dictionary<string, object> { { DbConstants.Prm_ProdId, prodId }, { DbConstants.Prm_Count, count } };
                 var items = new List<ProdPriceDto>();
                 GetItems(items, DbConstants.ProdPriceByCount, prms, DataConverter.ProdPriceRowToDto);
 
@@ -1716,7 +1716,7 @@ namespace Common.DB
                 // GetPriceByCount, so here they leave Price and DocPrice cleared.
                 if (priceType != PriceType.ByCountRange)
                 {
-                    var prms = new Dictionary<string, object> { { "@price_id", priceId }, { "@price_type", priceType } };
+                    var prms = new Dictionary<string, object> { { DbConstants.Prm_PriceId, priceId }, { DbConstants.Prm_PriceType, priceType } };
                     var items = new BindingList<ProdPriceDto>();
                     GetItems(items, DbConstants.ProdPrices, prms, DataConverter.ProdPriceRowToDto);
                     if (items != null && items.Count > 0)
@@ -1744,7 +1744,7 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                var prms = new Dictionary<string, object> { { "@doc_id", docId } };
+                var prms = new Dictionary<string, object> { { DbConstants.Prm_DocId, docId } };
                 var docDetails = new BindingList<DocDetailDto>();
                 GetItems(docDetails, DbConstants.DocDetails, prms, DataConverter.DocDetailRowToDto);
                 var prodRests = this._prodCache.ToList();
@@ -1804,7 +1804,7 @@ namespace Common.DB
             var docDetails = default(BindingList<DocDetailDto>);
             if (lastRequestId.HasValue)
             {
-                prms = new Dictionary<string, object> { { "@doc_id", lastRequestId.Value } };
+                prms = new Dictionary<string, object> { { DbConstants.Prm_DocId, lastRequestId.Value } };
                 docDetails = new BindingList<DocDetailDto>();
                 GetItems(docDetails, DbConstants.DocDetails, prms, DataConverter.DocDetailRowToDto);
                 if (docDetails != null && docDetails.Count > 0)
@@ -1834,7 +1834,7 @@ namespace Common.DB
 
             if (storCheckId.HasValue)
             {
-                prms = new Dictionary<string, object> { { "@doc_id", storCheckId.Value } };
+                prms = new Dictionary<string, object> { { DbConstants.Prm_DocId, storCheckId.Value } };
                 docDetails = new BindingList<DocDetailDto>();
                 GetItems(docDetails, DbConstants.DocDetails, prms, DataConverter.DocDetailRowToDto);
                 if (docDetails != null && docDetails.Count > 0)
