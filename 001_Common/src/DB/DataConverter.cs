@@ -139,7 +139,7 @@ namespace Common.DB
         /// <summary>
         /// Fills IntId instead of the Guid Id, because this query keys its totals by an integer.
         /// </summary>
-        public static TotalDto TodaySaleRowToDto(DataRow row)
+        public static TotalDto NotCompletedSalesRowToDto(DataRow row)
         {
             return new TotalDto
             {

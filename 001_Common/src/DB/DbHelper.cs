@@ -379,7 +379,7 @@ namespace Common.DB
                 // listed.
                 GetItems(source, DbConstants.ProdRestByProd, prms, DataConverter.RestRowToDto);
                 List<TotalDto> tempTotals = new List<TotalDto>();
-                GetItems(tempTotals, DbConstants.NotCompletedSalesByProd, prms, DataConverter.TodaySaleRowToDto);
+                GetItems(tempTotals, DbConstants.NotCompletedSalesByProd, prms, DataConverter.NotCompletedSalesRowToDto);
                 for (int i = 0; i < source.Count; i++)
                 {
                     var item = source[i] as RestDto;
@@ -1615,7 +1615,7 @@ namespace Common.DB
                             {
                                 // get today docs
                                 var tempTotals = new List<TotalDto>();
-                                GetItems(tempTotals, DbConstants.NotCompletedSalesByStorage, prms, DataConverter.TodaySaleRowToDto);
+                                GetItems(tempTotals, DbConstants.NotCompletedSalesByStorage, prms, DataConverter.NotCompletedSalesRowToDto);
 
                                 if (tempTotals != null && tempTotals.Count > 0)
                                 {
