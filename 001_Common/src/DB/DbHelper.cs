@@ -78,7 +78,7 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                // The database is taken as valid when the count of base tables equals
+                // The database is taken as valid when the count of base tables reaches
                 // ValidTablesCount from the settings.
                 this.ValidateDatabase(this._appSession.ConnectionString, DbConstants.ValidationQuery, this._appSession.AppSettings.ValidTablesCount);
             }
@@ -94,7 +94,7 @@ namespace Common.DB
                     // stale bound to the screens.
                     this.ResetData();
                     this.ValidateDatabase();
-                    // When the table count does not match, the caches stay empty and listeners get
+                    // When the table count falls short, the caches stay empty and listeners get
                     // OnResetData instead of a reload.
                     if (base.IsDatabaseValid)
                     {
@@ -1546,8 +1546,7 @@ namespace Common.DB
                     {
                         paymentsController.RemoveRelatedPayments(doc.Id);
                     }
-                    // Only a sale dated today reloads the product cache, since those are the sales
-                    // FillProdRestPodbor subtracts from the rest. Reloading replaces the cached
+                    // Only a sale dated today reloads the product cache. Reloading replaces the cached
                     // items, so any unsaved document values on them are dropped.
                     if (doc.DocType == DocType.Sale && doc.DocDate.Date == DateTime.Today)
                     {
@@ -1613,7 +1612,7 @@ namespace Common.DB
                             GetItems(rests, DbConstants.ProdRestByStorage, prms, DataConverter.RestRowToDtoSimple);
                             if (rests != null && rests.Count > 0)
                             {
-                                // get today docs
+                                // get not completed sales
                                 var tempTotals = new List<TotalDto>();
                                 GetItems(tempTotals, DbConstants.NotCompletedSalesByStorage, prms, DataConverter.NotCompletedSalesRowToDto);
 
@@ -1669,7 +1668,7 @@ namespace Common.DB
                 {
                     // For a sale, only products with a non-zero rest, or already on the document
                     // (DocDetailId set), are offered. A negative rest left after subtracting
-                    // today's sales still shows, so the user can see the overdraw.
+                    // not completed sales still shows, so the user can see the overdraw.
                     prodRests.Where(i => (i.RestCount.HasValue && i.RestCount.Value != 0) || i.DocDetailId.HasValue)
                         .ToList()
                         .ForEach(i => source.Add(i));
