@@ -378,18 +378,18 @@ namespace Common.DB
                 // Rows with a zero or null rest are skipped, so storages with no stock are never
                 // listed.
                 GetItems(source, DbConstants.ProdRestByProd, prms, DataConverter.RestRowToDto);
-                List<TotalDto> tempTotals = new List<TotalDto>();
-                GetItems(tempTotals, DbConstants.NotCompletedSalesByProd, prms, DataConverter.NotCompletedSalesRowToDto);
+                List<TotalDto> salesByStorage = new List<TotalDto>();
+                GetItems(salesByStorage, DbConstants.NotCompletedSalesByProd, prms, DataConverter.NotCompletedSalesRowToDto);
                 for (int i = 0; i < source.Count; i++)
                 {
                     var item = source[i] as RestDto;
-                    var temp = tempTotals.SingleOrDefault(t => t.IntId == item.StorageId);
-                    if (temp != null)
+                    var storageSales = salesByStorage.SingleOrDefault(t => t.IntId == item.StorageId);
+                    if (storageSales != null)
                     {
                         // The stored rest per storage is reduced by what type_id 2 documents below
                         // state 3 already take for this product. Example: a rest of 12 with 5 on
                         // such documents shows 7.
-                        item.RestCount -= temp.Total;
+                        item.RestCount -= storageSales.Total;
                     }
                     item.StorageName = GetStorageName(item.StorageId);
                 }
@@ -863,20 +863,20 @@ namespace Common.DB
         {
             using (StopwatchHelper stopwatchHelper = new StopwatchHelper(System.Reflection.MethodInfo.GetCurrentMethod().Name))
             {
-                string prefix = string.Empty;
+                string numberKey = string.Empty;
                 switch (docType)
                 {
                     case DocType.Request:
-                        prefix = DbConstants.DocTypeRequest;
+                        numberKey = DbConstants.DocTypeRequest;
                         break;
                     case DocType.Sale:
-                        prefix = DbConstants.DocTypeSale;
+                        numberKey = DbConstants.DocTypeSale;
                         break;
                     case DocType.StorCheck:
-                        prefix = DbConstants.DocTypeStorCheck;
+                        numberKey = DbConstants.DocTypeStorCheck;
                         break;
                     case DocType.GoodsBack:
-                        prefix = DbConstants.DocTypeGoodsBack;
+                        numberKey = DbConstants.DocTypeGoodsBack;
                         break;
                 }
                 // The delivery date defaults to one day after now, and the number comes from the
@@ -890,7 +890,7 @@ namespace Common.DB
                     StorageId = _appSession.DefaultStorageId,
                     DocDate = DateTime.Now, 
                     DeliveryDate = DateTime.Now.AddDays(1), 
-                    Number = GetNewDocNumber(prefix),
+                    Number = GetNewDocNumber(numberKey),
                     State = DocState.New
                 };
                 try
@@ -984,20 +984,20 @@ namespace Common.DB
                                     // A document type outside the four listed leaves an empty key,
                                     // and SetLastDocNumber then finds no conf row and writes
                                     // nothing.
-                                    string prefix = string.Empty;
+                                    string numberKey = string.Empty;
                                     switch (header.DocType)
                                     {
                                         case DocType.Request:
-                                            prefix = DbConstants.DocTypeRequest;
+                                            numberKey = DbConstants.DocTypeRequest;
                                             break;
                                         case DocType.Sale:
-                                            prefix = DbConstants.DocTypeSale;
+                                            numberKey = DbConstants.DocTypeSale;
                                             break;
                                         case DocType.StorCheck:
-                                            prefix = DbConstants.DocTypeStorCheck;
+                                            numberKey = DbConstants.DocTypeStorCheck;
                                             break;
                                         case DocType.GoodsBack:
-                                            prefix = DbConstants.DocTypeGoodsBack;
+                                            numberKey = DbConstants.DocTypeGoodsBack;
                                             break;
                                     }
                                     // The counter is moved only forward, inside the same
@@ -1005,7 +1005,7 @@ namespace Common.DB
                                     // key string must match the one NewDoc passed to
                                     // GetNewDocNumber, or numbering for that type will not
                                     // advance.
-                                    SetLastDocNumber(prefix, header.Number);
+                                    SetLastDocNumber(numberKey, header.Number);
                                     // Commit comes before the change event, so listeners that
                                     // reread the database see the saved rows. An exception thrown
                                     // by a listener lands in the catch below after the commit has
@@ -1613,13 +1613,13 @@ namespace Common.DB
                             if (rests != null && rests.Count > 0)
                             {
                                 // get not completed sales
-                                var tempTotals = new List<TotalDto>();
-                                GetItems(tempTotals, DbConstants.NotCompletedSalesByStorage, prms, DataConverter.NotCompletedSalesRowToDto);
+                                var salesByProd = new List<TotalDto>();
+                                GetItems(salesByProd, DbConstants.NotCompletedSalesByStorage, prms, DataConverter.NotCompletedSalesRowToDto);
 
-                                if (tempTotals != null && tempTotals.Count > 0)
+                                if (salesByProd != null && salesByProd.Count > 0)
                                 {
                                     rests.Join(
-                                        tempTotals,
+                                        salesByProd,
                                         r => r.ProdId,
                                         t => t.IntId,
                                         (r, t) => new { r, t }).ToList()
