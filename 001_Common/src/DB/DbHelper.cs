@@ -1995,8 +1995,7 @@ namespace Common.DB
                                     // convert style 20 text, so every calendar day appears once.
                                     // The day name is indexed by DayOfWeek, Sunday = 0.
                                     var dateValue = (DateTime)row["dt_value"];
-                                    var dow = dateValue.DayOfWeek;
-                                    var dayName = Constants.DAY_NAMES_BY_DAY_OF_WEEK[(int)dow];
+                                    var dayName = Constants.DAY_NAMES_BY_DAY_OF_WEEK[(int)dateValue.DayOfWeek];
                                     var dto = new DatesDto() { Date = dateValue.Date, DateType = DatesType.ByDate, Description = string.Format("{0:dd.MM} {1}", dateValue, dayName) };
                                     source.Add(dto);
                                     // Today's entry becomes current if it is present. Otherwise
