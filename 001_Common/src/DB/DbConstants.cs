@@ -67,7 +67,7 @@ join cust_plan r on r.cust_id = c.id
 		public const string Docs = @"select * from ord_hd d where d.type_id = @type_id order by dt_doc DESC";
 
 		/// <summary>
-		/// DocById and DocForUpdate run the same text, so a change to one does not carry over to
+		/// DocById and DocForUpdate run the same query, so a change to one does not carry over to
 		/// the other.
 		/// </summary>
 		public const string DocById = @"select * from ord_hd d where d.id = @id";
