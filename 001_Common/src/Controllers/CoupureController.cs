@@ -168,7 +168,7 @@ namespace Common.Controllers
         private void DeleteCurrent()
         {
             // Deleting needs the delete right and a valid database.
-            if (_appSession.AdminHelper.CheckAccess("COUPUREDELETE") && _appSession.IsDatabaseValid)
+            if (_appSession.AdminHelper.CheckAccess(AdminHelper.CoupureDelete) && _appSession.IsDatabaseValid)
             {
                 var current = GetCurrent();
                 if (current != null)

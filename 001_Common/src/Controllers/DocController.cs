@@ -219,10 +219,10 @@ namespace Common.Controllers
 
             switch (_docType)
             {
-                case DocType.Request: right = "REQUESTDELETE"; break;
-                case DocType.Sale: right = "SALEDELETE"; break;
-                case DocType.StorCheck: right = "STORCHECKDELETE"; break;
-                case DocType.GoodsBack: right = "GOODSBACKDELETE"; break;
+                case DocType.Request: right = AdminHelper.RequestDelete; break;
+                case DocType.Sale: right = AdminHelper.SaleDelete; break;
+                case DocType.StorCheck: right = AdminHelper.StorCheckDelete; break;
+                case DocType.GoodsBack: right = AdminHelper.GoodsBackDelete; break;
             }
 
             // Deletion needs both the per-type right and a valid database; with either missing the

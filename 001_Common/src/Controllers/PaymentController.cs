@@ -244,7 +244,7 @@ namespace Common.Controllers
         private void DeleteCurrent()
         {
             // The permission and database checks both run before any confirmation is shown.
-            if (!_appSession.AdminHelper.CheckAccess("PAYMENTDELETE")) return;
+            if (!_appSession.AdminHelper.CheckAccess(AdminHelper.PaymentDelete)) return;
             if (!_appSession.IsDatabaseValid) return;
 
             var dto = GetCurrent();
