@@ -88,8 +88,8 @@ namespace Common.Controllers
 
                             // A document dated on a day with no entry yet needs the date list
                             // reloaded so that day can be chosen.
-                            var list2 = DatesSource.List as BindingList<DatesDto>;
-                            DatesDto date = list2.FirstOrDefault(i => i.Date == dto.DocDate.Date);
+                            var dates = DatesSource.List as BindingList<DatesDto>;
+                            DatesDto date = dates.FirstOrDefault(i => i.Date == dto.DocDate.Date);
                             if (date == null)
                             {
                                 RefreshDatesSource();

@@ -164,11 +164,11 @@ namespace Common.Controllers
         {
             if (source != null)
             {
-                var l = source.List as BindingList<RestDto>;
+                var list = source.List as BindingList<RestDto>;
 
-                if (l != null)
+                if (list != null)
                 {
-                    return l.Sum(i => i.RestCount.HasValue ? i.RestCount.Value : 0);
+                    return list.Sum(i => i.RestCount.HasValue ? i.RestCount.Value : 0);
                 }
             }
 
@@ -202,11 +202,11 @@ namespace Common.Controllers
 
         private void ShowSaleHistory()
         {
-            var d = ListSource.Current as ProdRestDto;
+            var current = ListSource.Current as ProdRestDto;
 
-            if (d != null)
+            if (current != null)
             {
-                _appSession.GlobalCommands.ShowSaleHistory(d.ProdName, d.ProdId, string.Empty, 0);
+                _appSession.GlobalCommands.ShowSaleHistory(current.ProdName, current.ProdId, string.Empty, 0);
             }
         }
 

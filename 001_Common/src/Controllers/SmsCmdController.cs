@@ -49,10 +49,10 @@ namespace Common.Controllers
                 return;
             }
 
-            string isSendReportSms = AppSession.DbHelper.GetConfValue("ADMIN", "SmsAllowResp");
+            string smsAllowResp = AppSession.DbHelper.GetConfValue("ADMIN", "SmsAllowResp");
             bool allowsSendReportSms = true;
             // Any nonzero number turns replies on; int.Parse throws on text that is not a number.
-            if (string.IsNullOrEmpty(isSendReportSms) || int.Parse(isSendReportSms) == 0)
+            if (string.IsNullOrEmpty(smsAllowResp) || int.Parse(smsAllowResp) == 0)
                 allowsSendReportSms = false;
             
             List<string> cmds = AppSession.DbHelper.GetConfValue("ADMIN", "SmsCommands").Split(Separators).ToList();
@@ -118,8 +118,8 @@ namespace Common.Controllers
                 default:
                     if (allowsSendReportSms)
                     {                        
-                        var report2 = new Report(AppSession, cmd, Report.Result.Error, senderAddress);
-                        report2.SendMessage();
+                        var errorReport = new Report(AppSession, cmd, Report.Result.Error, senderAddress);
+                        errorReport.SendMessage();
                     }
                     return;
             }

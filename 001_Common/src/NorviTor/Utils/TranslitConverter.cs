@@ -69,8 +69,8 @@ namespace NorviTor.Utils
 			foreach (var item in list)
 			{
 				// For entries with several values, only the text before | is used.
-				var key = item.MultiValue ? item.Value.Remove(item.Value.IndexOf('|'), item.Value.Length - item.Value.IndexOf('|')) : item.Value;
-				result = result.Replace(item.Key, key);
+				var replacement = item.MultiValue ? item.Value.Remove(item.Value.IndexOf('|'), item.Value.Length - item.Value.IndexOf('|')) : item.Value;
+				result = result.Replace(item.Key, replacement);
 			}
 			return result;
 		}
