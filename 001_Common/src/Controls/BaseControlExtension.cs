@@ -6,13 +6,13 @@ namespace Common.Controls
     public static class StringExtension
     {
         /// <summary>
-        /// Null and empty text are returned unchanged; a cut keeps the first maxLenght characters.
+        /// Null and empty text are returned unchanged; a cut keeps the first maxLength characters.
         /// </summary>
-        public static string CutString(this string text, int maxLenght)
+        public static string CutString(this string text, int maxLength)
         {
-            if (!string.IsNullOrEmpty(text) && text.Length > maxLenght)
+            if (!string.IsNullOrEmpty(text) && text.Length > maxLength)
             {
-                return text.Substring(0, maxLenght);
+                return text.Substring(0, maxLength);
             }
             else return text;
         }
