@@ -43,7 +43,7 @@ namespace ValidatingTextFields
             // Find returns the default pair (null, null) when nothing matches.
             if(result.Equals(new KeyValuePair<Control, List<IValidator>>(null, null)))
             {
-                //Не нашли в Регистрированных контролах контрол по Имени
+                //Не нашли в Регистрированных контролах контрол
                 return;
             }
 
