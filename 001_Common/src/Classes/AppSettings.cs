@@ -178,7 +178,7 @@ namespace Common.Classes
 			}
 		}
 
-		public bool ShowKeybordInDoc
+		public bool ShowKeyboardInDoc
 		{
 			get
 			{

@@ -277,7 +277,7 @@ namespace NorviTor.Forms
 			SetReadOnlyState(_controller.DocHeader.ReadOnly);
 			_appSession.DataGridHelper.LoadGridSettings(_docDetails.ProdList, Name);
 
-			_edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeybordInDoc;
+			_edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeyboardInDoc;
 
 			// This blocks until the form closes. GPS goes back to Execution however it closed, the
 			// keyboard choice is saved and the header source and controller are cleared for the
@@ -285,7 +285,7 @@ namespace NorviTor.Forms
 			ShowDialog();
 			_appSession.GpsManager.GPSState = GPSState.Execution;
 
-			_appSession.AppSettings.ShowKeybordInDoc = _edToggleKeyboard.Checked;
+			_appSession.AppSettings.ShowKeyboardInDoc = _edToggleKeyboard.Checked;
 
 			ResetData();
 		}

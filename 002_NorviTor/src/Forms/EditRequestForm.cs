@@ -1217,7 +1217,7 @@ namespace NorviTor.Forms
             _edStorageS.SelectedValueChanged += new EventHandler(_edStorageS_SelectedValueChanged);
             try
             {
-                _edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeybordInDoc;
+                _edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeyboardInDoc;
                 SyncPriceCategorEnabled();
                 _controller.LoadRequestAndStorCheckDetails();
 
@@ -1228,7 +1228,7 @@ namespace NorviTor.Forms
                 _appSession.GpsManager.GPSState = GPSState.Execution;
                 // The keyboard visibility chosen here is remembered for the next document. This
                 // line is skipped if the dialog throws.
-                _appSession.AppSettings.ShowKeybordInDoc = _edToggleKeyboard.Checked;
+                _appSession.AppSettings.ShowKeyboardInDoc = _edToggleKeyboard.Checked;
             }
             finally
             {

@@ -656,7 +656,7 @@ namespace NorviTor.Forms
 
             _appSession.DataGridHelper.LoadGridSettings(_docDetails.ProdList, Name);
 
-            _edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeybordInDoc;
+            _edToggleKeyboard.Checked = _appSession.AppSettings.ShowKeyboardInDoc;
 
             // ShowDialog blocks until the form closes, so the lines after it run once per
             // document. They put GPS back to Execution, save the keyboard setting and clear the
@@ -664,7 +664,7 @@ namespace NorviTor.Forms
             ShowDialog();
             _appSession.GpsManager.GPSState = GPSState.Execution;
 
-            _appSession.AppSettings.ShowKeybordInDoc = _edToggleKeyboard.Checked;
+            _appSession.AppSettings.ShowKeyboardInDoc = _edToggleKeyboard.Checked;
 
             ResetData();
         }
