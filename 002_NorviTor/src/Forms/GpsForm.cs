@@ -62,14 +62,14 @@ namespace NorviTor.Forms
 
             GpsManager gpsManager = _appSession.GpsManager;
             gpsManager.GPSState = GPSState.StartedByUser;
-            gpsManager.GpsEventArgs += GpsManager_GpsEventArgs;
+            gpsManager.GpsInfoChanged += GpsManager_GpsInfoChanged;
             try
             {
                 ShowDialog();
             }
             finally
             {
-                gpsManager.GpsEventArgs -= GpsManager_GpsEventArgs;
+                gpsManager.GpsInfoChanged -= GpsManager_GpsInfoChanged;
                 gpsManager.GPSState = GPSState.Execution;
             }
         }
@@ -77,7 +77,7 @@ namespace NorviTor.Forms
         /// <summary>
         /// Raised on the GPS thread.
         /// </summary>
-        private void GpsManager_GpsEventArgs(object sender, GpsStateEventArgs e)
+        private void GpsManager_GpsInfoChanged(object sender, GpsStateEventArgs e)
         {
             GpsDto position = e.GpsDto;
             ThreadSafeExecute(delegate
