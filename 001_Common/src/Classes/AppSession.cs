@@ -224,7 +224,7 @@ namespace Common.Classes
             this._maxDocPos = null;
         }
 
-        #region IConfProvider members
+        #region Cached USER settings
 
         public string FullUserName
         {

@@ -6,7 +6,7 @@ namespace Common.Classes
     /// <summary>
     /// One place to listen to the database, the sync and the session. Listen forwards their
     /// events; handlers run in the order they were added, on the thread that raised the event
-    /// (the sync raises from its own thread, so subscribers marshal themselves).
+    /// (the sync raises its events on the thread that started it).
     /// </summary>
     public class EventAggregator
     {

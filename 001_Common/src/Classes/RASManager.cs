@@ -271,7 +271,7 @@ namespace Common.Classes
         [DllImport("coredll.dll", CharSet = CharSet.Auto)]
         private static extern int RasHangUp(IntPtr pSession);
 
-        //RAS was succesful
+        //RAS error codes
         public enum RasError : uint
         {
             ERROR_SUCCESS = 0,
