@@ -209,12 +209,12 @@ namespace Common.Synchronization
         {
                 var syncInfoItem = GetSyncItem(e.Table.TableName);
               if (syncInfoItem == null) return;  
-              foreach (string stringDDL in syncInfoItem.DDL)
+              foreach (string statement in syncInfoItem.DDL)
               {
-                         var ddl = e.Connection.CreateCommand();
-                         ddl.Transaction = e.Transaction;
-                         ddl.CommandText = stringDDL;
-                         ddl.ExecuteNonQuery();
+                         var command = e.Connection.CreateCommand();
+                         command.Transaction = e.Transaction;
+                         command.CommandText = statement;
+                         command.ExecuteNonQuery();
                 }
         }
 

@@ -211,9 +211,9 @@ namespace Common.Synchronization.Common
                     // Afterwards the primary key and the table's extra DDL statements are applied
                     // in the given order.
                     _dbHelper.ExecQuery("alter table " + table.Name + " add primary key (id)");
-                    foreach (string t in table.DDL)
+                    foreach (string statement in table.DDL)
                     {
-                        _dbHelper.ExecQuery(t);
+                        _dbHelper.ExecQuery(statement);
                     }
                     #endregion
                 }

@@ -12,9 +12,9 @@ namespace Common.Synchronization.Common
         private readonly Stream _baseStream;
         public long BytesRead { get; set; }
         public long BytesWrite { get; set; }
-        public ProgressStream(Stream s)
+        public ProgressStream(Stream baseStream)
         {
-            _baseStream = s;
+            _baseStream = baseStream;
         }
 
         public override bool CanRead
@@ -56,11 +56,11 @@ namespace Common.Synchronization.Common
 
         public override int Read(byte[] buffer, int offset, int count)
         {
-            int res = _baseStream.Read(buffer, offset, count);
+            int bytesRead = _baseStream.Read(buffer, offset, count);
             // Adds the bytes actually returned, which can be less than count and is 0 at end of
             // stream.
-            BytesRead += res;
-            return res;
+            BytesRead += bytesRead;
+            return bytesRead;
         }
 
         public override void Write(byte[] buffer, int offset, int count)

@@ -62,17 +62,17 @@ namespace Common.Synchronization.Common
         {
             SqlCeCommand cmd = new SqlCeCommand("select count(*) from information_schema.tables t where upper(t.table_name) = @tableName", Connection);
             cmd.Parameters.AddWithValue("@tableName", tableName.ToUpper());
-            SqlCeDataReader r = cmd.ExecuteReader();
+            SqlCeDataReader reader = cmd.ExecuteReader();
             try
             {
-                r.Read();
-                return r.GetInt32(0) == 1;
+                reader.Read();
+                return reader.GetInt32(0) == 1;
             } 
             finally
             {
-                if (!r.IsClosed)
+                if (!reader.IsClosed)
                 {
-                    r.Close();
+                    reader.Close();
                 }
             }
         }
