@@ -11,7 +11,7 @@ namespace Common.Synchronization.Common
     {
         private readonly Stream _baseStream;
         public long BytesRead { get; set; }
-        public long BytesWrite { get; set; }
+        public long BytesWritten { get; set; }
         public ProgressStream(Stream baseStream)
         {
             _baseStream = baseStream;
@@ -67,7 +67,7 @@ namespace Common.Synchronization.Common
         {
             _baseStream.Write(buffer, offset, count);
             // Adds the requested count, since Write has no return value.
-            BytesWrite += count;
+            BytesWritten += count;
         }
 
         public override long Seek(long offset, SeekOrigin origin)
