@@ -13,9 +13,9 @@ namespace Common.Classes
         /// </summary>
         public PrinterSettings(String initStr)
         {
-            String[] arr = initStr.Split(';');
-            Name = arr[0];
-            Address = arr.Length>1 ? arr[1] : "";
+            String[] parts = initStr.Split(';');
+            Name = parts[0];
+            Address = parts.Length>1 ? parts[1] : "";
         }
 
         public override string ToString()

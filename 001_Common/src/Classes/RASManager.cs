@@ -387,22 +387,22 @@ namespace Common.Classes
             {
                 return false;
             }
-            RegistryKey _conn = null, tempConn = null, providerKey = null, connectionsKey = null;
-            _conn = Registry.LocalMachine;
+            RegistryKey key = null, tempConn = null, providerKey = null, connectionsKey = null;
+            key = Registry.LocalMachine;
             // The entry goes under the Connections key of this Connection Manager provider, in a
             // subkey named after the entry.
-            providerKey = _conn = _conn.CreateSubKey(@"Comm\ConnMgr\Providers\{7C4B7A38-5FF7-4bc1-80F6-5DA7870BB1AA}");
-            connectionsKey = _conn = _conn.CreateSubKey("Connections");
-            tempConn = _conn.CreateSubKey(entryName);
-            _conn = _conn.CreateSubKey(entryName);
+            providerKey = key = key.CreateSubKey(@"Comm\ConnMgr\Providers\{7C4B7A38-5FF7-4bc1-80F6-5DA7870BB1AA}");
+            connectionsKey = key = key.CreateSubKey("Connections");
+            tempConn = key.CreateSubKey(entryName);
+            key = key.CreateSubKey(entryName);
             tempConn.Close();
-            _conn.SetValue("EntryType", 2, RegistryValueKind.DWord);
-            _conn.SetValue("Enabled", 1, RegistryValueKind.DWord);
-            _conn.SetValue("RequirePW", 0, RegistryValueKind.DWord);
-            _conn.SetValue("DestId", "{ADB0B001-10B5-3F39-27C6-9742E785FCD4}", RegistryValueKind.String);
+            key.SetValue("EntryType", 2, RegistryValueKind.DWord);
+            key.SetValue("Enabled", 1, RegistryValueKind.DWord);
+            key.SetValue("RequirePW", 0, RegistryValueKind.DWord);
+            key.SetValue("DestId", "{ADB0B001-10B5-3F39-27C6-9742E785FCD4}", RegistryValueKind.String);
             // NewGUID returns an empty string if CoCreateGuid fails.
-            _conn.SetValue("ConnectionGUID", NewGUID(), RegistryValueKind.String);
-            _conn.Close();
+            key.SetValue("ConnectionGUID", NewGUID(), RegistryValueKind.String);
+            key.Close();
             connectionsKey.Close();
             providerKey.Close();
             return true;

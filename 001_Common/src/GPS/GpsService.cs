@@ -15,7 +15,7 @@ namespace Common.GPS {
     /// <summary>
     /// MinValue makes the first change raise GpsState at once.
     /// </summary>
-    private DateTime _lastState = DateTime.MinValue;
+    private DateTime _lastStateTime = DateTime.MinValue;
 
     public GpsService(int timeInterval) {
       _timeInterval = timeInterval;
@@ -34,11 +34,11 @@ namespace Common.GPS {
     private void DoGpsState() {
       // With an interval of 5, a change 3 s after the last event is dropped, and one 6 s after it
       // is raised. Changes that are dropped still update the stored state.
-      if (DateTime.Compare(DateTime.Now, _lastState.AddSeconds(_timeInterval)) >= 0) {
+      if (DateTime.Compare(DateTime.Now, _lastStateTime.AddSeconds(_timeInterval)) >= 0) {
         // The event carries the latest device state and position, and either may be null until its
         // first change arrives.
         if (GpsState != null) GpsState(this, new GpsServiceEventArgs(_device, _position));
-        _lastState = DateTime.Now;
+        _lastStateTime = DateTime.Now;
       }
     }
 
