@@ -51,7 +51,7 @@ namespace NorviTor.Forms
       {
         // The key's character is sent as WM_CHAR to the focused editor, so it is typed just
         // as a hardware key would be.
-        WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, new IntPtr((int)e.Letter), IntPtr.Zero);
+        WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, new IntPtr(e.Letter), IntPtr.Zero);
       }
     }
 

@@ -45,7 +45,7 @@ namespace NorviTor.Forms
 		{
 			// The key letter is posted as WM_CHAR to whichever text box last had focus; nothing is
 			// sent until a box has been focused.
-			IntPtr letter = new IntPtr((int)e.Letter);
+			IntPtr letter = new IntPtr(e.Letter);
 			if (_activeControl != null)
 			{
 				WndApiHelper.SendMessage(_activeControl.Handle, WndMessages.WM_CHAR, letter, IntPtr.Zero);
