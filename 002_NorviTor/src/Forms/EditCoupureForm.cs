@@ -179,9 +179,9 @@ namespace NorviTor.Forms
 			// The OK key has already handed the focused box (say the rate) to the bound header;
 			// EndEdit commits the header's pending edits before saving.
 			_headerSource.EndEdit();
-			foreach (var tab in _pnContainer.Controls)
+			foreach (var control in _pnContainer.Controls)
 			{
-				var nominal = tab as CoupureNominal;
+				var nominal = control as CoupureNominal;
 				nominal.SaveData();
 			}
 
