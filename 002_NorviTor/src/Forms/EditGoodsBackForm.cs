@@ -14,8 +14,8 @@ namespace NorviTor.Forms
 	public partial class EditGoodsBackForm : BaseForm
 	{
 		private readonly Dictionary<string, EventHandler> _commands;
-		private Font _groupIsSelected;
-		private Font _groupIsEmpty;
+		private Font _groupSelectedFont;
+		private Font _groupEmptyFont;
 
 		private readonly OKCancelMainMenu _menuItems;
 
@@ -50,8 +50,8 @@ namespace NorviTor.Forms
 
 			// Both fonts copy the group box's current face and size. Only the style differs,
 			// selected or placeholder.
-			_groupIsSelected = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Regular);
-			_groupIsEmpty = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Italic);
+			_groupSelectedFont = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Regular);
+			_groupEmptyFont = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Italic);
 
 			_controller = new PodborController(_appSession);
 			_controller.OnTotalCalculated += Controller_OnTotalCalculated;
@@ -181,7 +181,7 @@ namespace NorviTor.Forms
 				// The text is cleared before the font changes and the placeholder is set. The
 				// placeholder is shown in italic, like the designer default, while Tag is null.
 				_edProdGroup.Text = string.Empty;
-				_edProdGroup.Font = _groupIsEmpty;
+				_edProdGroup.Font = _groupEmptyFont;
 				_edProdGroup.Text = "Поиск по группе";
 				_edProdGroup.Tag = null;
 				_controller.Refresh();
@@ -219,7 +219,7 @@ namespace NorviTor.Forms
 
 		private void Controller_OnProdGroupSelected(object sender, ProdGroupDataEventArgs e)
 		{
-			_edProdGroup.Font = _groupIsSelected;
+			_edProdGroup.Font = _groupSelectedFont;
 			_edProdGroup.Text = e.ProductGroup.Name;
 			_edProdGroup.Tag = e.ProductGroup;
 		}

@@ -77,8 +77,8 @@ namespace NorviTor.Forms
         private Button _btnGoods;
         private Button _btnClearProdGroup;
         private readonly Dictionary<string, EventHandler> _commands;
-        private Font _groupIsSelected;
-        private Font _groupIsEmpty;
+        private Font _groupSelectedFont;
+        private Font _groupEmptyFont;
         readonly OKCancelMainMenu _menuItems; 
 
         #region Designer
@@ -783,8 +783,8 @@ namespace NorviTor.Forms
             _appSession.SubscribeToInputPanel(_edDiscR);
             _appSession.SubscribeToInputPanel(_edNotesS);
             _appSession.SubscribeToInputPanel(_edDiscS);
-            _groupIsSelected = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Regular);
-            _groupIsEmpty = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Italic);
+            _groupSelectedFont = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Regular);
+            _groupEmptyFont = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Italic);
 
             _controller = _appSession.ControllerManager.GetController<PodborController>();
             _controller.OnTotalCalculated += new EventHandler<TotalsCalculatedEventArgs>(Controller_OnTotalCalculated);
@@ -991,7 +991,7 @@ namespace NorviTor.Forms
             {
                 // The placeholder text is shown in italics while no group is selected.
                 _edProdGroup.Text = String.Empty;
-                _edProdGroup.Font = _groupIsEmpty;
+                _edProdGroup.Font = _groupEmptyFont;
                 _edProdGroup.Text = "Поиск по группе";
                 _edProdGroup.Tag = null;
 
@@ -1054,7 +1054,7 @@ namespace NorviTor.Forms
         {
             // Tag keeps the selected group for GetFilter. The regular font marks it as a real
             // selection rather than the placeholder.
-            _edProdGroup.Font = _groupIsSelected;
+            _edProdGroup.Font = _groupSelectedFont;
             _edProdGroup.Text = e.ProductGroup.Name;
             _edProdGroup.Tag = e.ProductGroup;
         }

@@ -41,8 +41,8 @@ namespace NorviTor.Forms
         private Dictionary<string, EventHandler> _commands;
         private Panel _pnSaleCont;
         private Button _btnClearProdGroup;
-        private Font _groupIsSelected;
-        private Font _groupIsEmpty;
+        private Font _groupSelectedFont;
+        private Font _groupEmptyFont;
 
         private readonly OKCancelMainMenu _menuItems;
         private bool _headerShowed = true;
@@ -408,8 +408,8 @@ namespace NorviTor.Forms
             
             // Two fonts with the same face and size as the box are created once: regular marks a
             // chosen group, italic marks the placeholder.
-            _groupIsSelected = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Regular);
-            _groupIsEmpty = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Italic);
+            _groupSelectedFont = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Regular);
+            _groupEmptyFont = new Font(_edProdGroup.Font.Name, _edProdGroup.Font.Size, FontStyle.Italic);
 
             _controller = new PodborController(_appSession);
             _controller.OnTotalCalculated += new System.EventHandler<TotalsCalculatedEventArgs>(Controller_OnTotalCalculated);
@@ -544,7 +544,7 @@ namespace NorviTor.Forms
                 // Text is cleared first and then set again after the font changes. Keep this
                 // order: the placeholder is then drawn in the italic "empty" font.
                 this._edProdGroup.Text = string.Empty;
-                this._edProdGroup.Font = _groupIsEmpty;
+                this._edProdGroup.Font = _groupEmptyFont;
                 this._edProdGroup.Text = "Поиск по группе";
                 this._edProdGroup.Tag = null;
                 // The list is refreshed only when a group was actually set. Clearing an empty
@@ -595,7 +595,7 @@ namespace NorviTor.Forms
 
         void Controller_OnProdGroupSelected(object sender, ProdGroupDataEventArgs e)
         {
-            this._edProdGroup.Font = _groupIsSelected;
+            this._edProdGroup.Font = _groupSelectedFont;
             this._edProdGroup.Text = e.ProductGroup.Name;
             this._edProdGroup.Tag = e.ProductGroup;
         }
