@@ -79,7 +79,7 @@ namespace NorviTor.Forms
       _edOldUnitTypes.ValueMember = "Id";
     }
 
-    private void item_Click(object sender, EventArgs e)
+    private void CommentItem_Click(object sender, EventArgs e)
     {
       _podborController.FillTextBox(sender, _edNotes);
     }
@@ -102,10 +102,10 @@ namespace NorviTor.Forms
     {
       _podborController = podborController;
       // Handlers are detached before the items are cleared and refilled, so a reopened form never
-      // runs item_Click twice.
+      // runs CommentItem_Click twice.
       foreach (MenuItem item in _mnClient.MenuItems)
       {
-        item.Click -= item_Click;
+        item.Click -= CommentItem_Click;
       }
       _mnClient.MenuItems.Clear();
 
@@ -113,7 +113,7 @@ namespace NorviTor.Forms
       _podborController.FillMenuItems(_mnClient.MenuItems, false);
       foreach (MenuItem item in _mnClient.MenuItems)
       {
-        item.Click += item_Click;        
+        item.Click += CommentItem_Click;        
       }
 
 

@@ -902,7 +902,7 @@ namespace NorviTor.Forms
             _controller.RefreshList_Click(sender, e);
         }
 
-        private void item_Click(object sender, EventArgs e)
+        private void CommentItem_Click(object sender, EventArgs e)
         {
             _controller.FillTextBox(sender, _edNotesR);
         }
@@ -1162,13 +1162,13 @@ namespace NorviTor.Forms
         private void Open(Common.Classes.DocType docType, DocDto dto, int? customerId)
         {
             // The customer context menu is rebuilt on every Open. Old items are unhooked first so
-            // item_Click is never attached twice to the same item.
+            // CommentItem_Click is never attached twice to the same item.
             foreach (MenuItem item in _mnClient.MenuItems)
-                item.Click -= new EventHandler(item_Click);
+                item.Click -= new EventHandler(CommentItem_Click);
             _mnClient.MenuItems.Clear();
             _controller.FillMenuItems(_mnClient.MenuItems, true);
             foreach (MenuItem item in _mnClient.MenuItems)
-                item.Click += new EventHandler(item_Click);
+                item.Click += new EventHandler(CommentItem_Click);
 
             _docType = docType;
             // Events are suppressed while the "all products" checkbox is set. Otherwise its
