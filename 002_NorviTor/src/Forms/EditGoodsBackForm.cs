@@ -141,7 +141,7 @@ namespace NorviTor.Forms
 			{
 				case Keys.Enter:
 					// Enter starts the group search only on the product tab. On the header tab it
-					// is left to the focused control.
+					// is still reported as handled.
 					if (!_headerShowed)
 						_controller.SearchProdGroup();
 					break;

@@ -400,8 +400,8 @@ namespace NorviTor.Forms
         {
             base.Init();
 
-            // The grid layout is registered before the controller binds ListSource to the grid
-            // below.
+            // The grid layout is registered before the controller's ListSource is bound to the
+            // grid below.
             _appSession.DataGridHelper.Register(_docDetails.ProdList, typeof(ProdRestDto).Name, GridDefinitions.StorCheckPodborGrid(), string.Empty, GridDecorations.PodborDecoration());
 
             _appSession.SubscribeToInputPanel(_edNotesS);
