@@ -892,13 +892,13 @@ namespace NorviTor.Forms
 
         private void EdShowNotSpec_CheckStateChanged(object sender, EventArgs e)
         {
-            var c = sender as CheckBox;
-            if (c == null)
+            var checkBox = sender as CheckBox;
+            if (checkBox == null)
                 return;
 
             // The choice is saved in the app settings, so the next document opens with the same
             // specification filter.
-            _appSession.AppSettings.ShowNotSpec = c.Checked;
+            _appSession.AppSettings.ShowNotSpec = checkBox.Checked;
             _controller.RefreshList_Click(sender, e);
         }
 
@@ -914,10 +914,10 @@ namespace NorviTor.Forms
 
         private void _edDiscR_LostFocus(object sender, EventArgs e)
         {
-            var c = sender as NumericTextBox;
-            if (String.IsNullOrEmpty(c.Text))
+            var discountBox = sender as NumericTextBox;
+            if (String.IsNullOrEmpty(discountBox.Text))
             {
-                c.Text = "0";
+                discountBox.Text = "0";
             }
         }
 

@@ -594,13 +594,13 @@ namespace NorviTor.Forms
             this._pnButtons.SendToBack();
             // The button panel is sent to the back first so the scrollbar stays drawn over it. The
             // height difference is measured at load, after layout has settled.
-            var cmDiff = this._pnButtons.Height - this._pnContainer.Height;
-            if (cmDiff > 0)
+            var overflow = this._pnButtons.Height - this._pnContainer.Height;
+            if (overflow > 0)
             { // Если есть выход за границу формы, то отображаем скролбар, чтобы можно было пролистывать кнопки
                 // The range covers the overflow plus a 20 px margin. For example, a 252 px button
                 // panel in a 200 px container overflows by 52, so Maximum is 72. With the designer
                 // sizes (252 inside 256) the difference is -4, and the scrollbar stays hidden.
-                this._vScrollBar.Maximum = cmDiff + 20;
+                this._vScrollBar.Maximum = overflow + 20;
                 this._vScrollBar.Visible = true;
             }
             else

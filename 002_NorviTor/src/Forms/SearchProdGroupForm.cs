@@ -241,12 +241,12 @@ namespace NorviTor.Forms
 			List<ProductGroupDto> groups = _appSession.DbHelper.GetProdGroups().ToList();
 			for( int i=0; i < groups.Count; i++ )
 			{
-				ProductGroupDto g = groups[i];
+				ProductGroupDto group = groups[i];
 				// A group is treated as a root when it has no parent or when it names itself as
 				// its parent.
-				if( !g.ParentId.HasValue || (g.ParentId.Value == g.Id) )
+				if( !group.ParentId.HasValue || (group.ParentId.Value == group.Id) )
 				{
-					AddTreeNode( groups, g, _tvGroups.Nodes );
+					AddTreeNode( groups, group, _tvGroups.Nodes );
 				}
 			}
 
