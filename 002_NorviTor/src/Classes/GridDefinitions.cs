@@ -338,8 +338,8 @@ namespace NorviTor.Classes
         }
 
         /// <summary>
-        /// The "DocOldCount" column passes both a format and the trailing false. This is the
-        /// five-argument overload, unlike the other flagged columns.
+        /// The "DocOldCount" and "DocOldCountDate" columns pass both a format and the trailing
+        /// false. This is the five-argument overload, unlike the other flagged columns.
         /// </summary>
         public static GridColumnData[] StorCheckPodborGrid()
         {

@@ -360,8 +360,8 @@ namespace NorviTor.Forms
 
         /// <summary>
         /// Opens a view directly and skips the access check. A window with no control throws
-        /// KeyNotFoundException before any field changes, and the catch drops it, so nothing
-        /// changes.
+        /// KeyNotFoundException after _prevControl has taken the current view, and the catch drops
+        /// it, so the active view stays as it was.
         /// </summary>
         public void ShowWindow(Windows window)
         {

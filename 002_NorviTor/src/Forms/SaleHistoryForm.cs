@@ -268,8 +268,8 @@ namespace NorviTor.Forms
         protected override void Init()
         {
             base.Init();
-            // Each grid's layout is kept under its own key: the form name, the form name plus the
-            // grid name, or the fixed "add_info" type key. Sharing a key would mix their column
+            // Each grid's layout is kept under its own key: the form name for the sales list, the
+            // form name plus the grid name for the other two. Sharing a key would mix their column
             // settings.
             _appSession.DataGridHelper.Register(_grList, typeof(SaleHistoryDto).Name, GridDefinitions.SaleHistoryGrid(), Name, GridDecorations.ActiveRowDecorator());
             _appSession.DataGridHelper.Register(_grRest, typeof(RestDto).Name, GridDefinitions.RestFormGrid(), Name + _grRest.Name, GridDecorations.ActiveRowDecorator());
