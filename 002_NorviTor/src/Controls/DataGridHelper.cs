@@ -50,30 +50,30 @@ namespace NorviTor.Controls
 		public void Register( Control grid, string tableName, GridColumnData[] columns, string settingsFileName,
 			IGridDecoration decoration, bool fixContextMenuActiveRow, bool activateTooltip )
 		{
-			DataGrid g = grid as DataGrid;
+			DataGrid dataGrid = grid as DataGrid;
 			DataGridInfo info = new DataGridInfo() { Columns = columns, TableName = tableName, 
-				SettingsFileName = settingsFileName, Decorator = new GridDecorator(g, decoration) };
-			_gridInfos.Add( g, info );
+				SettingsFileName = settingsFileName, Decorator = new GridDecorator(dataGrid, decoration) };
+			_gridInfos.Add( dataGrid, info );
 			// The handheld's grid has no caption bar; the desktop grid shows one.
-			g.CaptionVisible = false;
+			dataGrid.CaptionVisible = false;
 			// The handheld's grid cannot be edited or sorted and offers no new row.
-			g.ReadOnly = true;
-			g.AllowSorting = false;
-			g.DataSourceChanged += Grid_DataSourceChanged;
-			g.PreviewKeyDown += Grid_PreviewKeyDown;
+			dataGrid.ReadOnly = true;
+			dataGrid.AllowSorting = false;
+			dataGrid.DataSourceChanged += Grid_DataSourceChanged;
+			dataGrid.PreviewKeyDown += Grid_PreviewKeyDown;
 
-			SetupScrollBars( g, info );
-			CreateGridTable( g, info );
-			LoadGridSettings( g, info );
+			SetupScrollBars( dataGrid, info );
+			CreateGridTable( dataGrid, info );
+			LoadGridSettings( dataGrid, info );
 
 			if( fixContextMenuActiveRow )
 			{
-				ActivateContextMenuActiveRowFix( g );
+				ActivateContextMenuActiveRowFix( dataGrid );
 			}
 
 			if( activateTooltip )
 			{
-				ActivateCellTooltip( g );
+				ActivateCellTooltip( dataGrid );
 			}
 		}
 
@@ -364,13 +364,12 @@ namespace NorviTor.Controls
 
 		private string GetGridSettPath( string fileName )
 		{
-			string appPath = Path.Combine( AppSession.AppPath, SETT_FOLDER );
-			if( !Directory.Exists( appPath ) )
+			string settFolder = Path.Combine( AppSession.AppPath, SETT_FOLDER );
+			if( !Directory.Exists( settFolder ) )
 			{
-				Directory.CreateDirectory( appPath );
+				Directory.CreateDirectory( settFolder );
 			}
-			appPath = Path.Combine( appPath, string.Format( SETT_FILE_NAME_FORMAT, fileName ) );
-			return appPath;
+			return Path.Combine( settFolder, string.Format( SETT_FILE_NAME_FORMAT, fileName ) );
 		}
 
 		private void LoadGridSettings( DataGrid grid, DataGridInfo info )
