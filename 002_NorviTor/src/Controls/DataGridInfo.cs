@@ -13,11 +13,11 @@ namespace NorviTor.Controls
             set { _TableName = value; }
         }
 
-        private string _SettingFileName;
+        private string _SettingsFileName;
         public string SettingsFileName
         {
-            get { return _SettingFileName; }
-            set { _SettingFileName = value; }
+            get { return _SettingsFileName; }
+            set { _SettingsFileName = value; }
         }
 
         /// <summary>
