@@ -189,8 +189,7 @@ namespace NorviTor.Forms
             // Sync events may arrive on another thread, so closing is marshalled to the UI thread.
             if (this.InvokeRequired)
             {
-                NoParamsDelegate dlg = new NoParamsDelegate(this.Close);
-                this.BeginInvoke(dlg);
+                this.BeginInvoke(new NoParamsDelegate(this.Close));
             }
             else
             {
@@ -202,8 +201,7 @@ namespace NorviTor.Forms
         {
             if (this.InvokeRequired)
             {
-                DisplaySyncProgress dlg = new DisplaySyncProgress(this.ChangeProgressValue);
-                this.BeginInvoke(dlg, new object[] { e });
+                this.BeginInvoke(new DisplaySyncProgress(this.ChangeProgressValue), new object[] { e });
             }
             else
             {
