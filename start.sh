@@ -13,5 +13,5 @@ grep -q 'name="EphemerisUrl"' "$reg/values.xml" || sed -i "s|</values>|<value na
 mono stubs/OfficeServer/bin/Debug/net48/OfficeServer.exe "$PORT" &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT INT TERM
-exe=002_NorviTor/bin/Debug/net48/NorviTor.exe
+exe=NorviTor/bin/Debug/net48/NorviTor.exe
 if [ -n "${DISPLAY:-}" ]; then mono --debug "$exe"; else xvfb-run -a mono --debug "$exe"; fi

@@ -1,5 +1,5 @@
 // Stands in for the event arguments of the Windows Mobile GPS sample's Gps events; their delegates
-// are in 001_Common/src/Microsoft/WindowsMobile/Samples/Location/GpsTypes.cs.
+// are in Common/src/Microsoft/WindowsMobile/Samples/Location/GpsTypes.cs.
 using System;
 
 namespace Microsoft.WindowsMobile.Samples.Location
