@@ -141,7 +141,7 @@ namespace Common.Controllers
                 var list = ListSource.List as BindingList<CoupureDto>;
                 // Each total is converted by its rate; a missing total counts as 0 and a missing
                 // rate as 1, so 100 at rate 2.5 adds 250.
-                string result = string.Format("Итого: {0:0.00}", list.Sum(i => (decimal)(i.Total.HasValue ? i.Total.Value : 0)* (i.Course.HasValue ? i.Course.Value : 1) ));
+                string result = string.Format("Итого: {0:0.00}", list.Sum(i => (i.Total.HasValue ? i.Total.Value : 0)* (i.Course.HasValue ? i.Course.Value : 1) ));
                 DoOnTotalCalculated(new TotalsCalculatedEventArgs() { CalcResult = result });
             }
             catch

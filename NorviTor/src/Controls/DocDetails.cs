@@ -42,7 +42,7 @@ namespace NorviTor.Controls
 
 		void _keyboard_OnButtonClicked(object sender, ButtonClickedArgs e)
 		{
-			IntPtr letter = new IntPtr((int)e.Letter);
+			IntPtr letter = new IntPtr(e.Letter);
 			// Keypad letters go only to the count box, whatever control has focus.
 			WndApiHelper.SendMessage(_edCount.Handle, WndMessages.WM_CHAR, letter, IntPtr.Zero);
 		}

@@ -183,7 +183,7 @@ namespace NorviTor.Forms
         {
             // The key is sent as WM_CHAR so the text box inserts it at the caret, and that raises
             // TextChanged like real typing.
-            IntPtr wParam = new IntPtr((int)e.Letter);
+            IntPtr wParam = new IntPtr(e.Letter);
             WndApiHelper.SendMessage(_edCustName.Handle, WndMessages.WM_CHAR, wParam, IntPtr.Zero);     
         }
         
