@@ -1022,8 +1022,8 @@ namespace NorviTor.Forms
 
         private void Controller_OnCurrentPosCalculated(object sender, TotalsCalculatedEventArgs e)
         {
-            string[] cur = e.CalcResult.Split(new char[] { '\n' });
-            if (cur.Length == 2)
+            string[] posValues = e.CalcResult.Split(new char[] { '\n' });
+            if (posValues.Length == 2)
             {
             }
         }

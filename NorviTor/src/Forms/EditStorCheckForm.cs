@@ -578,9 +578,9 @@ namespace NorviTor.Forms
         {
             // The split expects two newline-separated parts, for example "a\nb" gives a length of
             // 2.
-            string[] parts = e.CalcResult.Split('\n');
+            string[] posValues = e.CalcResult.Split('\n');
 
-            if (parts.Length == 2)
+            if (posValues.Length == 2)
             {
             }
         }
