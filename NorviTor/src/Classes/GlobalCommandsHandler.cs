@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
+using Common.Classes;
 using Common.DB;
 using NorviTor.Forms;
 
@@ -92,7 +93,7 @@ namespace NorviTor.Classes
 
         public void ShowRoute(object sender, EventArgs e)
         {
-            if(AppSession.AdminHelper.CheckAccess("ROUTELIST"))
+            if(AppSession.AdminHelper.CheckAccess(AdminHelper.RouteList))
             {
                 ShowWindow(Common.Classes.Windows.Route);
             }
@@ -100,7 +101,7 @@ namespace NorviTor.Classes
 
         public void ShowRequest(object sender, EventArgs e)
         {
-            if (AppSession.AdminHelper.CheckAccess("REQUESTLIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.RequestList))
             {
                 ShowWindow(Common.Classes.Windows.Request);
             }
@@ -108,7 +109,7 @@ namespace NorviTor.Classes
 
         public void ShowSale(object sender, EventArgs e)
         {
-            if (AppSession.AdminHelper.CheckAccess("SALELIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.SaleList))
             {
                 ShowWindow(Common.Classes.Windows.Sale);
             }
@@ -116,7 +117,7 @@ namespace NorviTor.Classes
 
         public void ShowPayments(object sender, EventArgs e)
         {
-            if (AppSession.AdminHelper.CheckAccess("PAYMENTLIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.PaymentList))
             {
                 ShowWindow(Common.Classes.Windows.Payment);
             }
@@ -124,7 +125,7 @@ namespace NorviTor.Classes
 
         public void ShowCoupure(object sender, EventArgs e)
         {
-            if (AppSession.AdminHelper.CheckAccess("COUPURELIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.CoupureList))
             {
                 ShowWindow(Common.Classes.Windows.Coupure);
             }
@@ -132,7 +133,7 @@ namespace NorviTor.Classes
 
         public void ShowRest(object sender, EventArgs e)
         {
-            if (AppSession.AdminHelper.CheckAccess("RESTLIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.RestList))
             {
                 ShowWindow(Common.Classes.Windows.Rest);
             }
@@ -140,7 +141,7 @@ namespace NorviTor.Classes
 
         public void ShowDebet(object sender, EventArgs e)
         {
-            if (AppSession.AdminHelper.CheckAccess("DEBETLIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.DebetList))
             {
                 ShowWindow(Common.Classes.Windows.Debet);
             }
@@ -148,7 +149,7 @@ namespace NorviTor.Classes
 
         public void ShowDebet(string customerName)
         {
-            if (AppSession.AdminHelper.CheckAccess("DEBETLIST"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.DebetList))
             {
                 var form = FormsManager.GetForm<ListForm>();
                 form.Init(AppSession);
@@ -336,7 +337,7 @@ namespace NorviTor.Classes
         {
             if (doc == null)
                 return;
-            if (AppSession.AdminHelper.CheckAccess("SALEADD") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.SaleAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditRequestForm>();
                 form.Init(AppSession);
@@ -422,7 +423,7 @@ namespace NorviTor.Classes
 
         public void CreateNewPayment()
         {
-            if (AppSession.AdminHelper.CheckAccess("PAYMENTADD") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.PaymentAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditPaymentForm>();
                 form.Init(AppSession);
@@ -438,7 +439,7 @@ namespace NorviTor.Classes
         {
             if (dto == null)
                 return;
-            if (AppSession.AdminHelper.CheckAccess("PAYMENTADD") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.PaymentAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditPaymentForm>();
                 form.Init(AppSession);
@@ -450,7 +451,7 @@ namespace NorviTor.Classes
         {
             if (dto == null)
                 return;
-            if (AppSession.AdminHelper.CheckAccess("PAYMENTADD") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.PaymentAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditPaymentForm>();
                 form.Init(AppSession);
@@ -464,7 +465,7 @@ namespace NorviTor.Classes
         /// </summary>
         public void ShowEditPaymentForm(PaymentDto dto)
         {
-            if (AppSession.AdminHelper.CheckAccess("PAYMENTEDIT") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.PaymentEdit) && AppSession.IsDatabaseValid)
             {
                 if (dto != null)
                 {
@@ -482,7 +483,7 @@ namespace NorviTor.Classes
 
         public void CreateNewCoupure()
         {
-            if (AppSession.AdminHelper.CheckAccess("COUPUREADD") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.CoupureAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditCoupureForm>();
                 form.Init(AppSession);
@@ -492,7 +493,7 @@ namespace NorviTor.Classes
 
         public void ShowEditCoupureForm(CoupureDto dto)
         {
-            if (AppSession.AdminHelper.CheckAccess("COUPUREEDIT") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.CoupureEdit) && AppSession.IsDatabaseValid)
             {
                 if (dto != null)
                 {
@@ -510,7 +511,7 @@ namespace NorviTor.Classes
         public ProductGroupDto ShowSearchProdGroup()
         {
             ProductGroupDto dtoRes = null;
-            if (AppSession.AdminHelper.CheckAccess("SEARCHPRODGROUP") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.SearchProdGroup) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<SearchProdGroupForm>();
                 form.Init(AppSession);
@@ -525,7 +526,7 @@ namespace NorviTor.Classes
         /// </summary>
         public void ShowCustomerInfo(int customerId)
         {
-            if (AppSession.AdminHelper.CheckAccess("CUSTOMERINFO") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.CustomerInfo) && AppSession.IsDatabaseValid)
             {
                 var dto = AppSession.DbHelper.GetCustomer(customerId);
                 if (dto != null)
@@ -539,7 +540,7 @@ namespace NorviTor.Classes
 
         public void ShowCustomerInfo(CustomerDto customer)
         {
-            if (AppSession.AdminHelper.CheckAccess("CUSTOMERINFO") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.CustomerInfo) && AppSession.IsDatabaseValid)
             {
                 if (customer != null)
                 {
@@ -552,7 +553,7 @@ namespace NorviTor.Classes
 
         public void ShowSaleHistory(string prodName, int prodId, string custName, int custId)
         {
-            if (AppSession.AdminHelper.CheckAccess("SALEHISTORY") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.SaleHistory) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<SaleHistoryForm>();
                 form.Init(AppSession);
@@ -562,7 +563,7 @@ namespace NorviTor.Classes
 
         public void ShowSaleHistoryByCustomer(string custName, int custId)
         {
-            if (AppSession.AdminHelper.CheckAccess("SALEHISTORY") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.SaleHistory) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<HistoryByClientForm>();
                 form.Init(AppSession);
@@ -577,7 +578,7 @@ namespace NorviTor.Classes
         public CustomerDto ShowSearchCustomer()
         {
             CustomerDto dtoRes = null;
-            if (AppSession.AdminHelper.CheckAccess("SEARCHCUSTOMER") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.SearchCustomer) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<SearchCustomerForm>();
                 form.Init(AppSession);
@@ -647,7 +648,7 @@ namespace NorviTor.Classes
 
         public void ShowSettings()
         {
-            if (AppSession.AdminHelper.CheckAccess("SETTINGS"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.Settings))
             {
                 var form = FormsManager.GetForm<SettingsForm>();
                 form.Init(AppSession);
@@ -702,7 +703,7 @@ namespace NorviTor.Classes
         /// </summary>
         public void ShowGpsForm(CustomerDto customer)
         {
-            if (AppSession.AdminHelper.CheckAccess("GPSCUSTPOINT"))
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.GpsCustPoint))
             {
                 var form = FormsManager.GetForm<GpsForm>();
                 form.Init(AppSession);
@@ -745,7 +746,7 @@ namespace NorviTor.Classes
 
         public void ShowStorCheck(object sender, EventArgs e)
         {
-            if(AppSession.AdminHelper.CheckAccess("STORCHECKLIST"))
+            if(AppSession.AdminHelper.CheckAccess(AdminHelper.StorCheckList))
             {
                 ShowWindow(Common.Classes.Windows.StorCheck);
             }
@@ -774,7 +775,7 @@ namespace NorviTor.Classes
 
         private void CreateNewStorCheck(int? customerId)
         {
-            if(AppSession.AdminHelper.CheckAccess("STORCHECKADD") && AppSession.IsDatabaseValid)
+            if(AppSession.AdminHelper.CheckAccess(AdminHelper.StorCheckAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditStorCheckForm>();
                 form.Init(AppSession);
@@ -786,7 +787,7 @@ namespace NorviTor.Classes
         {
             if(dto != null)
             {
-                if(AppSession.AdminHelper.CheckAccess("STORCHECKEDIT") && AppSession.IsDatabaseValid)
+                if(AppSession.AdminHelper.CheckAccess(AdminHelper.StorCheckEdit) && AppSession.IsDatabaseValid)
                 {
                     var form = FormsManager.GetForm<EditStorCheckForm>();
                     form.Init(AppSession);
@@ -797,7 +798,7 @@ namespace NorviTor.Classes
 
         public void ShowGoodsBack(object sender, EventArgs e)
         {
-            if(AppSession.AdminHelper.CheckAccess("GOODSBACKLIST"))
+            if(AppSession.AdminHelper.CheckAccess(AdminHelper.GoodsBackList))
             {
                 ShowWindow(Common.Classes.Windows.GoodsBack);
             }
@@ -818,7 +819,7 @@ namespace NorviTor.Classes
         }
         private void CreateNewGoodsBack(int? customerId)
         {
-            if(AppSession.AdminHelper.CheckAccess("GOODSBACKADD") && AppSession.IsDatabaseValid)
+            if(AppSession.AdminHelper.CheckAccess(AdminHelper.GoodsBackAdd) && AppSession.IsDatabaseValid)
             {
                 var form = FormsManager.GetForm<EditGoodsBackForm>();
                 form.Init(AppSession);
@@ -830,7 +831,7 @@ namespace NorviTor.Classes
         {
             if(dto != null)
             {
-                if(AppSession.AdminHelper.CheckAccess("GOODSBACKEDIT") && AppSession.IsDatabaseValid)
+                if(AppSession.AdminHelper.CheckAccess(AdminHelper.GoodsBackEdit) && AppSession.IsDatabaseValid)
                 {
                     var form = FormsManager.GetForm<EditGoodsBackForm>();
                     form.Init(AppSession);
@@ -846,7 +847,7 @@ namespace NorviTor.Classes
         {
             if (dto != null)
             {
-                if (AppSession.AdminHelper.CheckAccess("DOPINFOFORM") && AppSession.IsDatabaseValid)
+                if (AppSession.AdminHelper.CheckAccess(AdminHelper.DopInfoForm) && AppSession.IsDatabaseValid)
                 {
                     var form = FormsManager.GetForm<DopInfoForm>();
                     form.Init(AppSession);
@@ -861,7 +862,7 @@ namespace NorviTor.Classes
         /// </summary>
         public void CreateNewRequestByStorCheckAndLastRequest(DocDto storCheckDto)
         {
-            if (AppSession.AdminHelper.CheckAccess("REQUESTADD") && AppSession.IsDatabaseValid)
+            if (AppSession.AdminHelper.CheckAccess(AdminHelper.RequestAdd) && AppSession.IsDatabaseValid)
             {
                 var controller = AppSession.ControllerManager.GetController<Common.Controllers.RequestController>();
                 var list = controller.ListSource.List as System.ComponentModel.BindingList<DocDto>;

@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using NorviTor.Classes;
+using Common.Classes;
 using Common.DB;
 
 namespace NorviTor.Forms
@@ -29,7 +30,7 @@ namespace NorviTor.Forms
         /// </summary>
         private void BtnGPSClick(object sender, EventArgs e)
         {
-            if (_appSession.AdminHelper.CheckAccess("GPSCUSTPOINT"))
+            if (_appSession.AdminHelper.CheckAccess(AdminHelper.GpsCustPoint))
                 _appSession.GlobalCommands.ShowGpsForm(_customer);
         }
 

@@ -864,7 +864,7 @@ namespace NorviTor.Forms
             _edShowNotSpec.Checked = _appSession.AppSettings.ShowNotSpec;
             // The specification checkbox is shown only to users who have the ALLOW_SALE_NOTSPEC
             // access right. Its checked state is still restored for everyone.
-            _edShowNotSpec.Visible = _appSession.AdminHelper.CheckAccess("ALLOW_SALE_NOTSPEC", false);
+            _edShowNotSpec.Visible = _appSession.AdminHelper.CheckAccess(AdminHelper.CanSaleNotSpec, false);
             _edShowNotSpec.CheckStateChanged += new EventHandler(EdShowNotSpec_CheckStateChanged);
 
             _appSession.SubscribeToInputPanel(_edFreeText);

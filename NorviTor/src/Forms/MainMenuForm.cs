@@ -517,14 +517,14 @@ namespace NorviTor.Forms
         {
             var panels = new Dictionary<String, Object>();
 
-            panels.Add("REQUESTLIST", _pnOrders);
-            panels.Add("SALELIST", _pnSales);
-            panels.Add("PAYMENTLIST", _pnPayments);
-            panels.Add("DEBETLIST", _pnDebet);
-            panels.Add("COUPURELIST", _pnCoupure);
-            panels.Add("STORCHECKLIST", _pnStorCheck);
-            panels.Add("GOODSBACKLIST", _pnGoodsBack);
-            panels.Add("RESTLIST", _pnRests);
+            panels.Add(AdminHelper.RequestList, _pnOrders);
+            panels.Add(AdminHelper.SaleList, _pnSales);
+            panels.Add(AdminHelper.PaymentList, _pnPayments);
+            panels.Add(AdminHelper.DebetList, _pnDebet);
+            panels.Add(AdminHelper.CoupureList, _pnCoupure);
+            panels.Add(AdminHelper.StorCheckList, _pnStorCheck);
+            panels.Add(AdminHelper.GoodsBackList, _pnGoodsBack);
+            panels.Add(AdminHelper.RestList, _pnRests);
 
             return panels;
         }
