@@ -181,10 +181,10 @@ namespace NorviTor.Classes
                 switch(dto.DocType)
                 {
                     case Common.Classes.DocType.Request:
-                        command = "REQUESTEDIT";
+                        command = AdminHelper.RequestEdit;
                         break;
                     case Common.Classes.DocType.Sale:
-                        command = "SALEEDIT";
+                        command = AdminHelper.SaleEdit;
                         break;                        
                 }
                 // The access and database checks run only after the document is found, so a
@@ -237,10 +237,10 @@ namespace NorviTor.Classes
             switch(doc.DocType)
             {
                 case Common.Classes.DocType.Request:
-                    command = "REQUESTADD";
+                    command = AdminHelper.RequestAdd;
                     break;
                 case Common.Classes.DocType.Sale:
-                    command = "SALEADD";
+                    command = AdminHelper.SaleAdd;
                     break;                        
             }
             if (AppSession.AdminHelper.CheckAccess(command) && AppSession.IsDatabaseValid)
@@ -264,10 +264,10 @@ namespace NorviTor.Classes
             switch(docType)
             {
                 case Common.Classes.DocType.Request:
-                    command = "REQUESTADD";
+                    command = AdminHelper.RequestAdd;
                     break;
                 case Common.Classes.DocType.Sale:
-                    command = "SALEADD";
+                    command = AdminHelper.SaleAdd;
                     break;                        
             }
             if (AppSession.AdminHelper.CheckAccess(command) && AppSession.IsDatabaseValid)
@@ -371,10 +371,10 @@ namespace NorviTor.Classes
             switch(docType)
             {
                 case Common.Classes.DocType.Request:
-                    command = "REQUESTADD";
+                    command = AdminHelper.RequestAdd;
                     break;
                 case Common.Classes.DocType.Sale:
-                    command = "SALEADD";
+                    command = AdminHelper.SaleAdd;
                     break;                        
             }
             if (AppSession.AdminHelper.CheckAccess(command) && AppSession.IsDatabaseValid)
@@ -398,10 +398,10 @@ namespace NorviTor.Classes
                 switch(doc.DocType)
                 {
                     case Common.Classes.DocType.Request:
-                        command = "REQUESTEDIT";
+                        command = AdminHelper.RequestEdit;
                         break;
                     case Common.Classes.DocType.Sale:
-                        command = "SALEEDIT";
+                        command = AdminHelper.SaleEdit;
                         break;                        
                 }
                 if (AppSession.AdminHelper.CheckAccess(command) && AppSession.IsDatabaseValid)

@@ -21,7 +21,7 @@ namespace NorviTor.Controls
             AllowSetTextFilter = false;
             AllowClearTextFilter = false;
 
-            EntityName = "COUPURELIST";
+            EntityName = AdminHelper.CoupureList;
 
             // The date field stretches with the control's width, and the clear button stays on the
             // right edge.

@@ -22,7 +22,7 @@ namespace NorviTor.Controls
     {
       InitializeComponent();
       Caption = "Дебеторка";
-      EntityName = "DEBETLIST";
+      EntityName = AdminHelper.DebetList;
     }
 
     protected override void Init()

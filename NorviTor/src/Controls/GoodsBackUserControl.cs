@@ -98,7 +98,7 @@ namespace NorviTor.Controls
         {
             InitializeComponent();
             Caption = "Возврат";
-            EntityName = "GOODSBACKLIST";
+            EntityName = AdminHelper.GoodsBackList;
         }
 
         protected override void Init()

@@ -17,7 +17,7 @@ namespace NorviTor.Controls
         {
             InitializeComponent();
             Caption = "Оплаты";
-			EntityName = "PAYMENTLIST";
+			EntityName = AdminHelper.PaymentList;
         }
 
         protected override void Init()

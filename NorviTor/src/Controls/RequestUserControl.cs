@@ -23,7 +23,7 @@ namespace NorviTor.Controls
     {
       InitializeComponent();
       Caption = "Заказы";
-      EntityName = "REQUESTLIST";
+      EntityName = AdminHelper.RequestList;
     }
 
     protected override void Init()

@@ -29,7 +29,7 @@ namespace NorviTor.Controls
             AllowSetTextFilter = false;
             AllowClearTextFilter = false;
 
-            EntityName = "RESTLIST";
+            EntityName = AdminHelper.RestList;
 
             _edText.TextChanged += _edText_TextChanged;
             _btnClearText.Click += _btnClearText_Click;

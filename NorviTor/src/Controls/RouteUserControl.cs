@@ -22,7 +22,7 @@ namespace NorviTor.Controls
     {
       InitializeComponent();
       Caption = "Маршрут";
-      EntityName = "ROUTELIST";
+      EntityName = AdminHelper.RouteList;
     }
 
     protected override void Init()

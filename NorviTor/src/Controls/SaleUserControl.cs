@@ -1,5 +1,6 @@
 using System.Windows.Forms;
 using Common;
+using Common.Classes;
 using Common.Controllers;
 using Common.DB;
 using NorviTor.Classes;
@@ -17,7 +18,7 @@ namespace NorviTor.Controls
         {
             InitializeComponent();
             Caption = "Продажи";
-            EntityName = "SALELIST";
+            EntityName = AdminHelper.SaleList;
         }
 
         protected override void Init()

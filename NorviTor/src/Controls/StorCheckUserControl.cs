@@ -119,7 +119,7 @@ namespace NorviTor.Controls
         {
             InitializeComponent();
             this.Caption = "Cтор-чек";
-            this.EntityName = "STORCHECKLIST";
+            this.EntityName = AdminHelper.StorCheckList;
         }
 
         /// <summary>
