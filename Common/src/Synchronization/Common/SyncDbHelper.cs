@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Data.SqlServerCe;
-using System.IO;
 using System.Web.Services.Protocols;
 
 namespace Common.Synchronization.Common
